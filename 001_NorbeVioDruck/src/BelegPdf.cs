@@ -1,4 +1,3 @@
-using NorbeVio.Druck.Briefpapier;
 using NorbeVio.Druck.Frx;
 using NorbeVio.Domain;
 using NorbeVio.Druck.Vorlagen;
@@ -86,7 +85,7 @@ public static class BelegPdf
         Belegart.Rechnung => "AR",
         Belegart.Abschlagsrechnung => "ABR",
         Belegart.Gutschrift => "GU",
-        Belegart.Gutschrifterstellung => "GE",
+        Belegart.GutschriftEinkauf => "GE",
         _ => "BEL",
     };
 
@@ -106,7 +105,7 @@ public static class BelegPdf
         Belegart.Lieferschein => "Lieferschein",
         Belegart.Rechnung => "Rechnung",
         Belegart.Abschlagsrechnung => "Abschlagsrechnung",
-        Belegart.Gutschrift or Belegart.Gutschrifterstellung => "Gutschrift",
+        Belegart.Gutschrift or Belegart.GutschriftEinkauf => "Gutschrift",
         _ => "Beleg",
     };
 
@@ -153,7 +152,7 @@ public static class BelegPdf
         {
             // The attachment name is passed both when embedding and when saving, and the two must
             // match.
-            ZugferdPdf.Einbetten(dok, ERechnung.Xml(eRechnung), "factur-x.xml", dok.Info.Title);
+            ZugferdPdf.Einbetten(dok, ERechnung.Xml(eRechnung, ERechnung.IstXRechnung(eRechnung)), "factur-x.xml", dok.Info.Title);
             ZugferdPdf.Speichern(dok, datei, "factur-x.xml", "EN 16931");
         }
         else dok.Save(datei);
@@ -239,7 +238,7 @@ public static class BelegPdf
 
         // Without the letterhead option, no letterhead is loaded.
         Briefpapier.Zeichner? bp = d.MitBriefpapier
-            ? Briefpapier.Briefpapier.Von(d.Firma.BriefpapierPfad, d.Firma.BriefpapierFolgePfad)?.Oeffnen() : null;
+            ? Briefpapier.Von(d.Firma.BriefpapierPfad, d.Firma.BriefpapierFolgePfad)?.Oeffnen() : null;
 
         // Page breaking needs the closing block's height up front, so Schluss(d) is built here
         // once for its height and again on the last page to draw it; both calls must measure the
@@ -325,7 +324,7 @@ public static class BelegPdf
         Feld(g, "Datum:", b.Belegdatum.ToString("dd.MM.yyyy", De), 83);
         Feld(g, "Beleg-Nr.:", b.BelegNr.ToString(De), 88);
         if (b.AdrNr is int nr)
-            Feld(g, b.Belegart == Belegart.Gutschrifterstellung ? "Lieferanten-Nr.:" : "Kunden-Nr.:", nr.ToString(De), 93);
+            Feld(g, b.Belegart == Belegart.GutschriftEinkauf ? "Lieferanten-Nr.:" : "Kunden-Nr.:", nr.ToString(De), 93);
         Rechts(g, $"Seite: {seite}", Normal, XGesamtRechts, 98.6);
 
         // Titel
@@ -441,12 +440,12 @@ public static class BelegPdf
         {
             switch (p.Zeilenart)
             {
-                case PositionsArt.Strich:
+                case PositionsArt.Trennlinie:
                     liste.Add(new DruckZeile(Zeilenabstand, 0,
                         (g, y) => g.DrawLine(new XPen(XColors.Black, 0.2), XText, y + 2.3, 144.4, y + 2.3)));
                     break;
 
-                case PositionsArt.ArtZwischensumme:
+                case PositionsArt.Zwischensumme:
                     // The running total is copied into a local before the drawing closure is
                     // created, because it is reset right after; without the copy, the closure
                     // would see the later value.
@@ -464,7 +463,7 @@ public static class BelegPdf
                     zwischensumme = 0;
                     break;
 
-                case PositionsArt.Art:
+                case PositionsArt.Text:
                     liste.Add(Textblock(mess, MitPosNr(p, p.ArtText), ZeilenSchrift(p, Normal), 0, ZeilenFarbe(p)));
                     break;
 
@@ -632,12 +631,12 @@ public static class BelegPdf
 
         using var mess = XGraphics.CreateMeasureContext(new XSize(SeiteBreite, SeiteHoehe), XGraphicsUnit.Millimeter, XPageDirection.Downwards);
         var steuern = BelegRechner.Summen(b.Positionen, b.BelegRabattProzent, b.Steuerberechnung);
-        bool gutschrift = b.Belegart == Belegart.Gutschrifterstellung;
+        bool gutschrift = b.Belegart == Belegart.GutschriftEinkauf;
 
         // Payment text is only for invoice types other than credit notes; a credit note or a
         // correction gets none.
         string zahlung = IstRechnung(b.Belegart) && b.Belegart is not Belegart.Gutschrift
-            and not Belegart.Gutschrifterstellung
+            and not Belegart.GutschriftEinkauf
             ? ZahlungsText.Fuellen(d.ZahlungsVorlage, b) : "";   // Rechnungskorrektur: kein Zahlungstext
         List<string> zahlungZeilen = string.IsNullOrWhiteSpace(zahlung)
             ? [] : Umbruch(mess, zahlung, Kursiv, 138);
@@ -669,13 +668,13 @@ public static class BelegPdf
         // rule and remaining amount. This must follow the drawing code below, or page breaking
         // reserves the wrong height. Example: two tax rates, no discount, no deductions give 4
         // lines, about 25.4 mm.
-        int zeilen = 2 + steuern.Steuern.Count + (steuern.Rabatt != 0 ? 2 : 0)
+        int zeilen = 2 + steuern.Steuern.Count + (steuern.Nettobetrag != 0 ? 2 : 0)
             + (abzuege.Count > 0 ? abzuege.Count * 2 + 2 : 0);
         double hoehe = 4 + zeilen * Zeilenabstand + 3;
         // The extra line covers the tax case note drawn for 13b, gross and tax-free. The 4, 3 and
         // 2 mm terms are the line steps of the payment, note and installment texts and the gaps
         // drawn before them.
-        hoehe += (b.Steuerberechnung != Steuerfall.Ust && b.Steuerberechnung != Steuerfall.Pauschal24 ? Zeilenabstand : 0)
+        hoehe += (b.Steuerberechnung != Steuerfall.Normal && b.Steuerberechnung != Steuerfall.Pauschal24 ? Zeilenabstand : 0)
             + steuerZeilen.Count * Zeilenabstand + zahlungZeilen.Count * 4 + 2 + hinweisZeilen.Count * 3 + 2
             + abschlagZeilen.Count * 4;
 
@@ -684,13 +683,13 @@ public static class BelegPdf
             double y = y0;
             g.DrawLine(new XPen(XColors.Black, 0.3), 55.8, y, XGesamtRechts, y);
             y += 2;
-            T(g, b.Belegart switch { Belegart.Angebot => "Vielen Dank für Ihre Anfrage.", Belegart.Gutschrifterstellung => "Vielen Dank für Ihre Lieferung.", _ => "Vielen Dank für Ihren Auftrag." }, Dankschrift, 19, y);
+            T(g, b.Belegart switch { Belegart.Angebot => "Vielen Dank für Ihre Anfrage.", Belegart.GutschriftEinkauf => "Vielen Dank für Ihre Lieferung.", _ => "Vielen Dank für Ihren Auftrag." }, Dankschrift, 19, y);
 
             // Steuer-Aufstellung
-            if (steuern.Rabatt != 0)
+            if (steuern.Nettobetrag != 0)
             {
                 SummenZeile(g, "Summe Positionen", steuern.PositionenNetto, 120, ref y, Normal);
-                SummenZeile(g, "abzgl. " + b.BelegRabattProzent.ToString("0.##", De) + " % Rabatt", -steuern.Rabatt, 120, ref y, Normal);
+                SummenZeile(g, "abzgl. " + b.BelegRabattProzent.ToString("0.##", De) + " % Rabatt", -steuern.Nettobetrag, 120, ref y, Normal);
             }
             SummenZeile(g, "Nettobetrag", steuern.Netto, 120, ref y, Fett);
             foreach (SteuerSumme st in steuern.Steuern)
@@ -724,7 +723,7 @@ public static class BelegPdf
 
             // Steuerhinweis (Steuerfall)
             y += 3;
-            if (b.Steuerberechnung == Steuerfall.Steuerer13b)
+            if (b.Steuerberechnung == Steuerfall.ReverseCharge)
             {
                 T(g, "Steuerschuldnerschaft des Leistungsempfängers (§ 13b UStG).", Fett, 19, y);
                 y += Zeilenabstand;

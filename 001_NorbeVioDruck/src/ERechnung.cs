@@ -22,7 +22,7 @@ public static class ERechnung
     {
         // Self-billing is checked first, so a Leitweg-ID on the supplier's address never switches
         // on XRechnung.
-        if (d.Beleg.Belegart == Belegart.Gutschriftverfahren)
+        if (d.Beleg.Belegart == Belegart.GutschriftEinkauf)
             return false;
         return !string.IsNullOrWhiteSpace(d.Kaeufer?.LeitwegId);
     }
@@ -47,7 +47,7 @@ public static class ERechnung
 
         // Im Gutschriftverfahren trägt der Beleg die Anschrift des Lieferanten, die Steuer- und
         // Bankdaten des Lieferanten stehen in der Adresse. Eigener Prüfungszweig.
-        if (B.Belegart == Belegart.Gutschriftverfahren)
+        if (B.Belegart == Belegart.GutschriftEinkauf)
         {
             if (string.IsNullOrWhiteSpace(B.Name1) || string.IsNullOrWhiteSpace(B.Plz) || string.IsNullOrWhiteSpace(B.Ort))
                 hinweise.Add("Beleg: Anschrift des Lieferanten ist unvollständig.");
@@ -108,7 +108,7 @@ public static class ERechnung
         var währung = Enum.TryParse<CurrencyCodes>(B.Waehrung?.Kurz, out var c) ? c : CurrencyCodes.EUR;
         var art = B.Belegart switch { Belegart.Gutschrift => InvoiceType.CreditNote,
                                       Belegart.Abschlagsrechnung => InvoiceType.PartialInvoice,
-                                      Belegart.Gutschriftverfahren => InvoiceType.SelfBilledInvoice,
+                                      Belegart.GutschriftEinkauf => InvoiceType.SelfBilledInvoice,
                                       _ => InvoiceType.Invoice };
         // The receipt number is passed as a string, so a numeric BelegNr is formatted with the
         // current culture.
@@ -118,7 +118,7 @@ public static class ERechnung
         r.BusinessProcess = "urn:fdc:peppol.eu:2017:poacc:billing:01:1.0";
 
         var name = string.Join(" ", new[] { B.Name1, B.Name2 }.Where(t => !string.IsNullOrWhiteSpace(t)));
-        if (B.Belegart == Belegart.Gutschriftverfahren)
+        if (B.Belegart == Belegart.GutschriftEinkauf)
         {
             // Gutschriftverfahren: der Rechnungsempfänger stellt die Gutschrift aus – Verkäufer und
             // Käufer tauschen die Rollen.
@@ -193,7 +193,7 @@ public static class ERechnung
         else
             r.ActualDeliveryDate = B.Leistungsdatum ?? B.Belegdatum;
 
-        var istGutschrift = B.Belegart == Belegart.Gutschriftverfahren;
+        var istGutschrift = B.Belegart == Belegart.GutschriftEinkauf;
         // Im Gutschriftverfahren entfällt der Rechnungshinweis des Firmenstamms – er widerspricht
         // der Selbstabrechnung.
         foreach (var text in new[] { B.Kopftext, B.Fusstext,
@@ -204,7 +204,7 @@ public static class ERechnung
         if (istGutschrift)
             r.AddNote(GutschriftverfahrenHinweis);
 
-        if (B.Steuerberechnung == Steuerfall.Durchschnittssatz)
+        if (B.Steuerberechnung == Steuerfall.Pauschal24)
             r.AddNote(Pauschal24Hinweis(B));
 
         // Positions come before tax and totals, matching the order the descriptor is built in.
@@ -241,7 +241,7 @@ public static class ERechnung
 
         // Zero rounding is passed as null so the element is left out. The amount due subtracts the
         // deposits already paid.
-        r.SetTotals(summen.PositionenNetto, 0m, summen.Rabatt, summen.Netto, steuer, sollBetrag,
+        r.SetTotals(summen.PositionenNetto, 0m, summen.Nettobetrag, summen.Netto, steuer, sollBetrag,
                     B.AbschlaegeBrutto, summen.Brutto - B.AbschlaegeBrutto, rundung != 0 ? rundung : null);
 
         Zahlung(r, d, xrechnung);
@@ -310,14 +310,14 @@ public static class ERechnung
         {
             if (p.IstBerechnet)
                 positionen.Add((p, string.IsNullOrWhiteSpace(p.Langtext) ? [] : [p.Langtext.Trim()]));
-            else if (p.Zeilenart == PositionsArt.Artikeltext && !string.IsNullOrWhiteSpace(p.ArtText))
+            else if (p.Zeilenart == PositionsArt.Text && !string.IsNullOrWhiteSpace(p.ArtText))
                 (positionen.Count > 0 ? positionen[^1].Texte : freitext).Add(p.ArtText.Trim());
         }
         if (freitext.Count > 0)
             r.AddNote(string.Join("\n", freitext));
         // Netto je Zeile – dasselbe wie in den Steuersummen.
         var netto = ZeilenNetto(B);
-        var dekoKosten = B.Steuerberechnung == Steuerfall.Nettosaetze;
+        var dekoKosten = B.Steuerberechnung == Steuerfall.Brutto;
         var i = 1;
         foreach (var (p, texte) in positionen)
         {
@@ -414,7 +414,7 @@ public static class ERechnung
     private static Dictionary<BelegPosition, decimal> ZeilenNetto(Beleg b)
     {
         var zeilen = b.Positionen.Where(p => p.IstBerechnet).ToList();
-        if (b.Steuerberechnung != Steuerfall.Nettosaetze)
+        if (b.Steuerberechnung != Steuerfall.Brutto)
             // Nettopreise: der Gesamtbetrag der Position ist das Netto.
             return zeilen.ToDictionary(p => p, p => p.Gesamtbetrag);
         // Each line's net is first rounded on its own. The loop below then corrects each rate's
@@ -437,7 +437,7 @@ public static class ERechnung
     private static void Zahlung(InvoiceDescriptor r, ERechnungDaten d, bool xrechnung)
     {
         var B = d.Beleg;
-        if (B.Belegart == Belegart.Gutschriftverfahren)
+        if (B.Belegart == Belegart.GutschriftEinkauf)
         {
             // Im Gutschriftverfahren zahlt die Firma den Lieferanten: Gutschriftbetrag auf die
             // Bankverbindung des Lieferanten.
@@ -502,10 +502,10 @@ public static class ERechnung
     /// </summary>
     private static (TaxCategoryCodes kat, decimal? pct) Kategorie(Beleg b, Adresse? kaeufer) => b.Steuerberechnung switch
     {
-        Steuerfall.Normalsteuersaetze or Steuerfall.Nettosaetze or Steuerfall.Durchschnittssatz => (TaxCategoryCodes.S, null),
+        Steuerfall.Normal or Steuerfall.Brutto or Steuerfall.Pauschal24 => (TaxCategoryCodes.S, null),
         Steuerfall.ReverseCharge => (TaxCategoryCodes.AE, 0),
         _ when kaeufer is { LandArt: LandArt.EU } && !string.IsNullOrWhiteSpace(kaeufer.UstIdNr) => (TaxCategoryCodes.K, 0),
-        _ when kaeufer is { LandArt: LandArt.DrittesLand } => (TaxCategoryCodes.G, 0),
+        _ when kaeufer is { LandArt: LandArt.Ausland } => (TaxCategoryCodes.G, 0),
         _ => (TaxCategoryCodes.E, 0),
     };
 

@@ -285,7 +285,7 @@ public sealed class BelegFrxDaten : IFrxDaten, IVfpUmgebung
                 // For intra-community tax handling, the net-plus-tax amount of the rate is
                 // printed. In every other case only the net amount is printed.
                 return s is null ? 0m
-                    : (b.Steuerberechnung == Steuerfall.Innergemeinschaftlich
+                    : (b.Steuerberechnung == Steuerfall.ReverseCharge
                         ? s.Netto + s.Steuer : s.Netto);
             }
             if (f.StartsWith("st_schl_"))
@@ -399,7 +399,7 @@ public sealed class BelegFrxDaten : IFrxDaten, IVfpUmgebung
             case "auftrag_netto": return _abschlag?.Auftrag?.SummeNetto ?? 0m;
             case "kumuliert_texte": return string.Join("\n", Kumuliert().Select(z => z.Text));
             case "kumuliert_betraege": return string.Join("\n", Kumuliert().Select(z => z.Betrag));
-            case "abschlag_hinweis": return b.Belegart == Belegart.Abschlag
+            case "abschlag_hinweis": return b.Belegart == Belegart.Abschlagsrechnung
                 ? "Dies ist eine Abschlagsrechnung (§ 632a BGB bzw. § 16 VOB/B). Die endgültige Abrechnung erfolgt mit der Schlussrechnung."
                 : "";
         }
@@ -412,7 +412,7 @@ public sealed class BelegFrxDaten : IFrxDaten, IVfpUmgebung
         Belegart.Auftrag => "f",
         Belegart.Lieferschein => "l",
         Belegart.Rechnung => "r",
-        Belegart.Abschlag => "c",
+        Belegart.Abschlagsrechnung => "c",
         Belegart.Gutschrift => "g",
         _ => "i",
     };

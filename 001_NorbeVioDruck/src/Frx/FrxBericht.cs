@@ -53,8 +53,8 @@ public sealed class FrxBericht
         using var dbf = new NorbeVio.Dbf.DbfTabelle(frx, frt, name, null);
         var saetze = dbf.Saetze().Select(s => new Satz(
             s.Ganzzahl("OBJTYPE"), s.Ganzzahl("OBJCODE"), s.Text("NAME"), s.Text("EXPR"), s.Text("SUPEXPR"),
-            s.Zahl("VPOS"), s.Zahl("HPOS"), s.Zahl("WIDTH"), s.Zahl("HEIGHT"),
-            s.Text("FONTFACE").Trim(), s.Zahl("FONTSIZE"), s.Ganzzahl("FONTSTYLE"), s.Ganzzahl("OFFSET"),
+            (double)s.Zahl("VPOS"), (double)s.Zahl("HPOS"), (double)s.Zahl("WIDTH"), (double)s.Zahl("HEIGHT"),
+            s.Text("FONTFACE").Trim(), (double)s.Zahl("FONTSIZE"), s.Ganzzahl("FONTSTYLE"), s.Ganzzahl("OFFSET"),
             s.Text("PICTURE"), s.Logisch("STRETCH"), s.Ganzzahl("PENSIZE"), s.Ganzzahl("PENPAT"),
             s.Ganzzahl("FILLPAT"), Farbe(s.Ganzzahl("PENRED"), s.Ganzzahl("PENGREEN"), s.Ganzzahl("PENBLUE"), 0),
             Farbe(s.Ganzzahl("FILLRED"), s.Ganzzahl("FILLGREEN"), s.Ganzzahl("FILLBLUE"), 255),
@@ -87,17 +87,17 @@ public sealed class FrxBericht
             var art = (FrxElementArt)s.Typ;
             elemente.Add(new FrxElement(
                 art, baender[index],
-                left: s.H * Mm,
-                top: Math.Max(0, s.V - bandTop[index]) * Mm,
-                width: s.B * Mm, height: s.Hoehe * Mm,
-                text: art == FrxElementArt.Bild ? s.Name.Trim() : s.Ausdruck,
-                bedingung: s.Bedingung.Trim(),
-                schrift: s.Schrift.Length > 0 ? s.Schrift : "Arial",
-                groesse: s.Groesse > 0 ? s.Groesse : 10,
-                stil: s.Stil, offset: s.Offset, format: Unquote(s.Format.Trim()),
-                dehnen: s.Dehnen, stiftbreite: s.Stiftbreite, stiftmuster: s.Stiftmuster,
-                fuellmuster: s.Fuellmuster, stiftfarbe: s.Stiftfarbe, fuellfarbe: s.Fuellfarbe,
-                fuellzeichen: s.Fuellzeichen.Length > 0 ? s.Fuellzeichen[0] : ' '));
+                X: s.H * Mm,
+                Y: Math.Max(0, s.V - bandTop[index]) * Mm,
+                Breite: s.B * Mm, Hoehe: s.Hoehe * Mm,
+                Ausdruck: art == FrxElementArt.Bild ? s.Name.Trim() : s.Ausdruck,
+                Bedingung: s.Bedingung.Trim(),
+                Schrift: s.Schrift.Length > 0 ? s.Schrift : "Arial",
+                Groesse: s.Groesse > 0 ? s.Groesse : 10,
+                Stil: s.Stil, Ausrichtung: s.Offset, Format: Unquote(s.Format.Trim()),
+                Dehnen: s.Dehnen, Stiftbreite: s.Stiftbreite, Stiftmuster: s.Stiftmuster,
+                Fuellmuster: s.Fuellmuster, Stiftfarbe: s.Stiftfarbe, Fuellfarbe: s.Fuellfarbe,
+                Feldtyp: s.Fuellzeichen.Length > 0 ? s.Fuellzeichen[0] : ' '));
         }
 
         var variablen = saetze.Where(s => s.Typ == 18)

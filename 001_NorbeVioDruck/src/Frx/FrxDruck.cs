@@ -319,18 +319,18 @@ public sealed class FrxDruck : IVfpUmgebung
                     Text(g, e, x, y, e.Art == FrxElementArt.Text ? VfpAusdruck.Text(Sicher(() => VfpAusdruck.Auswerten(e.Ausdruck, this), e.Ausdruck)) : FeldText(e));
                     break;
                 case FrxElementArt.Linie:
-                    if (Stift(e) is { } stift)
+                    if (Stift(e) is { } linienStift)
                     {
                         if (e.Breite >= e.Hoehe)
-                            g.DrawLine(stift, x, y, x + e.Breite, y);
+                            g.DrawLine(linienStift, x, y, x + e.Breite, y);
                         else
-                            g.DrawLine(stift, x, y, x, y + e.Hoehe);
+                            g.DrawLine(linienStift, x, y, x, y + e.Hoehe);
                     }
                     break;
                 case FrxElementArt.Rahmen:
                     {
                         XPen? stift = Stift(e);
-                        XBrush? fuellung = e.Fuellmuster != 0 ? new XSolidBrush(XColor.FromArgb(e.Fuellfarbe.r, e.Fuellfarbe.g, e.Fuellfarbe.b)) : null;
+                        XBrush? fuellung = e.Fuellmuster != 0 ? new XSolidBrush(XColor.FromArgb(e.Fuellfarbe.R, e.Fuellfarbe.G, e.Fuellfarbe.B)) : null;
                         // Ausrichtung 0–99 on a frame sets how round its corners are, e.g. 99 on a
                         // 20 × 10 frame gives a radius of 5.
                         double radius = Math.Min(e.Breite, e.Hoehe) / 2 * Math.Clamp(e.Ausrichtung, 0, 99) / 99;
@@ -374,7 +374,7 @@ public sealed class FrxDruck : IVfpUmgebung
         if (text.Length == 0)
             return;
         XFont schrift = Schrift(e);
-        XSolidBrush pinsel = new(_hervorhebung?.Textfarbe ?? XColor.FromArgb(e.Stiftfarbe.r, e.Stiftfarbe.g, e.Stiftfarbe.b));
+        XSolidBrush pinsel = new(_hervorhebung?.Textfarbe ?? XColor.FromArgb(e.Stiftfarbe.R, e.Stiftfarbe.G, e.Stiftfarbe.B));
         int ausrichtung = VfpFormat.Ausrichtung(e.Format) ?? (e.Art == FrxElementArt.Feld ? e.Ausrichtung : 0);
         List<string> zeilen = e.Art == FrxElementArt.Text
             ? [.. text.Replace("\r\n", "\r").Replace('\n', '\r').Split('\r')]
@@ -431,7 +431,7 @@ public sealed class FrxDruck : IVfpUmgebung
             return null;
         // Pen width 0 or less gives a 0.1 mm hairline.
         double breite = e.Stiftbreite <= 0 ? .1 : e.Stiftbreite * PunktInMm;
-        return new XPen(XColor.FromArgb(e.Stiftfarbe.r, e.Stiftfarbe.g, e.Stiftfarbe.b), breite);
+        return new XPen(XColor.FromArgb(e.Stiftfarbe.R, e.Stiftfarbe.G, e.Stiftfarbe.B), breite);
     }
 
     private void Bild(XGraphics g, FrxElement e, double x, double y)

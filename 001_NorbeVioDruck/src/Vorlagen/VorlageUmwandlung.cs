@@ -581,7 +581,7 @@ public static partial class VorlageUmwandlung
             if (norm == ".t.") continue;
             // Only the first page condition is assigned to the page; further ones and a second
             // field test remain in the formula.
-            if (seite is not null && e.Seite == SeitenBedingung.Immer) e.Seite = seite.Value;
+            if (seite is not null && e.Seite == SeitenBedingung.Alle) e.Seite = seite.Value;
             else if (e.NurWenn is null && NichtLeer(teil) is { } feld) e.NurWenn = feld;
             else rest.Add(teil);
         }
