@@ -1,0 +1,59 @@
+using NorbeVio.Domain;
+using NorbeVio.Druck.Frx;
+
+namespace NorbeVio.Tests.Druck;
+
+public class FrxTests
+{
+    [Fact]
+    public void FrxDruck_druckt_den_gelesenen_Bericht_fuer_einen_Beleg()
+    {
+        var bericht = FrxDatei.Rechnung();
+        Assert.Equal(4, bericht.Baender.Count);
+        Assert.Equal(12, bericht.Elemente.Count);
+        Assert.Equal("summe", Assert.Single(bericht.Variablen).Name);
+        // Felder liegen im Band, dessen Anfang am nächsten darüber liegt.
+        Assert.Equal(FrxBandArt.Detail, bericht.Elemente.Single(e => e.Ausdruck == "temp_pos.art_text").Band.Art);
+
+        var datei = Path.Combine(DruckDaten.Ordner(), "frx.pdf");
+        using (var dok = new PdfSharp.Pdf.PdfDocument())
+        {
+            var hinweise = FrxDruck.Drucken(bericht, new BelegFrxDaten(DruckDaten.Rechnung(), FrxDatei.Nachschlag()), dok, _ => null);
+            Assert.Empty(hinweise);
+            dok.Save(datei);
+        }
+
+        var text = Assert.Single(DruckDaten.Seitentexte(datei));
+        foreach (var erwartet in new[] { "Rechnung", "Nr. 1001", "02.03.2026", "MUSTER HAUSTECHNIK GMBH", "Rabatt 5 %",
+                     "Kunde AG", "Schrauben verzinkt", "121,50", "Arbeiten laut Absprache", "Seite 1",
+                     "176,50", "167,68" })
+            Assert.Contains(erwartet, text);
+    }
+
+    [Fact]
+    public void VfpAusdruck_wertet_Felder_IIF_Text_und_Datumsfunktionen_aus()
+    {
+        var daten = new BelegFrxDaten(DruckDaten.Rechnung(), FrxDatei.Nachschlag());
+
+        Assert.Equal("ohne Bestellung", VfpAusdruck.Auswerten("IIF(EMPTY(belege.bestnr), 'ohne Bestellung', 'Best. ' + belege.bestnr)", daten));
+        Assert.Equal("Kunde/001001", VfpAusdruck.Auswerten("SUBSTR(belege.name1, 1, 5) + [/] + PADL(ALLTRIM(STR(bel_nr)), 6, '0')", daten));
+        Assert.Equal(202603m, VfpAusdruck.Auswerten("YEAR(belege.bel_datum) * 100 + MONTH(belege.bel_datum)", daten));
+        Assert.Equal("16.03.2026", VfpAusdruck.Auswerten("DTOC(belege.bel_datum + belege.netto_tage)", daten));
+        // = vergleicht Text wie FoxPro nur auf den Anfang, == genau.
+        Assert.Equal(true, VfpAusdruck.Auswerten("belege.name1 = 'Kunde' .AND. !(belege.name1 == 'Kunde')", daten));
+        Assert.Equal("einkauf@kunde.example", VfpAusdruck.Auswerten("IIF(SEEK(belege.adr_nr, 'adr_stamm1'), adr_stamm1.e_mail, '')", daten));
+        Assert.Equal(2m, VfpAusdruck.Auswerten("2^3^2 / 256", daten));
+    }
+
+    [Fact]
+    public void VfpFormat_formatiert_Zahlen_wie_STR_und_TRANSFORM()
+    {
+        Assert.Equal(" 1234,50", VfpFormat.Str(1234.5m, 8, 2));
+        Assert.Equal("****", VfpFormat.Str(123456m, 4, 0));
+        Assert.Equal("1.234,50", VfpFormat.Transform(1234.5m, "@Z 99,999.99"));
+        Assert.Equal("", VfpFormat.Transform(0m, "@Z 99,999.99"));
+        Assert.Equal("***", VfpFormat.Transform(1234m, "999"));
+        Assert.Equal("AB-12", VfpFormat.Transform("ab12", "@! XX-99"));
+        Assert.Equal(1, VfpFormat.Ausrichtung("@J"));
+    }
+}
