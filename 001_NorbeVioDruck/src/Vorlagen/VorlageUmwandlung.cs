@@ -84,10 +84,11 @@ public static partial class VorlageUmwandlung
         // Verwendete Variablen in Formeln
         string formeln = string.Join("\n", ergebnis.Elemente.SelectMany(e => new[] { e.Formel, e.FormelBedingung }).Where(f => f is not null));
         // A variable is kept only if a remaining formula names it without a preceding letter,
-        // digit, underscore or dot, so "x.summe" does not keep "summe". The match ignores case as
+        // digit, underscore or dot (the memory-variable prefix "m." aside), so "x.summe" does not
+        // keep "summe" while "m.summe" does. The match ignores case as
         // FoxPro does, and the built-in page values are always dropped.
         ergebnis.Variablen = ergebnis.Variablen
-            .Where(va => !Eingebaut(va) && Regex.IsMatch(formeln, @"(?<![\w.])" + Regex.Escape(va.Name) + @"(?!\w)", RegexOptions.IgnoreCase))
+            .Where(va => !Eingebaut(va) && Regex.IsMatch(formeln, @"(?<![\w.])(?:m\.)?" + Regex.Escape(va.Name) + @"(?!\w)", RegexOptions.IgnoreCase))
             .ToList();
 
         // Only elements still carrying a FoxPro formula or condition are listed; the note shows at
