@@ -169,7 +169,7 @@ public static class BelegRechner
 /// <summary>Summen eines Belegs, aus den Positionen berechnet.</summary>
 public sealed record BelegSummen(
     decimal PositionenNetto,
-    decimal Nettobetrag,
+    decimal Rabatt,
     decimal Netto,
     decimal Steuer,
     decimal Brutto,
