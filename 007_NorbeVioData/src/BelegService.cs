@@ -187,9 +187,9 @@ public class BelegService
 			.Select(s => (Set: s, Artikel: s.ArtNr is { Length: > 0 } n ? s.Komponente ?? finde?.Invoke(n) : null))
 			.ToList();
 
-		// Komplettpreis: nur der Gesamtartikel wird berechnet; die Komponenten
+		// Gesamtpreis: nur der Gesamtartikel wird berechnet; die Komponenten
 		// folgen als eingerueckte Textzeilen
-		if (a.SetBerechnung == SetBerechnung.Komplettpreis)
+		if (a.SetBerechnung == SetBerechnung.Gesamtpreis)
 		{
 			return
 			[

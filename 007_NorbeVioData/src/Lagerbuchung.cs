@@ -294,8 +294,8 @@ public sealed class Lagerbuchung
                                                   db.Belege.Any(n => n.Id == v.NachBelegId &&
                                                                      (n.Belegart == Belegart.Lieferschein || n.Belegart == Belegart.Rechnung))))
                                   .Select(b => b.Id);
-        // Only lines with Zeilenart 1 are counted.
-        var positionen = await db.BelegPositionen.Where(p => offen.Contains(p.BelegId) && p.Zeilenart == 1 && p.ArtNr != null)
+        // Only article lines are counted.
+        var positionen = await db.BelegPositionen.Where(p => offen.Contains(p.BelegId) && p.Zeilenart == PositionsArt.Artikel && p.ArtNr != null)
                                  .GroupBy(p => p.ArtNr)
                                  .Select(g => new { ArtNr = g.Key, Menge = g.Sum(p => p.Menge) })
                                  .ToListAsync(ct);

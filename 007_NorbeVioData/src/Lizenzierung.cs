@@ -6,6 +6,21 @@ using Microsoft.EntityFrameworkCore;
 namespace NorbeVio.Data;
 
 /// <summary>
+/// Welche Fassung der Software läuft.
+/// </summary>
+public enum LizenzArt
+{
+    /// <summary>Die Demoversion (Testzeit abgelaufen, keine gültige Lizenz).</summary>
+    Demo,
+
+    /// <summary>Die Testversion mit voller Funktion bis zum Ende der Testzeit.</summary>
+    Test,
+
+    /// <summary>Eine gültige Lizenz ist eingetragen.</summary>
+    Lizenziert
+}
+
+/// <summary>
 /// Der Lizenzstatus einer Installation.
 /// </summary>
 /// <param name="Art">Welche Fassung der Software läuft.</param>

@@ -30,7 +30,7 @@ public partial class LizenzDienst : ObservableObject
 
     public string Kurztext => Status.Kurztext;
 
-    public bool ZeigeHinweis => Status.Art != LizenzArt.OhneLizenz;
+    public bool ZeigeHinweis => Status.Art != LizenzArt.Lizenziert;
 
     public static string Computer => Environment.MachineName;
 

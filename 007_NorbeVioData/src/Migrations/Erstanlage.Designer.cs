@@ -9,6 +9,8 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace NorbeVio.Data.Migrations
 {
+    [DbContext(typeof(FakturaDbContext))]
+    [Migration("20261006185905_Erstanlage")]
     partial class Erstanlage
     {
         /// <inheritdoc />

@@ -8,6 +8,11 @@ namespace NorbeVio.Data.Migrations
     public partial class Erstanlage : Migration
     {
         /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+        }
+
+        /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {
             // SQL Server refuses to drop a table while a foreign key from another table still
