@@ -1,3 +1,5 @@
+#nullable enable
+
 namespace NorbeVio.Domain;
 
 using System;
@@ -28,7 +30,7 @@ public class Beleg : IProtokolliert
 	public string?               Strasse             { get; set; }
 	public string?               Plz                 { get; set; }
 	public string?               Ort                 { get; set; }
-	public string                LandIso             { get; set; } = "DE";
+	public string?               LandIso             { get; set; } = "DE";
 	public int?                  AnsprechpartnerNr   { get; set; }
 
 	public int?                  LieferadresseId     { get; set; }
@@ -64,7 +66,7 @@ public class Beleg : IProtokolliert
 
 	public int?                  VersandartNr        { get; set; }
 	public string?               Lieferbedingung     { get; set; }
-	public AgbVersand?           AgbVersand          { get; set; }
+	public AgbVersand            AgbVersand          { get; set; }
 
 	public bool FrachtBerechnen { get; set; }
 
