@@ -668,7 +668,7 @@ public static class BelegPdf
         // rule and remaining amount. This must follow the drawing code below, or page breaking
         // reserves the wrong height. Example: two tax rates, no discount, no deductions give 4
         // lines, about 25.4 mm.
-        int zeilen = 2 + steuern.Steuern.Count + (steuern.Nettobetrag != 0 ? 2 : 0)
+        int zeilen = 2 + steuern.Steuern.Count + (steuern.Rabatt != 0 ? 2 : 0)
             + (abzuege.Count > 0 ? abzuege.Count * 2 + 2 : 0);
         double hoehe = 4 + zeilen * Zeilenabstand + 3;
         // The extra line covers the tax case note drawn for 13b, gross and tax-free. The 4, 3 and
@@ -686,10 +686,10 @@ public static class BelegPdf
             T(g, b.Belegart switch { Belegart.Angebot => "Vielen Dank für Ihre Anfrage.", Belegart.GutschriftEinkauf => "Vielen Dank für Ihre Lieferung.", _ => "Vielen Dank für Ihren Auftrag." }, Dankschrift, 19, y);
 
             // Steuer-Aufstellung
-            if (steuern.Nettobetrag != 0)
+            if (steuern.Rabatt != 0)
             {
                 SummenZeile(g, "Summe Positionen", steuern.PositionenNetto, 120, ref y, Normal);
-                SummenZeile(g, "abzgl. " + b.BelegRabattProzent.ToString("0.##", De) + " % Rabatt", -steuern.Nettobetrag, 120, ref y, Normal);
+                SummenZeile(g, "abzgl. " + b.BelegRabattProzent.ToString("0.##", De) + " % Rabatt", -steuern.Rabatt, 120, ref y, Normal);
             }
             SummenZeile(g, "Nettobetrag", steuern.Netto, 120, ref y, Fett);
             foreach (SteuerSumme st in steuern.Steuern)

@@ -241,7 +241,7 @@ public static class ERechnung
 
         // Zero rounding is passed as null so the element is left out. The amount due subtracts the
         // deposits already paid.
-        r.SetTotals(summen.PositionenNetto, 0m, summen.Nettobetrag, summen.Netto, steuer, sollBetrag,
+        r.SetTotals(summen.PositionenNetto, 0m, summen.Rabatt, summen.Netto, steuer, sollBetrag,
                     B.AbschlaegeBrutto, summen.Brutto - B.AbschlaegeBrutto, rundung != 0 ? rundung : null);
 
         Zahlung(r, d, xrechnung);
