@@ -80,7 +80,7 @@ namespace NorbeVio.Setup
                     : "Datenordner: " + _o.DataDir + (Netzwerkpfad(_o.DataDir) ? " (Netzwerk)" : "")
                       + Environment.NewLine
                       + "SQL Server: " + _o.ServerAdresse
-                      + " (" + (_o.Modus == SqlServerModus.ExpressNeu ? "neue Express-Instanz" : "vorhanden") + ")"
+                      + " (" + (_o.Modus == DatenbankModus.ExpressNeu ? "neue Express-Instanz" : "vorhanden") + ")"
                       + "   Datenbanken einrichten: " + (_o.DatenbankEinrichten ? "ja" : "nein"))
                 + (_o.Test ? Environment.NewLine + "TESTLAUF" : ""),
                 false);
@@ -152,7 +152,7 @@ namespace NorbeVio.Setup
         private void Installieren()
         {
             // --- 1. SQL Server --------------------------------------------------
-            if (_o.Modus == SqlServerModus.ExpressNeu && !_o.Test)
+            if (_o.Modus == DatenbankModus.ExpressNeu && !_o.Test)
             {
                 Schritt("SQL Server Express");
                 SqlExpressInstaller.Installieren(_o, _setupOrdner, _log, _fortschritt);
