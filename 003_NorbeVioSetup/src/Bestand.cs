@@ -21,7 +21,9 @@ namespace NorbeVio.Setup
             if (string.IsNullOrWhiteSpace(ordner)) return null;
             string exe = Path.Combine(ordner, Installer.AnwendungExe);
             if (!File.Exists(exe)) return null;
-            return new Bestand { Ordner = ordner, Version = VersionVon(ordner, exe), Server = ServerVon(ordner) };
+            // dreistellig wie Installer.Version, damit der Vergleich alt > neu bei gleichem Stand nicht anschlägt
+            var v = VersionVon(ordner, exe);
+            return new Bestand { Ordner = ordner, Version = new Version(v.Major, v.Minor, Math.Max(0, v.Build)), Server = ServerVon(ordner) };
         }
 
         private static Version VersionVon(string ordner, string exe)

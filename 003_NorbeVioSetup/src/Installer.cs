@@ -374,7 +374,8 @@ namespace NorbeVio.Setup
                 {
                     // When the module path cannot be read, the match falls back to the process
                     // name alone. That can also catch a same-named program from another folder.
-                    return string.Equals(p.ProcessName, name, StringComparison.OrdinalIgnoreCase);
+                    try { return string.Equals(p.ProcessName, name, StringComparison.OrdinalIgnoreCase); }
+                    catch (InvalidOperationException) { return false; }   // inzwischen beendet
                 }
             }).ToList();
         }
