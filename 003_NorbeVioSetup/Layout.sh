@@ -9,7 +9,7 @@
 #
 # Aufruf:  003_NorbeVioSetup/Layout.sh <Zielordner> [<Ordner mit dem veröffentlichten Programm>]
 # Ohne zweiten Ordner wird 006_NorbeVioApp für win-x64 veröffentlicht.
-# Braucht: dotnet SDK 10, dotnet-ef (dotnet tool install -g dotnet-ef --version 10.0.15).
+# Braucht: dotnet SDK 10; dotnet-ef kommt als lokales Werkzeug aus .config/dotnet-tools.json.
 set -euo pipefail
 
 if [ $# -lt 1 ]; then
@@ -20,7 +20,8 @@ root=$(cd "$(dirname "$0")/.." && pwd)
 ziel=$(realpath -m "$1")
 programm=${2:-}
 konfig=${KONFIGURATION:-Release}
-export PATH="$PATH:$HOME/.dotnet/tools"
+cd "$root"
+dotnet tool restore >/dev/null
 
 mkdir -p "$ziel/Programm" "$ziel/Sql"
 
