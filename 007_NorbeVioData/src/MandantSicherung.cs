@@ -6,6 +6,7 @@ using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage;
 
 namespace NorbeVio.Data;
 
@@ -256,7 +257,9 @@ public static class MandantSicherung
         return typ.ToLowerInvariant() switch
         {
             "char" or "varchar" or "nchar" or "nvarchar" or "binary" or "varbinary"
-                => $"{typ}({(s.ColumnSize is > 0 and <= 8000 ? s.ColumnSize.Value.ToString(CultureInfo.InvariantCulture) : "max")})",
+                when s.ColumnSize is > 0 and <= 8000 => $"{typ}({s.ColumnSize.Value.ToString(CultureInfo.InvariantCulture)})",
+            "char" or "varchar" or "nchar" or "nvarchar" or "binary" or "varbinary"
+                when s.ColumnSize == int.MaxValue => $"{typ}(max)",
             "decimal" or "numeric" => $"{typ}({s.NumericPrecision},{s.NumericScale})",
             "datetime2" or "time" or "datetimeoffset" when s.NumericScale is not null => $"{typ}({s.NumericScale})",
             _ => typ,
