@@ -24,6 +24,14 @@ public partial class BelegViewModel : SeiteViewModel
         }
     }
 
+    /// <summary>Öffnet den gespeicherten Beleg mit dieser Id; LadenAsync lädt ihn.</summary>
+    public BelegViewModel(MainViewModel main, int id)
+    {
+        _main = main;
+        _id = id;
+        Zahlungsarten = Texte.Liste<Zahlungsart>(Texte.Zahlungsart);
+    }
+
     /// <summary>
     /// Creates a view model for a document that has not been saved yet. Chaining to the id-0
     /// constructor leaves the loaded-document path unused, and Geaendert is set to true so that
@@ -32,7 +40,7 @@ public partial class BelegViewModel : SeiteViewModel
     public BelegViewModel(MainViewModel main, Beleg neu, Beleg? vorgaenger = null, IReadOnlyList<Beleg>? weitereVorgaenger = null)
         : this(main, id: 0)
     {
-        _beleg = neu;
+        beleg = neu;
         _vorgaenger = vorgaenger;
         // The direct predecessor is removed from the extra predecessors so that it is not counted
         // twice in the "und n weiteren" text. A null list becomes empty, so Count is always safe

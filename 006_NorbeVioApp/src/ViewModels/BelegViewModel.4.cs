@@ -10,7 +10,6 @@ using NorbeVio.App.Services;
 using NorbeVio.Data;
 using NorbeVio.Domain;
 using NorbeVio.Druck;
-using NorbeVio.Import.Ki;
 
 namespace NorbeVio.App.ViewModels;
 
@@ -405,15 +404,4 @@ public partial class BelegViewModel : SeiteViewModel
         }
         return sb.ToString();
     }
-
-    /// <summary>Der gewählte Anhang.</summary>
-    [ObservableProperty] public partial AnhangZeile? GewaehlterAnhang { get; set; }
-
-    /// <summary>Der bearbeitete Beleg.</summary>
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(IstNeu), nameof(IstRechnung), nameof(KannUmwandeln), nameof(Weitergaben), nameof(Gesperrt),
-        nameof(Bearbeitbar), nameof(SperrHinweis), nameof(Vorgaenger), nameof(FaelligText), nameof(WaehrungText), nameof(Abzuege),
-        nameof(IstSchlussrechnung), nameof(Restbetrag), nameof(Zahlungen), nameof(BezugZeilen), nameof(HatBezug))]
-    [NotifyCanExecuteChangedFor(nameof(EntsperrenCommand))]
-    private Beleg _beleg;
 }

@@ -11,27 +11,7 @@ namespace NorbeVio.App.ViewModels;
 
 public partial class BelegViewModel : SeiteViewModel
 {
-    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(SpeichernCommand))] private bool geaendert;
-    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(PositionLoeschenCommand)), NotifyCanExecuteChangedFor(nameof(NachObenCommand)), NotifyCanExecuteChangedFor(nameof(NachUntenCommand))]
-    private PositionViewModel? gewaehltePosition;
-    [ObservableProperty] private Adresse? kunde;
-    [ObservableProperty] private IReadOnlyList<Auswahl<int>> lieferadressen = Array.Empty<Auswahl<int>>();
-    [ObservableProperty] private int lieferadresseWahl;
     [ObservableProperty] private string artikelSuche = "";
-    [ObservableProperty] private IReadOnlyList<Artikel> artikelTreffer = Array.Empty<Artikel>();
-    [ObservableProperty] private Artikel? gewaehlterTreffer;
-    [ObservableProperty] private BelegSummen summen = new(0, 0, 0, Array.Empty<SteuerGruppe>(), 0, 0);
-    [ObservableProperty] private DateTime zahlungDatum = DateTime.Today;
-    [ObservableProperty] private decimal zahlungBetrag;
-    [ObservableProperty] private decimal zahlungSkonto;
-    [ObservableProperty] private Zahlungsart? zahlungArt;
-    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(SpeichernCommand)),
-        NotifyCanExecuteChangedFor(nameof(AbzugEntfernenCommand)), NotifyCanExecuteChangedFor(nameof(EntsperrenCommand)),
-        NotifyPropertyChangedFor(nameof(Gesperrt)), NotifyPropertyChangedFor(nameof(Bearbeitbar)), NotifyPropertyChangedFor(nameof(SperrHinweis))]
-    private bool entsperrt;
-    [ObservableProperty] private string eRechnungHinweise = "";
-    [ObservableProperty] private string eRechnungArt = "";
-    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(AbzugEntfernenCommand))] private BelegAbschlagAbzug? gewaehlterAbzug;
 
     // Kunde wählen → Anschrift und Konditionen aus den Adressdaten übernehmen
     partial void OnKundeChanged(Adresse? value)

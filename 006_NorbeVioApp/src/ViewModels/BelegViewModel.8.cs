@@ -1,13 +1,10 @@
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using NorbeVio.Benutzeroberflaeche;
 using NorbeVio.Data;
 using NorbeVio.Domain;
 using NorbeVio.Druck;
-using NorbeVio.Services;
 using Microsoft.EntityFrameworkCore;
-using NorbeVio.Domain.Support;
 
 namespace NorbeVio.App.ViewModels;
 
@@ -17,7 +14,7 @@ public partial class BelegViewModel : SeiteViewModel
     /// Loads the document, its predecessor and the lookup lists, then rebuilds the line items; the
     /// lookup lists load only once per view model.
     /// </summary>
-    private async Task LadenAsync()
+    public override async Task LadenAsync()
     {
         // Set for the whole load so property handlers can tell loading from user edits; the
         // finally block resets it even when loading throws.

@@ -46,7 +46,6 @@ public partial class BelegViewModel : SeiteViewModel
 
     [ObservableProperty] private int lieferadresseWahl;
 
-    [ObservableProperty] private string? artikelSuche;
     [ObservableProperty] private IReadOnlyList<Artikel> artikelTreffer = [];
     [ObservableProperty] private Artikel? gewaehlterTreffer;
     [ObservableProperty] private BelegSummen summen = null!;
