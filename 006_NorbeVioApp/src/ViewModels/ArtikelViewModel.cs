@@ -6,7 +6,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using NorbeVio.App.Services;
-using NorbeVio.App.ViewModels.Controls;
 using NorbeVio.App.Views;
 using NorbeVio.Data;
 using NorbeVio.Druck;

@@ -1,7 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using NorbeVio.Domain.Interfaces;
-using NorbeVio.Domain.Models;
 using NorbeVio.Druck.Vorlagen;
 
 namespace NorbeVio.App.ViewModels;

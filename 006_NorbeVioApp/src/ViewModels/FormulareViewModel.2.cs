@@ -548,6 +548,9 @@ public partial class FormulareViewModel : SeiteViewModel
         NeuerKunde = "";
     }
 
+    /// <summary>Ist eine Kundenzuordnung (nicht der Standard) gewählt?</summary>
+    private bool IstKundenZiel() => GewaehltesZiel?.AdrNr != null;
+
     [RelayCommand(CanExecute = nameof(IstKundenZiel))]
     private void KundeEntfernen()
     {

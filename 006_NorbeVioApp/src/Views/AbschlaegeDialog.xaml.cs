@@ -13,6 +13,17 @@ public partial class AbschlagZeile : ObservableObject
 	/// <summary>Ob der Abschlag gewählt ist.</summary>
 	[ObservableProperty] private bool _gewaehlt;
 
+	/// <summary>Zeile zu einem Abschlag der Auswahl; ein schon in einer anderen Schlussrechnung
+	/// abgezogener Abschlag ist nicht wählbar.</summary>
+	public AbschlagZeile(AbschlagAuswahl auswahl, bool gewaehlt)
+	{
+		Abschlag = auswahl.Abschlag;
+		Waehlbar = auswahl.AbgezogenIn is null;
+		_gewaehlt = gewaehlt && Waehlbar;
+		Hinweis = auswahl.AbgezogenIn is { } nr ? $"bereits abgezogen in Schlussrechnung Nr. {nr}"
+			: auswahl.ZumVorgaenger ? "zum Vorgängerbeleg" : "";
+	}
+
 	/// <summary>Der zugrunde liegende Abschlagsbeleg.</summary>
 	public Beleg Abschlag { get; }
 
