@@ -8,7 +8,7 @@ namespace NorbeVio.App.Services;
 /// <summary>Eine Spalte für den Excel-Export: Überschrift, Wert je Zeile, Zahlenformat und
 /// ob die Spalte eine Summe bekommt.</summary>
 /// <typeparam name="T">Was die Zeile ist – die Liste, die gezeigt wird</typeparam>
-public sealed record ExcelSpalte<T>(string Titel, Func<T, object> Wert,
+public sealed record ExcelSpalte<T>(string Titel, Func<T, object?> Wert,
     string? Format = null, bool Summe = false);
 
 public static class ExcelExport
@@ -21,7 +21,7 @@ public static class ExcelExport
     private static string? _letzterOrdner;
 
     public static void Speichern<T>(string dateiVorschlag, string titel,
-        IReadOnlyList<T> zeilen, IReadOnlyList<ExcelSpalte<T>> spalten)
+        IReadOnlyList<T> zeilen, params IReadOnlyList<ExcelSpalte<T>> spalten)
     {
         // Returning early on an empty list also keeps the filter and SUBTOTAL ranges from ending
         // above their start row.

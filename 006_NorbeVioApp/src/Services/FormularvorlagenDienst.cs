@@ -81,90 +81,90 @@ public static class FormularvorlagenDienst
                 Strich = 0.3 });
 
         // Kopf: Anschrift des Absenders, Unterstreichung, Anschrift des Kunden, Belegdaten.
-        Text(BereichArt.Kopf, 0, 6, 196, "{Firma.Name}", 18, true, Ausrichtung.Rechts, 9);
-        Text(BereichArt.Kopf, 0, 15, 196, "{Firma.Strasse} · {Firma.PlzOrt}", 9, false,
+        Text(BereichArt.Seitenkopf, 0, 6, 196, "{Firma.Name}", 18, true, Ausrichtung.Rechts, 9);
+        Text(BereichArt.Seitenkopf, 0, 15, 196, "{Firma.Strasse} · {Firma.PlzOrt}", 9, false,
             Ausrichtung.Rechts, 4.8);
-        Text(BereichArt.Kopf, 0, 20, 196, "Tel. {Firma.Telefon} · {Firma.Email}", 9, false,
+        Text(BereichArt.Seitenkopf, 0, 20, 196, "Tel. {Firma.Telefon} · {Firma.Email}", 9, false,
             Ausrichtung.Rechts, 4.8);
-        Text(BereichArt.Kopf, 16, 41, 85, "{Firma.Name} · {Firma.Strasse} · {Firma.PlzOrt}", 7, false,
+        Text(BereichArt.Seitenkopf, 16, 41, 85, "{Firma.Name} · {Firma.Strasse} · {Firma.PlzOrt}", 7, false,
             Ausrichtung.Links).Unterstrichen = true;
-        Text(BereichArt.Kopf, 16, 47, 85, "{Anschrift.Name1}");
-        Text(BereichArt.Kopf, 16, 52, 85, "{Anschrift.Name2}");
-        Text(BereichArt.Kopf, 16, 57, 85, "{Anschrift.Strasse}");
-        Text(BereichArt.Kopf, 16, 64, 85, "{Anschrift.Plz} {Anschrift.Ort}");
-        Text(BereichArt.Kopf, 130, 47, 30, "Beleg-Nr.:");
-        Text(BereichArt.Kopf, 160, 47, 36, "{Beleg.Nummer}", ausrichtung: Ausrichtung.Rechts);
-        Text(BereichArt.Kopf, 130, 52, 30, "Datum:");
-        Text(BereichArt.Kopf, 160, 52, 36, "{Beleg.Datum}", ausrichtung: Ausrichtung.Rechts);
-        Text(BereichArt.Kopf, 130, 57, 30, "Kunden-Nr.:");
-        Text(BereichArt.Kopf, 160, 57, 36, "{Anschrift.KundenNr}", ausrichtung: Ausrichtung.Rechts);
-        Text(BereichArt.Kopf, 130, 62, 30, "Seite:");
-        Text(BereichArt.Kopf, 160, 62, 36, "{Seite.Nummer} von {Seite.Anzahl}",
+        Text(BereichArt.Seitenkopf, 16, 47, 85, "{Anschrift.Name1}");
+        Text(BereichArt.Seitenkopf, 16, 52, 85, "{Anschrift.Name2}");
+        Text(BereichArt.Seitenkopf, 16, 57, 85, "{Anschrift.Strasse}");
+        Text(BereichArt.Seitenkopf, 16, 64, 85, "{Anschrift.Plz} {Anschrift.Ort}");
+        Text(BereichArt.Seitenkopf, 130, 47, 30, "Beleg-Nr.:");
+        Text(BereichArt.Seitenkopf, 160, 47, 36, "{Beleg.Nummer}", ausrichtung: Ausrichtung.Rechts);
+        Text(BereichArt.Seitenkopf, 130, 52, 30, "Datum:");
+        Text(BereichArt.Seitenkopf, 160, 52, 36, "{Beleg.Datum}", ausrichtung: Ausrichtung.Rechts);
+        Text(BereichArt.Seitenkopf, 130, 57, 30, "Kunden-Nr.:");
+        Text(BereichArt.Seitenkopf, 160, 57, 36, "{Anschrift.KundenNr}", ausrichtung: Ausrichtung.Rechts);
+        Text(BereichArt.Seitenkopf, 130, 62, 30, "Seite:");
+        Text(BereichArt.Seitenkopf, 160, 62, 36, "{Seite.Nummer} von {Seite.Anzahl}",
             ausrichtung: Ausrichtung.Rechts);
         // The heading is the template name given to NeuAsync.
-        Text(BereichArt.Kopf, 0, 80, 120, titel, 16, true, Ausrichtung.Links, 7.5);
+        Text(BereichArt.Seitenkopf, 0, 80, 120, titel, 16, true, Ausrichtung.Links, 7.5);
         // Die Kopie-Kennzeichnung, nur unter der Bedingung der Kopie.
-        Text(BereichArt.Kopf, 130, 82, 66, "Kopie", 12, true, Ausrichtung.Rechts).Exemplar =
-            ExemplarBedingung.Kopie;
+        Text(BereichArt.Seitenkopf, 130, 82, 66, "Kopie", 12, true, Ausrichtung.Rechts).Exemplar =
+            ExemplarBedingung.NurKopie;
 
         // Positionskopf.
-        Text(BereichArt.Kopf, 0, 91, 20, "Menge", 9, true, Ausrichtung.Rechts);
-        Text(BereichArt.Kopf, 34, 91, 100, "Bezeichnung", 9, true);
+        Text(BereichArt.Seitenkopf, 0, 91, 20, "Menge", 9, true, Ausrichtung.Rechts);
+        Text(BereichArt.Seitenkopf, 34, 91, 100, "Bezeichnung", 9, true);
         if (mitPreis)
         {
-            Text(BereichArt.Kopf, 140, 91, 26, "Einzelpreis", 9, true, Ausrichtung.Rechts);
-            Text(BereichArt.Kopf, 168, 91, 28, "Gesamt", 9, true, Ausrichtung.Rechts);
+            Text(BereichArt.Seitenkopf, 140, 91, 26, "Einzelpreis", 9, true, Ausrichtung.Rechts);
+            Text(BereichArt.Seitenkopf, 168, 91, 28, "Gesamt", 9, true, Ausrichtung.Rechts);
         }
-        Linie(BereichArt.Kopf, 96.5);
+        Linie(BereichArt.Seitenkopf, 96.5);
         // Zwischensumme der vorigen Seiten, nur auf Folgeseiten sichtbar. Über dem Inhalt der
         // Positionen, deshalb im Kopf mit eigener Seitenbedingung.
-        Text(BereichArt.Kopf, 120, 98, 76, "Übertrag: {Summe.Uebertrag:#,##0.00}", 9,
-            ausrichtung: Ausrichtung.Rechts).Seite = SeitenBedingung.Folgeseiten;
+        Text(BereichArt.Seitenkopf, 120, 98, 76, "Übertrag: {Summe.Uebertrag:#,##0.00}", 9,
+            ausrichtung: Ausrichtung.Rechts).Seite = SeitenBedingung.NichtErsteSeite;
 
         // Position.
-        Text(BereichArt.Position, 0, .5, 20, "{Position.Menge}", ausrichtung: Ausrichtung.Rechts);
-        Text(BereichArt.Position, 22, .5, 11, "{Position.Einheit}");
+        Text(BereichArt.Positionen, 0, .5, 20, "{Position.Menge}", ausrichtung: Ausrichtung.Rechts);
+        Text(BereichArt.Positionen, 22, .5, 11, "{Position.Einheit}");
         // Without price columns the description takes the width up to the right edge: 34 + 162 =
         // 196, the full line width.
-        Text(BereichArt.Position, 34, .5, mitPreis ? 104 : 162, "{Position.Text}").Mehrzeilig = true;
+        Text(BereichArt.Positionen, 34, .5, mitPreis ? 104 : 162, "{Position.Text}").Mehrzeilig = true;
         if (mitPreis)
         {
-            Text(BereichArt.Position, 140, .5, 26, "{Position.Einzelpreis}",
+            Text(BereichArt.Positionen, 140, .5, 26, "{Position.Einzelpreis}",
                 ausrichtung: Ausrichtung.Rechts);
-            Text(BereichArt.Position, 168, .5, 28, "{Position.Gesamt}", ausrichtung: Ausrichtung.Rechts);
+            Text(BereichArt.Positionen, 168, .5, 28, "{Position.Gesamt}", ausrichtung: Ausrichtung.Rechts);
         }
 
         // The totals rows are spaced 5 apart: net at 4, tax rates 1 and 2 at 9 and 14, the line at
         // 20 and the gross total at 21.5.
         if (mitPreis)
         {
-            Linie(BereichArt.Endsumme, 2, 120, 76);
-            Text(BereichArt.Endsumme, 120, 4, 46, "Nettobetrag");
-            Text(BereichArt.Endsumme, 168, 4, 28, "{Summe.Netto:#,##0.00}", ausrichtung: Ausrichtung.Rechts);
+            Linie(BereichArt.Abschluss, 2, 120, 76);
+            Text(BereichArt.Abschluss, 120, 4, 46, "Nettobetrag");
+            Text(BereichArt.Abschluss, 168, 4, 28, "{Summe.Netto:#,##0.00}", ausrichtung: Ausrichtung.Rechts);
             for (var i = 1; i <= 2; i++)
             {
                 // Each tax row prints only when its amount has a value, so a document with one
                 // rate shows no empty second row.
-                Text(BereichArt.Endsumme, 120, 4 + i * 5, 46,
+                Text(BereichArt.Abschluss, 120, 4 + i * 5, 46,
                     $"zzgl. {{Steuer{i}.Satz}} % USt. auf {{Steuer{i}.Basis}}", 9).NurWenn = $"Steuer{i}.Betrag";
-                Text(BereichArt.Endsumme, 168, 4 + i * 5, 28, $"{{Steuer{i}.Betrag}}",
+                Text(BereichArt.Abschluss, 168, 4 + i * 5, 28, $"{{Steuer{i}.Betrag}}",
                     ausrichtung: Ausrichtung.Rechts).NurWenn = $"Steuer{i}.Betrag";
             }
-            Linie(BereichArt.Endsumme, 20, 120, 76);
-            Text(BereichArt.Endsumme, 120, 21.5, 46, "Gesamtbetrag {Beleg.Waehrung}", 10, true);
-            Text(BereichArt.Endsumme, 168, 21.5, 28, "{Summe.Brutto:#,##0.00}", 10, true,
+            Linie(BereichArt.Abschluss, 20, 120, 76);
+            Text(BereichArt.Abschluss, 120, 21.5, 46, "Gesamtbetrag {Beleg.Waehrung}", 10, true);
+            Text(BereichArt.Abschluss, 168, 21.5, 28, "{Summe.Brutto:#,##0.00}", 10, true,
                 Ausrichtung.Rechts);
         }
         // The payment terms sit below the gross total at 30 with prices, and at the top of the
         // block at 4 without.
-        Text(BereichArt.Endsumme, 0, mitPreis ? 30 : 4, 196, "{Beleg.Zahlungsbedingung}").Mehrzeilig = true;
+        Text(BereichArt.Abschluss, 0, mitPreis ? 30 : 4, 196, "{Beleg.Zahlungsbedingung}").Mehrzeilig = true;
 
         // Fuß.
-        Linie(BereichArt.Fuss, 2);
-        Text(BereichArt.Fuss, 0, 4, 196,
+        Linie(BereichArt.Seitenfuss, 2);
+        Text(BereichArt.Seitenfuss, 0, 4, 196,
             "{Firma.Name} · {Firma.Strasse} · {Firma.PlzOrt} · USt-IdNr. {Firma.UstIdNr} · Steuer-Nr. {Firma.SteuerNr}",
             7.5, ausrichtung: Ausrichtung.Zentriert);
-        Text(BereichArt.Fuss, 0, 8, 196, "Tel. {Firma.Telefon} · Fax {Firma.Fax} · {Firma.Email} · {Firma.Internet}",
+        Text(BereichArt.Seitenfuss, 0, 8, 196, "Tel. {Firma.Telefon} · Fax {Firma.Fax} · {Firma.Email} · {Firma.Internet}",
             7.5, ausrichtung: Ausrichtung.Zentriert);
 
         // The header is 104 high to hold everything down to the carry-over line at 98 plus its 4.8
@@ -173,10 +173,10 @@ public static class FormularvorlagenDienst
         {
             Bereiche =
             [
-                new VorlageBereich { Art = BereichArt.Kopf,        Hoehe = 104 },
-                new VorlageBereich { Art = BereichArt.Position,    Hoehe = 5.5 },
-                new VorlageBereich { Art = BereichArt.Endsumme,    Hoehe = mitPreis ? 42 : 16 },
-                new VorlageBereich { Art = BereichArt.Fuss,        Hoehe = 16 },
+                new VorlageBereich { Art = BereichArt.Seitenkopf,        Hoehe = 104 },
+                new VorlageBereich { Art = BereichArt.Positionen,    Hoehe = 5.5 },
+                new VorlageBereich { Art = BereichArt.Abschluss,    Hoehe = mitPreis ? 42 : 16 },
+                new VorlageBereich { Art = BereichArt.Seitenfuss,        Hoehe = 16 },
             ],
             Elemente = e,
         };

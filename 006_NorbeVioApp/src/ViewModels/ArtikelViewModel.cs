@@ -41,8 +41,8 @@ public partial class ArtikelViewModel : SeiteViewModel
     /// <summary>Auswahl der Set-Berechnung.</summary>
     public IReadOnlyList<Auswahl<SetBerechnung>> SetBerechnungen { get; } =
     [
-        new(SetBerechnung.Einzel, "Bestandteile einzeln berechnen"),
-        new(SetBerechnung.SetPreis, "Set-Preis, Bestandteile als Text"),
+        new(SetBerechnung.Bestandteile, "Bestandteile einzeln berechnen"),
+        new(SetBerechnung.Gesamtpreis, "Set-Preis, Bestandteile als Text"),
     ];
 
     public IReadOnlyList<Mengeneinheit> Mengeneinheiten { get; private set; } = [];
@@ -779,7 +779,7 @@ public partial class ArtikelViewModel : SeiteViewModel
         var bis = von.AddYears(1);
         var belege = db.Belege.Where(b => b.Belegart == Belegart.Rechnung && b.Belegdatum >= von && b.Belegdatum < bis).Select(b => b.Id);
         var zeilen = await db.BelegPositionen
-            .Where(p => p.Aktiv && p.Zeilenart == Zeilenart.Artikel && p.ArtNr != null && belege.Contains(p.BelegId))
+            .Where(p => p.Aktiv && p.Zeilenart == PositionsArt.Artikel && p.ArtNr != null && belege.Contains(p.BelegId))
             .GroupBy(p => p.ArtNr!)
             .Select(g => new { g.Key,
                 Menge = g.Sum(p => p.Gewicht != null && p.Gewicht != 0
@@ -814,11 +814,11 @@ public partial class ArtikelViewModel : SeiteViewModel
                 new ExcelSpalte<Artikel>("Warengruppe", Warengruppe),
                 new ExcelSpalte<Artikel>("Einheit", a => a.Einheit),
                 new ExcelSpalte<Artikel>($"Menge {jahr}", a => dieses.GetValueOrDefault(a.ArtNr.Trim())?.Menge, "#,##0.###"),
-                new ExcelSpalte<Artikel>($"Umsatz {jahr}", a => dieses.GetValueOrDefault(a.ArtNr.Trim())?.Netto, "#,##0.00", GesamtsummeBilden: true),
-                new ExcelSpalte<Artikel>($"Rohertrag {jahr}", a => dieses.GetValueOrDefault(a.ArtNr.Trim()) is { } x ? Math.Round(x.Netto - x.Ek, 2) : null, "#,##0.00", GesamtsummeBilden: true),
+                new ExcelSpalte<Artikel>($"Umsatz {jahr}", a => dieses.GetValueOrDefault(a.ArtNr.Trim())?.Netto, "#,##0.00", Summe: true),
+                new ExcelSpalte<Artikel>($"Rohertrag {jahr}", a => dieses.GetValueOrDefault(a.ArtNr.Trim()) is { } x ? Math.Round(x.Netto - x.Ek, 2) : null, "#,##0.00", Summe: true),
                 new ExcelSpalte<Artikel>($"Menge {jahr - 1}", a => vorjahr.GetValueOrDefault(a.ArtNr.Trim())?.Menge, "#,##0.###"),
-                new ExcelSpalte<Artikel>($"Umsatz {jahr - 1}", a => vorjahr.GetValueOrDefault(a.ArtNr.Trim())?.Netto, "#,##0.00", GesamtsummeBilden: true),
-                new ExcelSpalte<Artikel>($"Rohertrag {jahr - 1}", a => vorjahr.GetValueOrDefault(a.ArtNr.Trim()) is { } x ? Math.Round(x.Netto - x.Ek, 2) : null, "#,##0.00", GesamtsummeBilden: true),
+                new ExcelSpalte<Artikel>($"Umsatz {jahr - 1}", a => vorjahr.GetValueOrDefault(a.ArtNr.Trim())?.Netto, "#,##0.00", Summe: true),
+                new ExcelSpalte<Artikel>($"Rohertrag {jahr - 1}", a => vorjahr.GetValueOrDefault(a.ArtNr.Trim()) is { } x ? Math.Round(x.Netto - x.Ek, 2) : null, "#,##0.00", Summe: true),
                 new ExcelSpalte<Artikel>("Lagerbestand", a => a.Bestandsfuehrung ? a.Lagerbestand : null, "#,##0.###"));
         });
 }

@@ -290,15 +290,15 @@ public partial class BelegListeViewModel : SeiteViewModel
             new("Ort", z => z.Ort),
             new("Betreff", z => z.Betreff),
             new("Bestell-Nr. Kunde", z => K(z).BestellNr),
-            new("Netto", z => z.Netto, "#,##0.00", Summiert: true),
-            new("MwSt", z => K(z).MwSt, "#,##0.00", Summiert: true),
-            new("Brutto", z => z.Brutto, "#,##0.00", Summiert: true),
+            new("Netto", z => z.Netto, "#,##0.00", Summe: true),
+            new("MwSt", z => K(z).MwSt, "#,##0.00", Summe: true),
+            new("Brutto", z => z.Brutto, "#,##0.00", Summe: true),
         };
         // Paid and open columns exist only for invoice types.
         if (Codes.IstRechnung(Belegart))
         {
-            spalten.Add(new("Bezahlt", z => z.Bezahlt, "#,##0.00", Summiert: true));
-            spalten.Add(new("Offen", z => z.Offen, "#,##0.00", Summiert: true));
+            spalten.Add(new("Bezahlt", z => z.Bezahlt, "#,##0.00", Summe: true));
+            spalten.Add(new("Offen", z => z.Offen, "#,##0.00", Summe: true));
         }
         spalten.Add(new("Währung", z => z.Waehrung));
         spalten.Add(new("Gedruckt", z => z.Gedruckt));
@@ -324,9 +324,9 @@ public partial class BelegListeViewModel : SeiteViewModel
             new("Einheit", p => p.Einheit),
             new("Einzelpreis", p => p.Einzelpreis, "#,##0.00"),
             new("Rabatt %", p => p.Rabatt == 0 ? null : p.Rabatt, "#,##0.00"),
-            new("Gesamt netto", p => p.Gesamt, "#,##0.00", Summiert: true),
+            new("Gesamt netto", p => p.Gesamt, "#,##0.00", Summe: true),
             new("MwSt %", p => p.Steuersatz, "#,##0.00"),
-            new("EK gesamt", p => Math.Round(p.Ek * p.Menge, 2), "#,##0.00", Summiert: true),
+            new("EK gesamt", p => Math.Round(p.Ek * p.Menge, 2), "#,##0.00", Summe: true),
         ]);
     });
 
@@ -357,10 +357,10 @@ public partial class BelegListeViewModel : SeiteViewModel
         ExcelExport.Speichern(Dateiname("je Kunde"), Ueberschrift("Umsatz je Kunde"), je, [
             new("Kd.-Nr.", s => int.TryParse(s.Schluessel, out var nr) ? nr : (object?)null),
             new("Kunde", s => s.Bezeichnung),
-            new("Belege", s => s.Belege, Summiert: true),
-            new("Netto", s => s.Netto, "#,##0.00", Summiert: true),
-            new("Brutto", s => s.Brutto, "#,##0.00", Summiert: true),
-            new("Rohertrag", s => s.Rohertrag, "#,##0.00", Summiert: true),
+            new("Belege", s => s.Belege, Summe: true),
+            new("Netto", s => s.Netto, "#,##0.00", Summe: true),
+            new("Brutto", s => s.Brutto, "#,##0.00", Summe: true),
+            new("Rohertrag", s => s.Rohertrag, "#,##0.00", Summe: true),
         ]);
     });
 
@@ -382,8 +382,8 @@ public partial class BelegListeViewModel : SeiteViewModel
             new("Bezeichnung", s => s.Bezeichnung),
             new("Belege", s => s.Belege),
             new("Menge", s => s.Menge, "#,##0.###"),
-            new("Netto", s => s.Netto, "#,##0.00", Summiert: true),
-            new("Rohertrag", s => s.Rohertrag, "#,##0.00", Summiert: true),
+            new("Netto", s => s.Netto, "#,##0.00", Summe: true),
+            new("Rohertrag", s => s.Rohertrag, "#,##0.00", Summe: true),
         ]);
     });
 
@@ -402,12 +402,12 @@ public partial class BelegListeViewModel : SeiteViewModel
         var spalten = new List<ExcelSpalte<Summenzeile>>
         {
             new("Monat", s => s.Bezeichnung),
-            new("Belege", s => s.Belege, Summiert: true),
-            new("Netto", s => s.Netto, "#,##0.00", Summiert: true),
-            new("Brutto", s => s.Brutto, "#,##0.00", Summiert: true),
+            new("Belege", s => s.Belege, Summe: true),
+            new("Netto", s => s.Netto, "#,##0.00", Summe: true),
+            new("Brutto", s => s.Brutto, "#,##0.00", Summe: true),
         };
         if (Codes.IstRechnung(Belegart))
-            spalten.Add(new("davon offen", s => s.Rohertrag, "#,##0.00", Summiert: true));
+            spalten.Add(new("davon offen", s => s.Rohertrag, "#,##0.00", Summe: true));
         ExcelExport.Speichern(Dateiname("je Monat"), Ueberschrift("Summen je Monat"), je, spalten);
         return Task.CompletedTask;
     });

@@ -84,7 +84,7 @@ public partial class BelegViewModel : SeiteViewModel
     public bool IstRechnung => Codes.IstRechnung(Beleg.Belegart);
 
     /// <summary>Ist der Beleg ein Einkaufsbeleg? Das Kundenfeld heißt dann „Lieferant“.</summary>
-    public bool IstEinkauf => Beleg.Belegart == Belegart.Einkauf;
+    public bool IstEinkauf => Beleg.Belegart == Belegart.GutschriftEinkauf;
 
     /// <summary>Gibt es aus diesem Belegtyp überhaupt Weitergaben (neuer Beleg ist gespeichert)?</summary>
     public bool KannUmwandeln => Weitergaben.Count > 0;
@@ -133,9 +133,9 @@ public partial class BelegViewModel : SeiteViewModel
             return Beleg.Belegart switch
             {
                 Belegart.Angebot =>  [new("→ Auftrag", Belegart.Auftrag), new("→ Lieferschein", Belegart.Lieferschein), new("→ Rechnung", Belegart.Rechnung)],
-                Belegart.Auftrag =>  [new("→ Lieferschein", Belegart.Lieferschein), new("→ Abschlag", Belegart.Abschlagrechnung), new("→ Rechnung", Belegart.Rechnung)],
-                Belegart.Lieferschein => [new("→ Abschlag", Belegart.Abschlagrechnung), new("→ Rechnung", Belegart.Rechnung)],
-                Belegart.Rechnung => [new("→ Rechnungskorrektur", Belegart.Korrektur)],
+                Belegart.Auftrag =>  [new("→ Lieferschein", Belegart.Lieferschein), new("→ Abschlag", Belegart.Abschlagsrechnung), new("→ Rechnung", Belegart.Rechnung)],
+                Belegart.Lieferschein => [new("→ Abschlag", Belegart.Abschlagsrechnung), new("→ Rechnung", Belegart.Rechnung)],
+                Belegart.Rechnung => [new("→ Rechnungskorrektur", Belegart.Gutschrift)],
                 _ => [],
             };
         }
@@ -275,13 +275,13 @@ public partial class BelegViewModel : SeiteViewModel
 
     /// <summary>Eine Position ist „leer“, wenn noch keine Eingabe erfolgt ist – dann nimmt sie auch keine Artikelsuche auf.</summary>
     public static bool IstLeer(PositionViewModel p) =>
-        p.Model.Zeilenart == PositionsArt.Normal && string.IsNullOrWhiteSpace(p.Model.ArtNr)
+        p.Model.Zeilenart == PositionsArt.Artikel && string.IsNullOrWhiteSpace(p.Model.ArtNr)
         && string.IsNullOrWhiteSpace(p.Model.ArtText) && p.Model.Einzelpreis == 0
         && string.IsNullOrWhiteSpace(p.Model.Langtext) && string.IsNullOrWhiteSpace(p.Model.PosNrText);
 
     private BelegPosition NeueFreiePosition() => new()
     {
-        Zeilenart = PositionsArt.Normal,
+        Zeilenart = PositionsArt.Artikel,
         Menge = 1,
         EinheitText = "Stck",
         Steuersatz = BelegService.Steuersatz(Beleg.Steuerberechnung, 19m, _satzPauschal24),

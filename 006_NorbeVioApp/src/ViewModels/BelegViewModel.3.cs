@@ -90,7 +90,7 @@ public partial class BelegViewModel : SeiteViewModel
             var titel = Texte.Belegtitel(Beleg);
             var to = MailVorlage.Empfaenger(Beleg.Belegart, adresse, ansprechpartner) ?? "";
             var betreff = MailVorlage.Fuellen(firma.MailBetreff,
-                "{Belegart} Nr. {Nr} vom {Datum}", Beleg, firma, titel);
+                "{Belegart} Nr. {Nr} vom {Datum}", Beleg, firma, titel, ansprechpartner?.Briefanrede);
             var text = MailVorlage.Fuellen(firma.MailText,
                 "{Anrede}\n\nanbei erhalten Sie {unsere Belegart} Nr. {Nr} vom {Datum} als PDF.\n\nMit freundlichen Grüßen\n{Firma}",
                 Beleg, firma, titel, ansprechpartner?.Briefanrede);
@@ -99,14 +99,14 @@ public partial class BelegViewModel : SeiteViewModel
             var anhaenge = new List<string>();
             // OfType<string> drops the null entries, so a missing XRechnung or AGB file adds no
             // attachment.
-            anhaenge.AddRange(new[] { xrechnung, Beleg.AgbVersand == AgbVersand.Anhang ? AgbDatei(firma) : null }
+            anhaenge.AddRange(new[] { xrechnung, Beleg.AgbVersand == AgbVersand.MailAnhang ? AgbDatei(firma) : null }
                 .OfType<string>());
             anhaenge.AddRange(AnhaengeFuerMail());
             var mail = new MailEntwurf(to, betreff, text, datei, anhaenge.AsReadOnly());
             // With the Outlook desktop route, the document is offered for marking as sent as soon
             // as the draft opens, without confirming that the mail went out; the in-app dialog
             // does so only when it returns true.
-            if (firma.MailVersand == MailVersandArt.OutlookDesktop)
+            if (firma.MailVersand == MailVersandArt.Outlook)
             {
                 MailVersand.OutlookOeffnen(mail);
                 Protokoll.Schreibe("Outlook-Mail geöffnet für " + mail.An + ": " + datei);
@@ -159,7 +159,7 @@ public partial class BelegViewModel : SeiteViewModel
         {
             var abschlag = await new BelegService(db).AbschlagKontextAsync(Beleg);
             daten = new BelegDruckDaten(Beleg, firma, vorlage, true, formular: formulare.Pdf, demo, abschlag,
-                kunde: Kunde, agbDatei: Beleg.AgbVersand == AgbVersand.Beigefuegt ? AgbDatei(firma) : null);
+                kunde: Kunde, agbDatei: Beleg.AgbVersand == AgbVersand.AnBeleg ? AgbDatei(firma) : null);
         }
         // In the demo the PDF is written without embedded e-invoice data, and no XRechnung file is
         // produced further down, because that depends on eRechnung.
@@ -179,7 +179,7 @@ public partial class BelegViewModel : SeiteViewModel
     private static string? AgbDatei(Firma firma, Beleg beleg)
     {
         // Delivery notes and purchase orders never carry AGB.
-        if (string.IsNullOrWhiteSpace(firma.AgbPfad) || beleg.Belegart is Belegart.Lieferschein or Belegart.Bestellung)
+        if (string.IsNullOrWhiteSpace(firma.AgbPfad) || beleg.Belegart is Belegart.Lieferschein or Belegart.GutschriftEinkauf)
             return null;
         if (File.Exists(firma.AgbPfad)) return firma.AgbPfad;
         // A missing AGB file does not stop the document; the user is told and it goes without.

@@ -400,7 +400,7 @@ public partial class BelegViewModel : SeiteViewModel
                 sb.Append($"{tu(p.PosNrText)}\t{tu(p.ArtNr)}\t{Zahl(p.Menge)}\t{tu(p.EinheitText)}\t{tu(p.ArtText)}\t" +
                           $"{p.Einzelpreis.ToString("0.00", CultureInfo.CurrentCulture)}\t{(p.RabattProz == 0 ? "" : Zahl(p.RabattProz))}\t{p.Gesamtbetrag.ToString("0.00", CultureInfo.CurrentCulture)}\r\n");
             else
-                sb.Append($"{tu(p.PosNrText)}\t{tu(p.ArtNr)}\t\t\t{(p.Zeilenart == PositionsArt.Textzeile ? "────────" : tu(p.ArtText))}\t\t\t\r\n");
+                sb.Append($"{tu(p.PosNrText)}\t{tu(p.ArtNr)}\t\t\t{(p.Zeilenart == PositionsArt.Trennlinie ? "────────" : tu(p.ArtText))}\t\t\t\r\n");
         }
         return sb.ToString();
     }

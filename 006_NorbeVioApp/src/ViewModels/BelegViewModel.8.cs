@@ -42,7 +42,7 @@ public partial class BelegViewModel : SeiteViewModel
                 // document's own address is always included, even if blocked, so an existing
                 // document still shows its partner.
                 Kunden = (await db.Adressen.AsNoTracking()
-                    .Where(a => (IstEinkauf ? a.AdressTyp != 'K' : a.AdressTyp != 'L') && !a.Gesperrt || a.AdrNr == Beleg.AdrNr)
+                    .Where(a => (IstEinkauf ? a.AdressTyp != Adresstyp.Kunde : a.AdressTyp != Adresstyp.Lieferant) && !a.Gesperrt || a.AdrNr == Beleg.AdrNr)
                     .Include(a => a.Zahlungskondition)
                     .Include(a => a.Lieferadressen)
                     .AsSplitQuery()

@@ -416,29 +416,9 @@ public partial class BelegViewModel : SeiteViewModel
 
     public IReadOnlyList<byte> Preislisten { get; } = [0x31, 0x32, 0x33];
 
-    public IReadOnlyList<Auswahl<Steuerfall>> Steuerfaelle { get; } =
-    [
-        new(Steuerfall.Inland, "00 Inland: MWSt der Pflege"),
-        new(Steuerfall.Ausfuhr, "04 Ausfuhr / Firma/Bez.,Magazin"),
-        new(Steuerfall.SteuerfreierInnenumsatz, "01 Inland: verschobene MWSt (steuerfreier Innenumsatz)"),
-        new(Steuerfall.Ostberlin, "11 Inland: Ostberliner Betriebe"),
-        new(Steuerfall.EuLieferung, "02 EU-Lieferung (MWSt des Käufers)"),
-        new(Steuerfall.DritteInEu, "03 Dritte in EU innergemeinschaftlich"),
-        new(Steuerfall.EuLfUst, "12 Inland: EU-Lieferung als Übergang gem. LF/Ust"),
-        new(Steuerfall.Sonstige, "99 Sonstige Steuerfälle"),
-    ];
+    public IReadOnlyList<Auswahl<Steuerfall>> Steuerfaelle { get; } = Texte.Liste<Steuerfall>(Texte.Steuerfall);
 
-    public IReadOnlyList<Auswahl<AgbVersand>> AgbVersandArten { get; } =
-    [
-        new(AgbVersand.Keine, "ohne AGB"),
-        new(AgbVersand.AgbHaendler, "A: Händler-AGB"),
-        new(AgbVersand.AgbSk, "S: Software-Kauf-AGB"),
-        new(AgbVersand.AgbInhouse, "I: AGB Inhouse (AGB zum Vertrag/Inhouse)"),
-        new(AgbVersand.AgbSwp, "P: Software-Pflege-AGB"),
-        new(AgbVersand.AgbSonstige, "M: Sonstige-AGB"),
-        new(AgbVersand.AgbSch, "0: AGB Schrauben"),
-        new(AgbVersand.BestAngebotVereinbart, "L: AGB-Vereinbarung"),
-    ];
+    public IReadOnlyList<Auswahl<AgbVersand>> AgbVersandArten { get; } = Texte.Liste<AgbVersand>(Texte.AgbVersand);
 
     /// <summary>
     /// Empty parts are skipped, and postal code and city are trimmed together, so a missing one

@@ -44,8 +44,8 @@ public class DesignerBereich : ObservableObject
     /// <summary>Bezeichnung des Bereichs</summary>
     public string Name => Art switch
     {
-        BereichArt.Kopf => "Seitenkopf",
-        BereichArt.Position => "Positionen",
+        BereichArt.Seitenkopf => "Seitenkopf",
+        BereichArt.Positionen => "Positionen",
         BereichArt.Abschluss => "Abschluss",
         _ => "Seitenfuß",
     };
@@ -53,8 +53,8 @@ public class DesignerBereich : ObservableObject
     /// <summary>Wann der Bereich gedruckt wird</summary>
     public string Beschreibung => Art switch
     {
-        BereichArt.Kopf => "oben auf jeder Seite",
-        BereichArt.Position => "je Druckzeile",
+        BereichArt.Seitenkopf => "oben auf jeder Seite",
+        BereichArt.Positionen => "je Druckzeile",
         BereichArt.Abschluss => "nach der letzten Position",
         _ => "unten auf jeder Seite",
     };

@@ -173,7 +173,7 @@ public partial class DesignerElement : ObservableObject
     public System.Windows.TextDecorationCollection? Dekoration => Unterstrichen ? System.Windows.TextDecorations.Underline : null;
     public System.Windows.TextAlignment TextAusrichtung => Ausrichtung switch
     {
-        Ausrichtung.Mitte => TextAlignment.Center,
+        Ausrichtung.Zentriert => TextAlignment.Center,
         Ausrichtung.Rechts => TextAlignment.Right,
         _ => TextAlignment.Left,
     };
@@ -201,16 +201,16 @@ public partial class DesignerElement : ObservableObject
     public Stretch BildDehnung => BildModus switch
     {
         BildModus.Einpassen => Stretch.Uniform,
-        BildModus.Ausfuellen => Stretch.Fill,
+        BildModus.Strecken => Stretch.Fill,
         _ => Stretch.None,
     };
 
     /// <summary>Die Bedingungen, unter denen das Element gedruckt wird, als Text</summary>
     public string Kennzeichen => string.Join(" ", new[]
     {
-        Exemplar == ExemplarBedingung.Original ? "Original" : Exemplar == ExemplarBedingung.Kopie ? "Kopie" : null,
-        Ausgabe == AusgabeBedingung.Papier ? "Papier" : Ausgabe == AusgabeBedingung.Pdf ? "PDF" : null,
-        Seite == SeitenBedingung.Erste ? "1. Seite" : Seite == SeitenBedingung.Folgeseiten ? "ab 2. Seite" : Seite == SeitenBedingung.Letzte ? "letzte Seite" : Seite == SeitenBedingung.NichtLetzte ? "nicht letzte" : null,
+        Exemplar == ExemplarBedingung.NurOriginal ? "Original" : Exemplar == ExemplarBedingung.NurKopie ? "Kopie" : null,
+        Ausgabe == AusgabeBedingung.NurPapier ? "Papier" : Ausgabe == AusgabeBedingung.NurPdf ? "PDF" : null,
+        Seite == SeitenBedingung.NurErsteSeite ? "1. Seite" : Seite == SeitenBedingung.NichtErsteSeite ? "ab 2. Seite" : Seite == SeitenBedingung.NurLetzteSeite ? "letzte Seite" : Seite == SeitenBedingung.NichtLetzteSeite ? "nicht letzte" : null,
         NurWenn == null ? null : "wenn " + NurWenn,
         FormelBedingung == null ? null : "ƒ wenn",
     }.Where(t => t != null));

@@ -32,7 +32,7 @@ public partial class FirmenstammViewModel : SeiteViewModel
 
     /// <summary>Die verfügbaren Platzhalter – im Text des Firmenstamms zeigen.</summary>
     public string MailPlatzhalter { get; } = string.Join("\n",
-        MailVorlage.Platzhalter.Select(p => $"{p.Platzhalter}  –  {p.Erklaerung}"));
+        MailVorlage.Platzhalter.Select(p => $"{p.Platzhalter}  –  {p.Bedeutung}"));
 
     /// <summary>Kennwort-Hinweis: gespeichert (verschlüsselt) oder nicht.</summary>
     public string KennwortStatus => MailVersand.KennwortLaden(Firma) != null
@@ -150,13 +150,13 @@ public partial class FirmenstammViewModel : SeiteViewModel
         }
         Banken = banken.Take(3).ToList();
 
-        // Ein Nummernkreis je Belegart; AngebotAlt hat keinen.
+        // Ein Nummernkreis je Belegart; die Abschlagsrechnung teilt den der Rechnung.
         Dictionary<Belegart, int> kreise = await db.Nummernkreise.AsNoTracking()
             .ToDictionaryAsync(n => n.Belegart, n => n.NaechsteNr);
-        // Every document type except AngebotAlt gets a row; a type without a stored range starts
+        // Every document type except Abschlagsrechnung gets a row; a type without a stored range starts
         // at 1.
         Nummernkreise = Codes.AlleBelegarten.Keys
-            .Where(a => a != Belegart.AngebotAlt)
+            .Where(a => a != Belegart.Abschlagsrechnung)
             .Select(a => new NummernkreisZeile { Belegart = a, NaechsteNr = kreise.GetValueOrDefault(a, 1) })
             .ToList();
 

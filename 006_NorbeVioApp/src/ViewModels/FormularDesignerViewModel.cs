@@ -85,8 +85,8 @@ public partial class FormularDesignerViewModel : SeiteViewModel
 
     public IReadOnlyList<Auswahl<Druck.Vorlagen.HintergrundArt>> HintergrundArten { get; } =
     [
-        new(Druck.Vorlagen.HintergrundArt.Firma, "wie im Firmenstamm"),
-        new(Druck.Vorlagen.HintergrundArt.Eigener, "eigenes PDF"),
+        new(Druck.Vorlagen.HintergrundArt.Firmenstamm, "wie im Firmenstamm"),
+        new(Druck.Vorlagen.HintergrundArt.Eigenes, "eigenes PDF"),
         new(Druck.Vorlagen.HintergrundArt.Keiner, "kein Hintergrund"),
     ];
 
@@ -147,10 +147,10 @@ public partial class FormularDesignerViewModel : SeiteViewModel
         }
         && e.Seite switch
         {
-            SeitenBedingung.NurErste => nureine,
-            SeitenBedingung.AbZweiter => !nureine,
-            SeitenBedingung.NurLetzte => letzte,
-            SeitenBedingung.NichtLetzte => !letzte,
+            SeitenBedingung.NurErsteSeite => nureine,
+            SeitenBedingung.NichtErsteSeite => !nureine,
+            SeitenBedingung.NurLetzteSeite => letzte,
+            SeitenBedingung.NichtLetzteSeite => !letzte,
             _ => true,
         };
     }
@@ -175,7 +175,7 @@ public partial class FormularDesignerViewModel : SeiteViewModel
         set { if (_v.HintergrundFolgePfad != value) { _v.HintergrundFolgePfad = string.IsNullOrWhiteSpace(value) ? null : value.Trim(); HintergrundGeaendert(); } }
     }
 
-    public bool IstEigenerHintergrund => _v.Hintergrund == HintergrundArt.Eigener;
+    public bool IstEigenerHintergrund => _v.Hintergrund == HintergrundArt.Eigenes;
 
     public string HintergrundText
     {
@@ -187,7 +187,7 @@ public partial class FormularDesignerViewModel : SeiteViewModel
                 return _v.Hintergrund switch
                 {
                     HintergrundArt.Keiner => "ohne Hintergrund",
-                    HintergrundArt.Eigener => "kein (vorhandenes) PDF gewählt",
+                    HintergrundArt.Eigenes => "kein (vorhandenes) PDF gewählt",
                     _ => "im Firmenstamm ist kein Briefpapier hinterlegt",
                 };
             }
@@ -254,10 +254,10 @@ public partial class FormularDesignerViewModel : SeiteViewModel
     /// <summary>Oberkante des Bereichs in Millimetern ab Blattanfang.</summary>
     public double SeitenOben(BereichArt art) => art switch
     {
-        BereichArt.Kopf => _v.RandOben,
-        BereichArt.Positionen => _v.RandOben + Hoehe(BereichArt.Kopf),
-        BereichArt.Abschluss => _v.RandOben + Hoehe(BereichArt.Kopf) + Hoehe(BereichArt.Positionen),
-        _ => 297 - _v.RandUnten - Hoehe(BereichArt.Fuss),
+        BereichArt.Seitenkopf => _v.RandOben,
+        BereichArt.Positionen => _v.RandOben + Hoehe(BereichArt.Seitenkopf),
+        BereichArt.Abschluss => _v.RandOben + Hoehe(BereichArt.Seitenkopf) + Hoehe(BereichArt.Positionen),
+        _ => 297 - _v.RandUnten - Hoehe(BereichArt.Seitenfuss),
     };
 
     private double Hoehe(BereichArt art) => Bereiche.FirstOrDefault(b => b.Art == art)?.Hoehe ?? 0;
@@ -354,7 +354,7 @@ public partial class FormularDesignerViewModel : SeiteViewModel
             y += b.PixelHoehe + Leiste;
         }
         // Reached only when there are no sections.
-        return (BereichArt.Kopf, 0);
+        return (BereichArt.Seitenkopf, 0);
     }
 
     public void Neuzeichnen()
@@ -690,7 +690,7 @@ public partial class FormularDesignerViewModel : SeiteViewModel
 
     // Neue Elemente ----------------------------------------------------
 
-    private BereichArt ZielBereich => Gewaehlt?.Bereich ?? BereichArt.Kopf;
+    private BereichArt ZielBereich => Gewaehlt?.Bereich ?? BereichArt.Seitenkopf;
 
     private DesignerElement Hinzufuegen(VorlageElement m)
     {
@@ -1198,10 +1198,10 @@ public partial class FormularDesignerViewModel : SeiteViewModel
 
     public IReadOnlyList<Auswahl<BereichArt>> BereichListe { get; } =
     [
-        new(BereichArt.Kopf, "Seitenkopf"),
+        new(BereichArt.Seitenkopf, "Seitenkopf"),
         new(BereichArt.Positionen, "Positionen"),
         new(BereichArt.Abschluss, "Abschluss"),
-        new(BereichArt.Fuss, "Seitenfuß"),
+        new(BereichArt.Seitenfuss, "Seitenfuß"),
     ];
 
     public IReadOnlyList<Auswahl<Ausrichtung>> Ausrichtungen { get; } =
@@ -1220,7 +1220,7 @@ public partial class FormularDesignerViewModel : SeiteViewModel
 
     public IReadOnlyList<Auswahl<AusgabeBedingung>> Ausgaben { get; } =
     [
-        new(AusgabeBedingung.Beide, "Papier und PDF"),
+        new(AusgabeBedingung.Immer, "Papier und PDF"),
         new(AusgabeBedingung.NurPapier, "nur auf Papier"),
         new(AusgabeBedingung.NurPdf, "nur im PDF (Vorschau, Ablage, E-Mail)"),
     ];
@@ -1228,17 +1228,17 @@ public partial class FormularDesignerViewModel : SeiteViewModel
     public IReadOnlyList<Auswahl<SeitenBedingung>> Seiten { get; } =
     [
         new(SeitenBedingung.Alle, "auf jeder Seite"),
-        new(SeitenBedingung.NurErste, "nur auf der ersten Seite"),
-        new(SeitenBedingung.AbZweiter, "ab der zweiten Seite"),
-        new(SeitenBedingung.NurLetzte, "nur auf der letzten Seite"),
-        new(SeitenBedingung.NichtLetzte, "nicht auf der letzten Seite"),
+        new(SeitenBedingung.NurErsteSeite, "nur auf der ersten Seite"),
+        new(SeitenBedingung.NichtErsteSeite, "ab der zweiten Seite"),
+        new(SeitenBedingung.NurLetzteSeite, "nur auf der letzten Seite"),
+        new(SeitenBedingung.NichtLetzteSeite, "nicht auf der letzten Seite"),
     ];
 
     public IReadOnlyList<Auswahl<BildModus>> BildModi { get; } =
     [
         new(BildModus.Einpassen, "einpassen"),
-        new(BildModus.Dehnen, "strecken"),
-        new(BildModus.Original, "Originalgröße"),
+        new(BildModus.Strecken, "strecken"),
+        new(BildModus.Abschneiden, "Originalgröße"),
     ];
 
     public IReadOnlyList<Auswahl<string>> Formate { get; } =

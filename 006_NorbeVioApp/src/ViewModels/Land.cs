@@ -17,9 +17,9 @@ public record Land(string Iso, string Name, bool IstEu)
     /// Deutschland allein ist Inland, übrige EU-Staaten sind Ausland EU,
     /// alle anderen Länder sind Ausland.
     /// </summary>
-    public LandArt LandArt => Iso == "DE" ? LandArt.InlandSteuerpflichtig
-        : IstEu ? LandArt.AuslandEU
-        : LandArt.AuslandNichtEU;
+    public LandArt LandArt => Iso == "DE" ? LandArt.Inland
+        : IstEu ? LandArt.EU
+        : LandArt.Ausland;
 
     public override string ToString() => Anzeige;
 }

@@ -66,7 +66,7 @@ public partial class OffenePostenViewModel : SeiteViewModel
     /// <summary>Offene Posten wie bei <see cref="OffenePostenViewModel"/> — nur die im Druck verwendeten Felder.</summary>
     public static async Task<List<BelegZeile>> OffeneRechnungenAsync(FakturaDbContext db)
     {
-        var rechnungen = db.Belege.Where(b => (b.Belegart == Belegart.Ausgang || b.Belegart == Belegart.Gutschrift)
+        var rechnungen = db.Belege.Where(b => (b.Belegart == Belegart.Rechnung || b.Belegart == Belegart.Gutschrift)
             && (b.WaehrungNr == null || b.Waehrung.IstEuro));
         // Gutschriften are filtered like invoices, and only documents with no currency or a euro
         // currency are taken, so all amounts can be added as euros. The open amount is gross minus

@@ -59,17 +59,17 @@ public static class Texte
     {
         Domain.Steuerfall.Normal => "Normal (USt ausweisen)",
         Domain.Steuerfall.Brutto => "Brutto (Preise inkl. USt)",
-        Domain.Steuerfall.Reverse => "§ 13b UStG – Steuerschuld Leistungsempfänger",
-        Domain.Steuerfall.Frei => "Steuerfrei",
-        Domain.Steuerfall.Durchschnitt => "§ 24 UStG – Durchschnittssatz (Land- und Forstwirt)",
+        Domain.Steuerfall.ReverseCharge => "§ 13b UStG – Steuerschuld Leistungsempfänger",
+        Domain.Steuerfall.Steuerfrei => "Steuerfrei",
+        Domain.Steuerfall.Pauschal24 => "§ 24 UStG – Durchschnittssatz (Land- und Forstwirt)",
         _ => s.ToString()
     };
 
     public static string AgbVersand(Domain.AgbVersand a) => a switch
     {
-        Domain.AgbVersand.Anhang => "als Anhang an die E-Mail",
-        Domain.AgbVersand.AnDenBeleg => "an den Beleg anhängen (letzte Seiten)",
-        Domain.AgbVersand.Aus => "ohne AGB",
+        Domain.AgbVersand.MailAnhang => "als Anhang an die E-Mail",
+        Domain.AgbVersand.AnBeleg => "an den Beleg anhängen (letzte Seiten)",
+        Domain.AgbVersand.Ohne => "ohne AGB",
         _ => a.ToString()
     };
 
@@ -83,7 +83,7 @@ public static class Texte
         Domain.Zahlungsart.Bar => "Bar",
         Domain.Zahlungsart.Lastschrift => "Lastschrift",
         Domain.Zahlungsart.Verrechnung => "Verrechnung",
-        Domain.Zahlungsart.AktiverZahlungsdatenabgleich => "Übernahme Altsystem",
+        Domain.Zahlungsart.Uebernahme => "Übernahme Altsystem",
         _ => z.ToString()
     };
 
@@ -98,16 +98,23 @@ public static class Texte
     {
         Domain.Adresstyp.Kunde => "Kunde",
         Domain.Adresstyp.Lieferant => "Lieferant",
-        Domain.Adresstyp.KundeUndLieferant => "Kunde und Lieferant",
+        Domain.Adresstyp.Beides => "Kunde und Lieferant",
         _ => t.ToString()
     };
 
     public static string LandArt(Domain.LandArt l) => l switch
     {
         Domain.LandArt.EU => "EU",
-        Domain.LandArt.Drittland => "Drittland",
+        Domain.LandArt.Ausland => "Drittland",
         Domain.LandArt.Inland => "Inland",
         _ => l.ToString()
+    };
+
+    public static string Bezeichnung(this Domain.Belegstatus s) => s switch
+    {
+        Domain.Belegstatus.Offen => "offen",
+        Domain.Belegstatus.Fertig => "fertig",
+        _ => s.ToString()
     };
 
     /// <summary>Auswahlpaare für eine ComboBox.</summary>
