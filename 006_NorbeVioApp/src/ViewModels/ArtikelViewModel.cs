@@ -367,7 +367,7 @@ public partial class ArtikelViewModel : SeiteViewModel
             .ToList();
         BenutzerNamen = await db.Benutzer.AsNoTracking().ToDictionaryAsync(b => b.Nr, b => b.Name);
         // Without a company row, or with the setting unset, purchase prices stay visible.
-        EkAnzeigen = await db.Firma.AsNoTracking().Select(f => f.EkInArtikellisten).FirstOrDefaultAsync() ?? true;
+        EkAnzeigen = await db.Firma.AsNoTracking().Select(f => (bool?)f.EkInArtikellisten).FirstOrDefaultAsync() ?? true;
 
         // Alle Artikel samt Preisen und Set-Positionen.
         var liste = await db.Artikel.Include(a => a.Preise).Include(a => a.SetPositionen)

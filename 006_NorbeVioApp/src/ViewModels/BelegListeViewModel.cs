@@ -211,7 +211,7 @@ public partial class BelegListeViewModel : SeiteViewModel
         // dictionary.
         foreach (var ids in zeilen.Select(z => z.Id).Chunk(DbSetze.Abschnitt))
             foreach (var k in await db.Belege.Where(b => ids.Contains(b.Id))
-                     .Select(b => new { b.Id, b.AdrNr, b.Adresse!.Strasse, b.Adresse.Plz, b.Adresse.LandIso, b.MwSt, b.Leistungsdatum, b.BestellNr })
+                     .Select(b => new { b.Id, b.AdrNr, b.Adresse!.Strasse, b.Adresse.Plz, b.Adresse.LandIso, MwSt = b.SummeMwSt, b.Leistungsdatum, BestellNr = b.BestellNrKunde })
                      .ToListAsync())
                 koepfe[k.Id] = new Kopf(k.Id, k.AdrNr, k.Strasse, k.Plz, k.LandIso, k.MwSt, k.Leistungsdatum, k.BestellNr);
         return koepfe;

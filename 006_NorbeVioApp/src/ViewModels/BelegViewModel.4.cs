@@ -393,6 +393,8 @@ public partial class BelegViewModel : SeiteViewModel
         // Quantities use up to three decimals in the user's culture so spreadsheets in that locale
         // read them as numbers.
         string Zahl(decimal wert) => wert.ToString("0.###", CultureInfo.CurrentCulture);
+        // Tabs and line breaks inside a cell would split the table row.
+        string tu(string? text) => Einzeilig(text ?? "");
         var sb = new StringBuilder("Pos.\tArt.-Nr.\tMenge\tEinheit\tText\tEinzelpreis\tRabatt %\tGesamt\r\n");
         foreach (var p in positionen)
         {

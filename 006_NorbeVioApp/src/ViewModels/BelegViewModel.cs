@@ -85,7 +85,7 @@ public partial class BelegViewModel : SeiteViewModel
 
     public bool AnhaengeAktiv { get; private set; }
 
-    public IReadOnlyList<int> AnhangQuellen { get; init; } = [];
+    public IReadOnlyList<int> AnhangQuellen { get; set; } = [];
 
     public string AnhaengeKopf => $"Datei-Anhang ({Anhaenge.Count})";
 

@@ -63,23 +63,23 @@ public record BelegZeile(
             var geladen = await belege
                 .Where(b => teil.Contains(b.Id))
                 .Select(b => new BelegZeile(
-                    b.Id, b.Belegart, b.Nummer, b.Datum,
-                    b.KundeName, b.KundeOrt, b.Betreff,
-                    b.Netto, b.Brutto, 0m,
-                    b.Waehrung, b.IstGedruckt, b.IstErledigt))
+                    b.Id, b.Belegart, b.BelegNr, b.Belegdatum,
+                    b.Name1 ?? "", b.Ort ?? "", b.Kundenreferenz ?? "",
+                    b.SummeNetto, b.SummeBrutto, 0m,
+                    b.Waehrung != null ? b.Waehrung.Kurz ?? "EUR" : "EUR", b.Gedruckt, b.Erledigt))
                 .ToListAsync();
             // Indexing by id overwrites rather than throws if an id comes back twice.
             foreach (var zeile in geladen)
                 zeilen[zeile.Id] = zeile;
 
-            // One sum per target document over its active payments only; inactive payments do not
-            // reduce the open amount.
-            var summen = await db.SetBelegZahlung
-                .Where(z => teil.Contains(z.ZielBelegId))
-                .Select(z => new
+            // One sum per document over its payments, amount plus discount as in Beleg.Bezahlt.
+            var summen = await db.BelegZahlungen
+                .Where(z => teil.Contains(z.BelegId))
+                .GroupBy(z => z.BelegId)
+                .Select(g => new
                 {
-                    zid = z.ZielBelegId,
-                    summe = z.SetZahlung.Where(sz => sz.IstAktiv).Sum(sz => sz.Betrag)
+                    zid = g.Key,
+                    summe = g.Sum(z => z.Betrag + z.Skonto)
                 })
                 .ToListAsync();
             foreach (var x in summen)
@@ -87,7 +87,7 @@ public record BelegZeile(
         }
 
         // The result follows the order of ids, so the caller's sort survives chunked loading; rows
-        // without active payments keep Bezahlt at 0.
+        // without payments keep Bezahlt at 0.
         return ids
             .Select(id => bezahlt.TryGetValue(id, out var summe) ? zeilen[id] with { Bezahlt = summe } : zeilen[id])
             .ToList();

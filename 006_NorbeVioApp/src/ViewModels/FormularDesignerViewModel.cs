@@ -1031,7 +1031,7 @@ public partial class FormularDesignerViewModel : SeiteViewModel
             exemplare.Add((Druck.Vorlagen.Exemplar.Kopie, (int)_info.AnzahlKopie));
         }
         var fehler = await FormularVorschau.ZeigenAsync(_main.Sitzung, _main.Lizenz.IstDemo, _info.Belegart, null, name,
-            async (db, beleg, firma, zv) => await Formulardruck.VorlageDruckAsync(db, beleg, firma, zv, stand, name: name, exemplare: exemplare) with
+            async (db, beleg, firma, zv) => await Formulardruck.VorlageDruckAsync(db, beleg, firma, zv, stand, name: name, exemplare: exemplare, alsPdf: AnsichtPdf) with
             { Bild = n => bilder.GetValueOrDefault(n.Trim()) });
         if (fehler != null)
         {
@@ -1091,7 +1091,7 @@ public partial class FormularDesignerViewModel : SeiteViewModel
     private async Task SpeichernUnterAsync()
     {
         Dialoge.EingabeUebernehmen();
-        var dlg = new VorlageSpeichernDialog(_info.Name + " (Kopie)", _info.Belegart, verwendenOption: true)
+        var dlg = new VorlageSpeichernDialog(_info.Name + " (Kopie)", _info.Belegart, verwendenAnbieten: true)
         {
             Owner = System.Windows.Application.Current.MainWindow,
         };
