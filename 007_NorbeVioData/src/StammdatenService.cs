@@ -211,10 +211,18 @@ public class StammdatenService
     public async Task TabelleAbgleichenAsync<T>(IList<T> liste, string bezeichnung, CancellationToken ct = default)
         where T : class
     {
-        // The key is the property named bezeichnung + "Nr", falling back to bezeichnung itself.
-        var schluessel = typeof(T).GetProperty(bezeichnung + "Nr") ?? typeof(T).GetProperty(bezeichnung)!;
+        // The key is the property named bezeichnung + "Nr", falling back to bezeichnung itself and
+        // then to "Nr" (a display title such as "Zahlungskonditionen" names no property).
+        var schluessel = typeof(T).GetProperty(bezeichnung + "Nr") ?? typeof(T).GetProperty(bezeichnung)
+            ?? typeof(T).GetProperty("Nr")!;
         var vorhanden = await _db.Set<T>().ToListAsync(ct);
-        // Only deletions are applied here; entries in the list are neither added nor updated.
+        // Entries of the list are added or updated by key; stored rows missing from it are deleted.
+        foreach (var x in liste)
+        {
+            var v = vorhanden.FirstOrDefault(v => Equals(schluessel.GetValue(v), schluessel.GetValue(x)));
+            if (v is null) _db.Set<T>().Add(x);
+            else _db.Entry(v).CurrentValues.SetValues(x);
+        }
         var behalten = liste.Select(x => schluessel.GetValue(x)).ToHashSet();
 
         foreach (var v in vorhanden.Where(v => !behalten.Contains(schluessel.GetValue(v))).ToList())
