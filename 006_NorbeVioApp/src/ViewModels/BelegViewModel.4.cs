@@ -10,7 +10,6 @@ using NorbeVio.App.Services;
 using NorbeVio.Data;
 using NorbeVio.Domain;
 using NorbeVio.Druck;
-using NorbeVio.Import.Ki;
 
 namespace NorbeVio.App.ViewModels;
 
@@ -394,6 +393,8 @@ public partial class BelegViewModel : SeiteViewModel
         // Quantities use up to three decimals in the user's culture so spreadsheets in that locale
         // read them as numbers.
         string Zahl(decimal wert) => wert.ToString("0.###", CultureInfo.CurrentCulture);
+        // Tabs and line breaks inside a cell would split the table row.
+        string tu(string? text) => Einzeilig(text ?? "");
         var sb = new StringBuilder("Pos.\tArt.-Nr.\tMenge\tEinheit\tText\tEinzelpreis\tRabatt %\tGesamt\r\n");
         foreach (var p in positionen)
         {
@@ -401,19 +402,8 @@ public partial class BelegViewModel : SeiteViewModel
                 sb.Append($"{tu(p.PosNrText)}\t{tu(p.ArtNr)}\t{Zahl(p.Menge)}\t{tu(p.EinheitText)}\t{tu(p.ArtText)}\t" +
                           $"{p.Einzelpreis.ToString("0.00", CultureInfo.CurrentCulture)}\t{(p.RabattProz == 0 ? "" : Zahl(p.RabattProz))}\t{p.Gesamtbetrag.ToString("0.00", CultureInfo.CurrentCulture)}\r\n");
             else
-                sb.Append($"{tu(p.PosNrText)}\t{tu(p.ArtNr)}\t\t\t{(p.Zeilenart == PositionsArt.Textzeile ? "────────" : tu(p.ArtText))}\t\t\t\r\n");
+                sb.Append($"{tu(p.PosNrText)}\t{tu(p.ArtNr)}\t\t\t{(p.Zeilenart == PositionsArt.Trennlinie ? "────────" : tu(p.ArtText))}\t\t\t\r\n");
         }
         return sb.ToString();
     }
-
-    /// <summary>Der gewählte Anhang.</summary>
-    [ObservableProperty] public partial AnhangZeile? GewaehlterAnhang { get; set; }
-
-    /// <summary>Der bearbeitete Beleg.</summary>
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(IstNeu), nameof(IstRechnung), nameof(KannUmwandeln), nameof(Weitergaben), nameof(Gesperrt),
-        nameof(Bearbeitbar), nameof(SperrHinweis), nameof(Vorgaenger), nameof(FaelligText), nameof(WaehrungText), nameof(Abzuege),
-        nameof(IstSchlussrechnung), nameof(Restbetrag), nameof(Zahlungen), nameof(BezugZeilen), nameof(HatBezug))]
-    [NotifyCanExecuteChangedFor(nameof(EntsperrenCommand))]
-    private Beleg _beleg;
 }
