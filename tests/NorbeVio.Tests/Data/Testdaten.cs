@@ -26,4 +26,15 @@ internal static class Testdaten
         PosNr = posNr, Zeilenart = PositionsArt.Artikel, ArtNr = artNr, ArtText = "Artikel " + artNr,
         Menge = menge, Einzelpreis = preis, Steuersatz = satz,
     };
+
+    /// <summary>Ein Set (SET1: 2 × SCHR, 1 × DUEBEL, ein Text) mit geführtem und ungeführtem Bestandteil.</summary>
+    public static async Task ArtikelAsync(FakturaDbContext db)
+    {
+        db.Artikel.AddRange(
+            new Artikel { ArtNr = "SET1", Text1 = "Befestigungsset", Bestandsfuehrung = false },
+            new Artikel { ArtNr = "SCHR", Text1 = "Schraube 6x60" },
+            new Artikel { ArtNr = "DUEBEL", Text1 = "Dübel 8 mm", Bestandsfuehrung = false },
+            new Artikel { ArtNr = "ALT", Text1 = "Altteil" });
+        await db.SaveChangesAsync();
+    }
 }
