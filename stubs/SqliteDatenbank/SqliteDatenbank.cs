@@ -1,6 +1,8 @@
 // Stand-in for SQL Server, which cannot run here: opens the project's own FakturaDbContext and
 // MandantenDbContext on SQLite in memory (schema by EnsureCreated) and fills the rowversion
 // columns as SQL Server does — a new value on every insert and on every update of the row.
+// Text columns compare without regard to case (COLLATE NOCASE), like SQL Server's default
+// collation that the program's queries rely on.
 // Only for tests and helpers; the program keeps UseSqlServer, and T-SQL that the program sends
 // (OUTPUT, TOP, ISNULL, SqlCommand) is not run on SQLite.
 using Microsoft.Data.Sqlite;
@@ -82,7 +84,7 @@ public abstract class SqliteDatenbank<T> : IDisposable where T : DbContext
 }
 
 /// <summary>
-/// Gibt jeder rowversion-Spalte den Startwert beim Einfügen und meldet EF den Trigger, der sie bei jeder
+/// Vergleicht Texte ohne Groß-/Kleinschreibung wie SQL Server, gibt jeder rowversion-Spalte den Startwert beim Einfügen und meldet EF den Trigger, der sie bei jeder
 /// Änderung neu setzt (damit EF den Wert danach nachliest).
 /// </summary>
 internal sealed class RowversionAnpassung : RelationalModelCustomizer
@@ -92,6 +94,8 @@ internal sealed class RowversionAnpassung : RelationalModelCustomizer
     public override void Customize(ModelBuilder modelBuilder, DbContext context)
     {
         base.Customize(modelBuilder, context);
+        foreach (var p in modelBuilder.Model.GetEntityTypes().SelectMany(e => e.GetProperties()).Where(p => p.ClrType == typeof(string)))
+            p.SetCollation("NOCASE");
         foreach (var e in modelBuilder.Model.GetEntityTypes().ToList())
             foreach (var p in e.GetProperties().Where(SqliteDatenbank<DbContext>.IstRowversion).ToList())
             {
