@@ -254,7 +254,7 @@ public class BelegPosition
 /// <summary>
 /// Kontext einer Abschlagsrechnung.
 /// </summary>
-public sealed record AbschlagKontext(Beleg Auftrag, IReadOnlyList<BelegAbschlagAbzug> Bisherige)
+public sealed record AbschlagKontext(Beleg? Auftrag, IReadOnlyList<BelegAbschlagAbzug> Bisherige)
 {
 	public const string Hinweis =
 		"Dies ist eine Abschlagsrechnung (\u00a7 632a BGB bzw. \u00a7 16 VOB/B). "

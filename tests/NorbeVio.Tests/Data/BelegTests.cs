@@ -165,7 +165,7 @@ public class BelegTests : IDisposable
         var dienst = new BelegService(db2);
         var kontext = await dienst.AbschlagKontextAsync(await LadenAsync(zweiter.Id));
         Assert.NotNull(kontext);
-        Assert.Equal(auftrag.Id, kontext.Auftrag.Id);
+        Assert.Equal(auftrag.Id, kontext.Auftrag?.Id);
         Assert.Equal([1001], kontext.Bisherige.Select(a => a.BelegNr));
         Assert.Empty((await dienst.AbschlagKontextAsync(await LadenAsync(erster.Id)))!.Bisherige);
         Assert.Equal(3, await dienst.NaechsteAbschlagNrAsync(auftrag.Id));
