@@ -38,3 +38,56 @@ public class BelegPdfTests
         Assert.Contains("DEMOVERSION", text);
     }
 }
+
+public class BelegPdfRegelnTests
+{
+    [Fact]
+    public void Lange_Belege_brechen_um_und_tragen_die_Summe_auf_die_Folgeseite()
+    {
+        var beleg = DruckDaten.Rechnung();
+        beleg.Positionen = [.. Enumerable.Range(1, 45).Select(i => new BelegPosition
+            { PosNr = i, ArtText = $"Teil {i:00}", Menge = 1, Einzelpreis = 10m, Steuersatz = 19 })];
+        BelegRechner.Berechne(beleg);
+        var datei = Path.Combine(DruckDaten.Ordner(), "lang.pdf");
+
+        BelegPdf.Speichern(new BelegDruckDaten(beleg, DruckDaten.Firma(), "", false), datei);
+
+        var seiten = DruckDaten.Seitentexte(datei);
+        Assert.True(seiten.Count >= 2);
+        // Was auf Seite 1 steht, kommt als Übertrag oben auf Seite 2.
+        int aufSeite1 = Enumerable.Range(1, 45).Count(i => seiten[0].Contains($"Teil {i:00}"));
+        Assert.Contains($"Übertrag:{aufSeite1 * 10},00", seiten[1].Replace(" ", ""));
+        Assert.Contains("Seite: 2", seiten[1]);
+        Assert.DoesNotContain("Nettobetrag", seiten[0]);
+        Assert.Contains("Nettobetrag", seiten[^1]);
+    }
+
+    [Fact]
+    public void Angebot_bleibt_ohne_E_Rechnung_und_AGB_werden_angehaengt()
+    {
+        var ordner = DruckDaten.Ordner();
+        var agb = Path.Combine(ordner, "agb.pdf");
+        using (var dok = new PdfSharp.Pdf.PdfDocument())
+        {
+            dok.AddPage();
+            dok.AddPage();
+            dok.Save(agb);
+        }
+        var beleg = DruckDaten.Rechnung();
+        beleg.Belegart = Belegart.Angebot;
+        var firma = DruckDaten.Firma();
+        var datei = Path.Combine(ordner, "angebot.pdf");
+
+        BelegPdf.Speichern(new BelegDruckDaten(beleg, firma, "", false, agbDatei: agb), datei,
+            DruckDaten.ERechnung(beleg, firma, DruckDaten.Kunde()));
+
+        using var pdf = UglyToad.PdfPig.PdfDocument.Open(datei);
+        Assert.Equal(3, pdf.NumberOfPages);
+        Assert.False(pdf.Advanced.TryGetEmbeddedFiles(out _));
+        Assert.Contains("Angebotssumme", pdf.GetPage(1).Text);
+
+        var fehlt = Assert.Throws<InvalidOperationException>(() => BelegPdf.Speichern(
+            new BelegDruckDaten(beleg, firma, "", false, agbDatei: Path.Combine(ordner, "fehlt.pdf")), datei));
+        Assert.StartsWith("Die AGB „", fehlt.Message);
+    }
+}

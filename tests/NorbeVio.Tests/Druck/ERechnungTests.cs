@@ -75,13 +75,13 @@ public class ERechnungTests
                                  Betrag(s, "BasisAmount"), Betrag(s, "CalculatedAmount"))));
         var summe = abrechnung.Element(Ram + "SpecifiedTradeSettlementHeaderMonetarySummation")!;
         Assert.Equal(summen.PositionenNetto, Betrag(summe, "LineTotalAmount"));
-        Assert.Equal(summen.Nettobetrag, Betrag(summe, "AllowanceTotalAmount"));
+        Assert.Equal(summen.Rabatt, Betrag(summe, "AllowanceTotalAmount"));
         Assert.Equal(summen.Netto, Betrag(summe, "TaxBasisTotalAmount"));
         Assert.Equal(summen.Steuer, Betrag(summe, "TaxTotalAmount"));
         Assert.Equal(summen.Brutto, Betrag(summe, "GrandTotalAmount"));
         Assert.Equal(summen.Brutto, Betrag(summe, "DuePayableAmount"));
         // Der Belegrabatt je Steuersatz als Nachlass auf Belegebene.
-        Assert.Equal(summen.Nettobetrag, abrechnung.Elements(Ram + "SpecifiedTradeAllowanceCharge").Sum(a => Betrag(a, "ActualAmount")));
+        Assert.Equal(summen.Rabatt, abrechnung.Elements(Ram + "SpecifiedTradeAllowanceCharge").Sum(a => Betrag(a, "ActualAmount")));
         Assert.Equal("DE02120300000000202051", Wert(xml, "PayeePartyCreditorFinancialAccount", "IBANID"));
     }
 

@@ -57,3 +57,26 @@ public class FrxTests
         Assert.Equal(1, VfpFormat.Ausrichtung("@J"));
     }
 }
+
+public class FrxFehlerTests
+{
+    [Fact]
+    public void Unbekannte_Felder_werden_gemeldet_und_der_Druck_laeuft_weiter()
+    {
+        var bericht = FrxBericht.Lesen(FrxDatei.Schreiben(
+        [
+            new(9, 4, "", 0, Hoehe: 1800),
+            new(8, 0, "belege.gibt_es_nicht", 0, 0, 30000, 1800),
+            new(8, 0, "FUNKTIONX(1)", 0, 40000, 30000, 1800),
+            new(8, 0, "temp_pos.art_text", 0, 80000, 30000, 1800),
+        ]), null!, "Kaputt");
+
+        using var dok = new PdfSharp.Pdf.PdfDocument();
+        var hinweise = FrxDruck.Drucken(bericht, new BelegFrxDaten(DruckDaten.Rechnung(), FrxDatei.Nachschlag()), dok, _ => null);
+
+        // Jede Meldung einmal, obwohl jede Zeile sie auslöst.
+        Assert.Equal(["Kaputt: Feld belege.gibt_es_nicht unbekannt – Ausdruck „belege.gibt_es_nicht“",
+                      "Kaputt: Funktion FUNKTIONX() wird nicht unterstützt – Ausdruck „FUNKTIONX(1)“"], hinweise.Order());
+        Assert.Equal(1, dok.PageCount);
+    }
+}
