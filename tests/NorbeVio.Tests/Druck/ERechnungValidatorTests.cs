@@ -44,3 +44,34 @@ public class ERechnungValidatorTests
         Assert.True(File.Exists(ergebnis.Bericht));
     }
 }
+
+public class ERechnungValidatorPaketTests
+{
+    [Fact]
+    public void Installieren_nimmt_ein_Paket_im_Unterordner_und_weist_ein_unvollstaendiges_ab()
+    {
+        var arbeit = DruckDaten.Ordner();
+        var quelle = Path.Combine(arbeit, "quelle");
+        var paket = Path.Combine(quelle, "E-Rechnung-pruefen");
+        foreach (var datei in new[] { "jre/bin/java.exe", "kosit/validator-1.5.0-standalone.jar", "kosit/config/scenarios.xml", "Paket.txt" })
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(paket, datei))!);
+            File.WriteAllText(Path.Combine(paket, datei), datei == "Paket.txt" ? " Paket 2026.1 \n" : "x");
+        }
+        var zip = Path.Combine(arbeit, "paket.zip");
+        System.IO.Compression.ZipFile.CreateFromDirectory(quelle, zip);
+        var ziel = Path.Combine(arbeit, "Werkzeuge", "Validator");
+
+        Assert.Equal(ziel, ERechnungValidator.Installieren(zip, ziel));
+        Assert.Equal("Paket 2026.1", ERechnungValidator.PaketInfo(ziel));
+        Assert.False(Directory.Exists(ziel + ".neu"));
+
+        // Ohne Regeln des KoSIT-Validators ist das Paket unvollständig; die Installation bleibt.
+        File.Delete(Path.Combine(paket, "kosit", "config", "scenarios.xml"));
+        var kaputt = Path.Combine(arbeit, "kaputt.zip");
+        System.IO.Compression.ZipFile.CreateFromDirectory(quelle, kaputt);
+        Assert.Throws<InvalidOperationException>(() => ERechnungValidator.Installieren(kaputt, ziel));
+        Assert.False(Directory.Exists(ziel + ".neu"));
+        Assert.Equal("Paket 2026.1", ERechnungValidator.PaketInfo(ziel));
+    }
+}
