@@ -43,3 +43,81 @@ public class VorlagenTests
             Assert.Contains(erwartet, text);
     }
 }
+
+public class VorlageDruckRegelnTests
+{
+    private static VorlageElement Text(BereichArt bereich, double y, string inhalt, SeitenBedingung seite = SeitenBedingung.Alle) =>
+        new() { Bereich = bereich, Y = y, Breite = 150, Hoehe = 5, Inhalt = inhalt, Seite = seite };
+
+    private static Vorlage Formular() => new()
+    {
+        Bereiche =
+        [
+            new() { Art = BereichArt.Seitenkopf, Hoehe = 20 },
+            new() { Art = BereichArt.Positionen, Hoehe = 5 },
+            new() { Art = BereichArt.Abschluss, Hoehe = 10 },
+            new() { Art = BereichArt.Seitenfuss, Hoehe = 10 },
+        ],
+        Elemente =
+        [
+            Text(BereichArt.Seitenkopf, 0, "{Beleg.Titel} {Beleg.Nummer}"),
+            Text(BereichArt.Positionen, 0, "{Position.Text} {Position.Gesamt}"),
+            Text(BereichArt.Abschluss, 0, "{Beleg.Zahlungsbedingung}"),
+            Text(BereichArt.Seitenfuss, 0, "Seite {Seite.Nummer} von {Seite.Anzahl}"),
+            Text(BereichArt.Seitenfuss, 5, "Übertrag {Summe.Uebertrag}", SeitenBedingung.NichtLetzteSeite),
+        ],
+    };
+
+    private static List<string> Drucken(Vorlage v, NorbeVio.Domain.Beleg beleg, string name)
+    {
+        var datei = Path.Combine(DruckDaten.Ordner(name), "vorlage.pdf");
+        using (var dok = new PdfSharp.Pdf.PdfDocument())
+        {
+            Assert.Empty(VorlageDruck.Drucken(v, new BelegFrxDaten(beleg, FrxDatei.Nachschlag()), dok, _ => null, Exemplar.Original, false));
+            dok.Save(datei);
+        }
+        return DruckDaten.Seitentexte(datei);
+    }
+
+    [Fact]
+    public void Seitenzahl_Gesamtzahl_und_Uebertrag_ueber_mehrere_Seiten()
+    {
+        var beleg = DruckDaten.Rechnung();
+        beleg.Positionen = [.. Enumerable.Range(1, 70).Select(i => new NorbeVio.Domain.BelegPosition
+            { PosNr = i, ArtText = $"Teil {i:00}", Menge = 1, Einzelpreis = 10m, Steuersatz = 19 })];
+        NorbeVio.Domain.BelegRechner.Berechne(beleg);
+
+        var seiten = Drucken(Formular(), beleg, nameof(Seitenzahl_Gesamtzahl_und_Uebertrag_ueber_mehrere_Seiten));
+
+        Assert.Equal(2, seiten.Count);
+        Assert.Contains("Seite 1 von 2", seiten[0]);
+        Assert.Contains("Seite 2 von 2", seiten[1]);
+        int aufSeite1 = Enumerable.Range(1, 70).Count(i => seiten[0].Contains($"Teil {i:00}"));
+        Assert.Contains($"Übertrag {aufSeite1 * 10},00", seiten[0]);
+        Assert.DoesNotContain("Übertrag", seiten[1]);
+        Assert.Contains("Zahlbar bis 16.03.2026 ohne Abzug.", seiten[1]);
+    }
+
+    [Fact]
+    public void Abschlagsbausteine_erscheinen_nur_auf_Schlussrechnungen_mit_Abschlaegen()
+    {
+        var v = Formular();
+        Assert.True(VorlageBausteine.AbschlaegeEinfuegen(v));
+        Assert.False(VorlageBausteine.AbschlaegeEinfuegen(v));
+
+        var ohne = string.Concat(Drucken(v, DruckDaten.Rechnung(), "ohne"));
+        Assert.Contains("Zahlbar bis", ohne);
+        Assert.DoesNotContain("Restbetrag", ohne);
+
+        var schluss = DruckDaten.Rechnung();
+        schluss.IstSchlussrechnung = true;
+        schluss.Abzuege = [new() { AbschlagNr = 1, BelegNr = 11, Belegdatum = new DateTime(2026, 1, 1), Netto = 50m, MwSt = 9.50m, Brutto = 59.50m }];
+        NorbeVio.Domain.BelegRechner.Berechne(schluss);
+        var mit = string.Concat(Drucken(v, schluss, "mit"));
+        Assert.Contains("-59,50", mit);
+        Assert.Contains("136,62", mit);                       // 196,12 − 59,50
+        Assert.Contains("1. Abschlagsrechnung Nr. 11 vom 01.01.2026", mit);
+        // Der alte Zahlungsvermerk weicht dem neuen: er steht nur einmal da.
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(mit, "Zahlbar bis"));
+    }
+}
