@@ -121,3 +121,35 @@ public class VorlageDruckRegelnTests
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(mit, "Zahlbar bis"));
     }
 }
+
+public class FormularDruckTests
+{
+    [Fact]
+    public void BelegPdf_druckt_die_Druckvorlage_je_Exemplar_und_die_FRX_Formulare_je_Anzahl()
+    {
+        var ordner = DruckDaten.Ordner();
+        var vorlage = VorlageUmwandlung.Umwandeln(FrxDatei.Rechnung()).Vorlage;
+        vorlage.Elemente.Add(new VorlageElement { Bereich = BereichArt.Seitenkopf, Y = 40, Breite = 50, Hoehe = 5, Inhalt = "{Exemplar}" });
+        vorlage.Elemente.Add(new VorlageElement { Bereich = BereichArt.Seitenkopf, Y = 45, Breite = 50, Hoehe = 5, Inhalt = "NUR PAPIER", Ausgabe = AusgabeBedingung.NurPapier });
+        var druck = new NorbeVio.Druck.FormularDruck([], FrxDatei.Nachschlag(), _ => null)
+        {
+            Vorlage = vorlage, VorlageName = "Rechnung",
+            Exemplare = [(Exemplar.Original, 1), (Exemplar.Kopie, 2)], AlsPdf = true,
+        };
+        var beleg = DruckDaten.Rechnung();
+        var datei = Path.Combine(ordner, "vorlage.pdf");
+
+        NorbeVio.Druck.BelegPdf.Speichern(new NorbeVio.Druck.BelegDruckDaten(beleg, DruckDaten.Firma(), "", true, druck), datei);
+
+        var seiten = DruckDaten.Seitentexte(datei);
+        Assert.Equal(3, seiten.Count);
+        Assert.Contains("Original", seiten[0]);
+        Assert.All(seiten.Skip(1), s => Assert.Contains("Kopie", s));
+        Assert.All(seiten, s => Assert.DoesNotContain("NUR PAPIER", s));
+        Assert.Empty(druck.Hinweise);
+
+        var frx = new NorbeVio.Druck.FormularDruck([(FrxDatei.Rechnung(), 2)], FrxDatei.Nachschlag(), _ => null);
+        NorbeVio.Druck.BelegPdf.Speichern(new NorbeVio.Druck.BelegDruckDaten(beleg, DruckDaten.Firma(), "", true, frx), datei);
+        Assert.Equal(2, DruckDaten.Seitentexte(datei).Count(s => s.Contains("MUSTER HAUSTECHNIK GMBH")));
+    }
+}
