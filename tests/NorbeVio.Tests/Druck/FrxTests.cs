@@ -80,3 +80,53 @@ public class FrxFehlerTests
         Assert.Equal(1, dok.PageCount);
     }
 }
+
+public class FrxBildTests
+{
+    /// <summary>Ein 3×2-BMP mit 4 Bit Farbtiefe und der Palette Rot, Grün, Blau (Zeilen von unten).</summary>
+    private static byte[] PalettenBmp()
+    {
+        var bmp = new byte[54 + 3 * 4 + 2 * 4];
+        bmp[0] = (byte)'B'; bmp[1] = (byte)'M';
+        BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
+        BitConverter.GetBytes(54 + 12).CopyTo(bmp, 10);
+        BitConverter.GetBytes(40).CopyTo(bmp, 14);
+        BitConverter.GetBytes(3).CopyTo(bmp, 18);
+        BitConverter.GetBytes(2).CopyTo(bmp, 22);
+        BitConverter.GetBytes((ushort)1).CopyTo(bmp, 26);
+        BitConverter.GetBytes((ushort)4).CopyTo(bmp, 28);
+        BitConverter.GetBytes(3).CopyTo(bmp, 46);                     // drei Farben
+        byte[] palette = [0, 0, 255, 0, 0, 255, 0, 0, 255, 0, 0, 0];  // BGR0: Rot, Grün, Blau
+        palette.CopyTo(bmp, 54);
+        bmp[66] = 0x01; bmp[67] = 0x20;                               // Zeile 1: 0, 1, 2
+        bmp[70] = 0x21; bmp[71] = 0x00;                               // Zeile 2: 2, 1, 0
+        return bmp;
+    }
+
+    [Fact]
+    public void Palettenbilder_werden_zu_24_Bit_und_fehlende_Bilder_gemeldet()
+    {
+        var bmp = NorbeVio.Druck.BildDaten.FuerPdf(PalettenBmp());
+        Assert.Equal(24, BitConverter.ToUInt16(bmp, 28));
+        // Zeilen auf 4 Byte aufgefüllt: 3 × 3 Byte → 12 Byte je Zeile.
+        Assert.Equal<byte>([0, 0, 255, 0, 255, 0, 255, 0, 0], bmp[54..63]);
+        Assert.Equal<byte>([255, 0, 0, 0, 255, 0, 0, 0, 255], bmp[66..75]);
+
+        var bericht = FrxBericht.Lesen(FrxDatei.Schreiben(
+        [
+            new(9, 1, "", 0, Hoehe: 10000),
+            new(17, 0, "", 0, 0, 5000, 5000, Name: "logo", Offset: 2),
+            new(17, 0, "", 0, 6000, 5000, 5000, Name: "fehlt", Offset: 2),
+        ]), null!, "Bilder");
+        var datei = Path.Combine(DruckDaten.Ordner(), "bilder.pdf");
+        using (var dok = new PdfSharp.Pdf.PdfDocument())
+        {
+            var hinweise = FrxDruck.Drucken(bericht, new BelegFrxDaten(DruckDaten.Rechnung(), FrxDatei.Nachschlag()), dok,
+                name => name == "logo" ? PalettenBmp() : null);
+            Assert.Equal(["Bilder: Bild „fehlt“ nicht vorhanden"], hinweise);
+            dok.Save(datei);
+        }
+        using var pdf = UglyToad.PdfPig.PdfDocument.Open(datei);
+        Assert.Single(pdf.GetPage(1).GetImages());
+    }
+}
