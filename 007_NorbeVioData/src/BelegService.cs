@@ -638,6 +638,8 @@ public class BelegService
 	{
 		var abschlag = Umwandeln(quelle, Belegart.Abschlagsrechnung);
 		abschlag.AbschlagNr = abschlagNr;
+		// Die Beträge kommen aus dem rabattierten Netto der Quelle; ein Belegrabatt darauf zöge ihn zweimal ab.
+		abschlag.Rabatt1Proz = null;
 		// The percentage is stored rounded to a whole number, while the item text shows up to two
 		// decimals.
 		abschlag.AbschlagProz = prozent == null ? null : (int)Math.Round(prozent.Value);

@@ -149,7 +149,7 @@ public class BelegTests : IDisposable
             kunde = await Testdaten.KundeAsync(db);
         var auftrag = BelegService.Neu(Belegart.Auftrag, kunde);
         auftrag.BelegNr = 300;
-        auftrag.Rabatt1Proz = null;
+        auftrag.Rabatt1Proz = 3m;
         auftrag.Positionen = [Testdaten.Zeile(1, "A1", 10m, 100m)];
         await SpeichernAsync(auftrag);
 
@@ -159,7 +159,7 @@ public class BelegTests : IDisposable
         var zweiter = BelegService.AbschlagPauschal(auftrag, 20m, null, 2);
         zweiter.BelegNr = 1002;
         await SpeichernAsync(zweiter, auftrag.Id);
-        Assert.Equal(300m, erster.SummeNetto);
+        Assert.Equal(291m, erster.SummeNetto);   // 30 % von 970 netto, der Rabatt nur einmal
 
         await using var db2 = daten.Oeffnen();
         var dienst = new BelegService(db2);
