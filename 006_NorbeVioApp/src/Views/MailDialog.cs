@@ -1,3 +1,4 @@
+using System.Windows;
 using System.IO;
 using System.Windows.Input;
 using Microsoft.Win32;

@@ -1,3 +1,6 @@
+using System.Windows;
+using System.Windows.Controls;
+
 namespace NorbeVio.App.Views;
 
 /// <summary>Doppelte Bestätigung zum Entfernen eines Mandanten: bewusste Wahl plus Name zur Bestätigung.</summary>

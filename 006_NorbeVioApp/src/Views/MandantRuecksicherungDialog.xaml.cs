@@ -1,3 +1,5 @@
+using System.Windows;
+using System.Windows.Controls;
 using NorbeVio.Data;
 
 namespace NorbeVio.App.Views;

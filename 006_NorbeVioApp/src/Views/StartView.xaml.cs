@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 using NorbeVio.App.ViewModels;
 
 namespace NorbeVio.App.Views;
