@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Input;
 using NorbeVio.App.ViewModels;
 
 namespace NorbeVio.App.Views;
@@ -65,6 +66,28 @@ public partial class BelegView : UserControl
     {
         if (Vm is { } vm && sender is FrameworkElement { DataContext: PositionViewModel zeile })
             vm.ArtikelInPositionUebernehmen(zeile, e.Artikel);
+    }
+
+    /// <summary>„T“ im Nummernfeld macht aus der Position eine Textzeile.</summary>
+    private void ArtikelTextzeile(object sender, RoutedEventArgs e)
+    {
+        if (Vm is { } vm && sender is FrameworkElement { DataContext: PositionViewModel zeile })
+            vm.ZurTextzeile(zeile);
+    }
+
+    /// <summary>Strg+C, Strg+X und Strg+V kopieren, schneiden aus und fügen Positionen ein – solange keine Zelle bearbeitet wird.</summary>
+    private void PositionenTaste(object sender, KeyEventArgs e)
+    {
+        if (Vm is not { } vm || Keyboard.Modifiers != ModifierKeys.Control || e.OriginalSource is TextBox) return;
+        var gewaehlt = PositionenListe.SelectedItems.OfType<PositionViewModel>().ToList();
+        switch (e.Key)
+        {
+            case Key.C: vm.PositionenKopieren(gewaehlt); break;
+            case Key.X: vm.PositionenAusschneiden(gewaehlt); break;
+            case Key.V when BelegViewModel.PositionenInZwischenablage(): vm.PositionenEinfuegen(); break;
+            default: return;
+        }
+        e.Handled = true;
     }
 
     /// <summary>Auf die Anhangliste gezogene Dateien werden angehängt.</summary>
