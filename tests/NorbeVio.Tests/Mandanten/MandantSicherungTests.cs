@@ -1,11 +1,12 @@
 using System.IO.Compression;
 using System.Text.Json.Nodes;
-using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using NorbeVio.Data;
 using NorbeVio.Domain;
+using NorbeVio.SqliteDatenbank;
 
 namespace NorbeVio.Tests.Mandanten;
 
@@ -14,12 +15,25 @@ public sealed class MandantSicherungTests : IDisposable
     private readonly string _datei = Path.Combine(Path.GetTempPath(), $"mandant-{Guid.NewGuid():N}{MandantSicherung.Endung}");
     private readonly MandantEintrag _mandant = new() { Nr = 3, Name = "Müller & Söhne", Datenbank = "RENDABEX-Faktura2-03-Müller-Söhne" };
 
-    public void Dispose() => File.Delete(_datei);
+    private readonly List<FakturaSqlite> _datenbanken = [];
 
-    /// <summary>Mandanten-Datenbank auf dem SQLite-Ersatz, auf dem Stand aller Migrationen dieses Programms.</summary>
-    private static FakturaDbContext Mandant()
+    public void Dispose()
     {
-        var db = TestDatenbank.Faktura();
+        File.Delete(_datei);
+        _datenbanken.ForEach(d => d.Dispose());
+    }
+
+    /// <summary>
+    /// Mandanten-Datenbank auf dem SQLite-Ersatz, als sei sie mit allen Migrationen dieses Programms angelegt.
+    /// Das SQLite-Modell weicht stets vom Modellstand der (SQL-Server-)Migrationen ab; die Warnung dazu
+    /// würde das Migrieren auf den schon erreichten Stand abbrechen.
+    /// </summary>
+    private FakturaDbContext Mandant()
+    {
+        var sqlite = new FakturaSqlite();
+        _datenbanken.Add(sqlite);
+        var db = new FakturaDbContext(new DbContextOptionsBuilder<FakturaDbContext>(sqlite.Optionen)
+            .ConfigureWarnings(w => w.Ignore(RelationalEventId.PendingModelChangesWarning)).Options);
         var historie = db.GetService<IHistoryRepository>();
         db.Database.ExecuteSqlRaw(historie.GetCreateIfNotExistsScript());
         foreach (var m in db.Database.GetMigrations())
@@ -27,7 +41,7 @@ public sealed class MandantSicherungTests : IDisposable
         return db;
     }
 
-    private static FakturaDbContext MandantMitBelegen()
+    private FakturaDbContext MandantMitBelegen()
     {
         var db = Mandant();
         db.Adressen.Add(new Adresse { AdrNr = 10001, Name1 = "Bauhof Süd GmbH" });
