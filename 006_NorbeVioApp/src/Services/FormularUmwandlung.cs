@@ -54,9 +54,8 @@ public static class FormularUmwandlung
             // Je Belegart ist nur ein Formular aktiv – das umgewandelte.
             await db.Formularvorlagen.Where(v => v.Belegart == art)
                 .ExecuteUpdateAsync(s => s.SetProperty(v => v.Aktiv, false));
-            var vorlage = await db.Formularvorlagen.FirstOrDefaultAsync(v => v.Name == text);
+            var vorlage = await db.Formularvorlagen.FirstOrDefaultAsync(v => v.Belegart == art && v.Name == text);
             if (vorlage is null) db.Formularvorlagen.Add(vorlage = new Formularvorlage { Belegart = art, Name = text });
-            vorlage.Belegart = art;
             vorlage.Inhalt = ergebnis.Vorlage.Speichern();
             vorlage.Aktiv = true;
             vorlage.Herkunft = "umgewandelt aus " + string.Join(", ", namen);
