@@ -178,7 +178,7 @@ public partial class BelegViewModel : SeiteViewModel
     /// <summary>Die PDF-Datei der AGB aus dem Firmenstamm, wenn sie für diese Belegart gilt und vorhanden ist.</summary>
     private static string? AgbDatei(Firma firma, Beleg beleg)
     {
-        // Delivery notes and purchase orders never carry AGB.
+        // Delivery notes and purchase credit notes never carry AGB.
         if (string.IsNullOrWhiteSpace(firma.AgbPfad) || beleg.Belegart is Belegart.Lieferschein or Belegart.GutschriftEinkauf)
             return null;
         if (File.Exists(firma.AgbPfad)) return firma.AgbPfad;
