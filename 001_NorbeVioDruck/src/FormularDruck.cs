@@ -8,7 +8,7 @@ namespace NorbeVio.Druck;
 /// Druckvorlage mit ihren Exemplaren, dazu Nachschlagdaten, Formularbilder und Briefpapier.
 /// <see cref="Hinweise"/> sammelt je Drucklauf, was beim Drucken übersprungen wurde.
 /// </summary>
-public sealed record FormularDruck(
+public sealed class FormularDruck(
     IReadOnlyList<(FrxBericht Bericht, int Anzahl)> formulare,
     FrxNachschlag nachschlag,
     Func<string, byte[]?> bild)
@@ -17,7 +17,7 @@ public sealed record FormularDruck(
     public IReadOnlyList<(FrxBericht Bericht, int Anzahl)> Formulare { get; } = formulare;
     public FrxNachschlag Nachschlag { get; } = nachschlag;
     /// <summary>Formularbild nach Name; null, wenn es keines gibt.</summary>
-    public Func<string, byte[]?> Bild { get; init; } = bild;
+    public Func<string, byte[]?> Bild { get; } = bild;
 
     /// <summary>Druckvorlage statt der FoxPro-Formulare.</summary>
     public Vorlage? Vorlage { get; init; }

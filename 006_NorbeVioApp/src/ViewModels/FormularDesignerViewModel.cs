@@ -1031,8 +1031,12 @@ public partial class FormularDesignerViewModel : SeiteViewModel
             exemplare.Add((Druck.Vorlagen.Exemplar.Kopie, (int)_info.AnzahlKopie));
         }
         var fehler = await FormularVorschau.ZeigenAsync(_main.Sitzung, _main.Lizenz.IstDemo, _info.Belegart, null, name,
-            async (db, beleg, firma, zv) => await Formulardruck.VorlageDruckAsync(db, beleg, firma, zv, stand, name: name, exemplare: exemplare, alsPdf: AnsichtPdf) with
-            { Bild = n => bilder.GetValueOrDefault(n.Trim()) });
+            async (db, beleg, firma, zv) =>
+            {
+                var d = await Formulardruck.VorlageDruckAsync(db, beleg, firma, zv, stand, name: name, exemplare: exemplare, alsPdf: AnsichtPdf);
+                return new Druck.FormularDruck(d.Formulare, d.Nachschlag, n => bilder.GetValueOrDefault(n.Trim()))
+                    { Vorlage = d.Vorlage, VorlageName = d.VorlageName, Exemplare = d.Exemplare, AlsPdf = d.AlsPdf, Briefpapier = d.Briefpapier };
+            });
         if (fehler != null)
         {
             Hinweis = fehler;
