@@ -59,25 +59,32 @@ public static class FormularUmwandlung
             vorlage.Inhalt = ergebnis.Vorlage.Speichern();
             vorlage.Aktiv = true;
             vorlage.Herkunft = "umgewandelt aus " + string.Join(", ", namen);
-            vorlage.AnzahlOriginal = Anzahl(standard[0].Exemplare);
-            vorlage.AnzahlKopie = Anzahl(standard.Skip(1).Take(1).Sum(z => z.Exemplare));
+            (vorlage.AnzahlOriginal, vorlage.AnzahlKopie) = Anzahlen(standard);
             vorlage.GeaendertAm = DateTime.Now;
             formulare++;
 
-            // Kundenzuordnungen: ihre Anzahl Original (erstes Formular) und Kopie (zweites).
+            // Kundenzuordnungen: ihre Anzahl Original und Kopie wie beim Standard.
             foreach (var g in zuordnungen.Where(z => z.Belegart == art && z.AdrNr != null).GroupBy(z => z.AdrNr!.Value))
             {
                 var zeilen = g.ToList();
                 var k = await db.FormularKunden.FirstOrDefaultAsync(x => x.Belegart == art && x.AdrNr == g.Key);
                 if (k is null) db.FormularKunden.Add(k = new FormularKunde { Belegart = art, AdrNr = g.Key });
-                k.AnzahlOriginal = Anzahl(zeilen[0].Exemplare);
-                k.AnzahlKopie = Anzahl(zeilen.Skip(1).Take(1).Sum(z => z.Exemplare));
+                (k.AnzahlOriginal, k.AnzahlKopie) = Anzahlen(zeilen);
                 kunden.Add(g.Key);
             }
             await db.SaveChangesAsync();
         }
         return new FormularUmwandlungErgebnis(formulare, kunden.Count, hinweise);
     }
+
+    /// <summary>
+    /// Original und Kopie aus der Zuordnung: mit zwei Formularen je ihre Exemplare, mit einem
+    /// Formular ist das erste Exemplar das Original und jedes weitere eine Kopie.
+    /// </summary>
+    private static (byte Original, byte Kopie) Anzahlen(IReadOnlyList<FormularZuordnung> zeilen) =>
+        zeilen.Count > 1
+            ? (Anzahl(zeilen[0].Exemplare), Anzahl(zeilen[1].Exemplare))
+            : (Anzahl(Math.Min(1, (int)zeilen[0].Exemplare)), Anzahl(zeilen[0].Exemplare - 1));
 
     private static byte Anzahl(int n) => (byte)Math.Clamp(n, 0, 9);
 }
