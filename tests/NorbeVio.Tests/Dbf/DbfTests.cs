@@ -13,25 +13,8 @@ public class DbfTests
         (string Name, char Typ, int Laenge, int Dez)[] felder =
             [("NR", 'N', 5, 0), ("NAME", 'C', 10, 0), ("DATUM", 'D', 8, 0), ("AKTIV", 'L', 1, 0), ("BETRAG", 'Y', 8, 4), ("NOTIZ", 'M', 4, 0)];
         int satzLaenge = 1 + felder.Sum(f => f.Laenge);
-        int kopfLaenge = 32 + 32 * felder.Length + 1;
         var dbf = new MemoryStream();
-        var kopf = new byte[32];
-        kopf[0] = 0x30;
-        BinaryPrimitives.WriteInt32LittleEndian(kopf.AsSpan(4), saetze.Length);
-        BinaryPrimitives.WriteUInt16LittleEndian(kopf.AsSpan(8), (ushort)kopfLaenge);
-        BinaryPrimitives.WriteUInt16LittleEndian(kopf.AsSpan(10), (ushort)satzLaenge);
-        kopf[29] = 0x03;
-        dbf.Write(kopf);
-        foreach (var f in felder)
-        {
-            var d = new byte[32];
-            Encoding.ASCII.GetBytes(f.Name).CopyTo(d, 0);
-            d[11] = (byte)f.Typ;
-            d[16] = (byte)f.Laenge;
-            d[17] = (byte)f.Dez;
-            dbf.Write(d);
-        }
-        dbf.WriteByte(0x0D);
+        KopfSchreiben(dbf, 0x30, felder, saetze.Length);
 
         var memo = new MemoryStream();
         memo.Write(new byte[8] { 0, 0, 0, 0, 0, 0, 0, 64 });
@@ -59,6 +42,28 @@ public class DbfTests
             dbf.Write(satz);
         }
         return (dbf.ToArray(), memo.ToArray());
+    }
+
+    /// <summary>Kopf einer .dbf-Tabelle: 32 Bytes Tabellenkopf, je Feld 32 Bytes, Abschluss 0x0D.</summary>
+    internal static void KopfSchreiben(Stream dbf, byte version, IReadOnlyList<(string Name, char Typ, int Laenge, int Dez)> felder, int anzahl)
+    {
+        var kopf = new byte[32];
+        kopf[0] = version;
+        BinaryPrimitives.WriteInt32LittleEndian(kopf.AsSpan(4), anzahl);
+        BinaryPrimitives.WriteUInt16LittleEndian(kopf.AsSpan(8), (ushort)(32 + 32 * felder.Count + 1));
+        BinaryPrimitives.WriteUInt16LittleEndian(kopf.AsSpan(10), (ushort)(1 + felder.Sum(f => f.Laenge)));
+        kopf[29] = 0x03;
+        dbf.Write(kopf);
+        foreach (var f in felder)
+        {
+            var d = new byte[32];
+            Encoding.ASCII.GetBytes(f.Name).CopyTo(d, 0);
+            d[11] = (byte)f.Typ;
+            d[16] = (byte)f.Laenge;
+            d[17] = (byte)f.Dez;
+            dbf.Write(d);
+        }
+        dbf.WriteByte(0x0D);
     }
 
     [Fact]

@@ -29,25 +29,8 @@ internal static class FrxDatei
 
     public static byte[] Schreiben(IReadOnlyList<Objekt> objekte)
     {
-        int satzLaenge = 1 + Felder.Sum(f => f.Laenge);
-        int kopfLaenge = 32 + 32 * Felder.Length + 1;
         var ms = new MemoryStream();
-        var kopf = new byte[32];
-        kopf[0] = 0x03;
-        BinaryPrimitives.WriteInt32LittleEndian(kopf.AsSpan(4), objekte.Count);
-        BinaryPrimitives.WriteUInt16LittleEndian(kopf.AsSpan(8), (ushort)kopfLaenge);
-        BinaryPrimitives.WriteUInt16LittleEndian(kopf.AsSpan(10), (ushort)satzLaenge);
-        ms.Write(kopf);
-        foreach (var (name, typ, laenge, dezimalen) in Felder)
-        {
-            var feld = new byte[32];
-            Encoding.ASCII.GetBytes(name).CopyTo(feld, 0);
-            feld[11] = (byte)typ;
-            feld[16] = (byte)laenge;
-            feld[17] = (byte)dezimalen;
-            ms.Write(feld);
-        }
-        ms.WriteByte(0x0D);
+        Dbf.DbfTests.KopfSchreiben(ms, 0x03, Felder, objekte.Count);
         foreach (var o in objekte)
         {
             var werte = new Dictionary<string, object>
