@@ -3,10 +3,15 @@
 // columns as SQL Server does — a new value on every insert and on every update of the row.
 // Text columns compare without regard to case (COLLATE NOCASE), like SQL Server's default
 // collation that the program's queries rely on.
-// Only for tests and helpers; the program keeps UseSqlServer, and T-SQL that the program sends
-// (OUTPUT, TOP, ISNULL, SqlCommand) is not run on SQLite.
+// The program's UPDATE … OUTPUT statements (Beleg numbers, stock bookings) run through
+// TSqlUpdateOutput as SQL Server would run them.
+// Only for tests and helpers; the program keeps UseSqlServer, and other T-SQL that the program
+// sends (TOP, SqlCommand) is not run on SQLite.
+using System.Data.Common;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using NorbeVio.Data;
@@ -56,6 +61,7 @@ public abstract class SqliteDatenbank<T> : IDisposable where T : DbContext
         Verbindung.Open();
         Optionen = new DbContextOptionsBuilder<T>()
             .UseSqlite(Verbindung)
+            .AddInterceptors(new TSqlUpdateOutput())
             .ReplaceService<IModelCustomizer, RowversionAnpassung>()
             .Options;
 
@@ -102,5 +108,46 @@ internal sealed class RowversionAnpassung : RelationalModelCustomizer
                 modelBuilder.Entity(e.Name).Property(p.Name).HasDefaultValueSql("randomblob(8)");
                 modelBuilder.Entity(e.Name).ToTable(t => t.HasTrigger($"{e.GetTableName()}_{p.GetColumnName()}"));
             }
+    }
+}
+
+/// <summary>
+/// Führt <c>UPDATE t SET … OUTPUT liste WHERE …</c> auf SQLite aus wie SQL Server: die Werte der Liste werden
+/// von den getroffenen Zeilen gelesen, vor dem UPDATE für <c>deleted.</c>, danach für <c>inserted.</c>,
+/// mit denselben Parametern, und kommen als Ergebnis des Befehls zurück; <c>ISNULL</c> wird <c>IFNULL</c>.
+/// </summary>
+internal sealed partial class TSqlUpdateOutput : DbCommandInterceptor
+{
+    [GeneratedRegex(@"^\s*UPDATE\s+(?<tabelle>\w+)\s+SET\s+(?<set>.+?)\s+OUTPUT\s+(?<liste>.+?)\s+WHERE\s+(?<where>.+?)\s*$",
+                    RegexOptions.Singleline | RegexOptions.IgnoreCase)]
+    private static partial Regex UpdateOutput();
+
+    public override InterceptionResult<DbDataReader> ReaderExecuting(DbCommand command, CommandEventData eventData,
+                                                                     InterceptionResult<DbDataReader> result)
+    {
+        Umschreiben(command);
+        return result;
+    }
+
+    public override ValueTask<InterceptionResult<DbDataReader>> ReaderExecutingAsync(DbCommand command, CommandEventData eventData,
+                                                                                    InterceptionResult<DbDataReader> result,
+                                                                                    CancellationToken cancellationToken = default)
+    {
+        Umschreiben(command);
+        return ValueTask.FromResult(result);
+    }
+
+    // Ein Befehl aus mehreren Anweisungen: die Ausgabe landet in einer temporären Tabelle, die letzte Anweisung liest sie.
+    private static void Umschreiben(DbCommand command)
+    {
+        var m = UpdateOutput().Match(command.CommandText.Replace("ISNULL(", "IFNULL(", StringComparison.OrdinalIgnoreCase));
+        if (!m.Success) return;
+        var liste   = m.Groups["liste"].Value;
+        var vorher  = liste.Contains("deleted.", StringComparison.OrdinalIgnoreCase);
+        var lesen   = $"CREATE TEMP TABLE update_output AS SELECT {Regex.Replace(liste, @"\b(deleted|inserted)\.", "", RegexOptions.IgnoreCase)} " +
+                      $"FROM {m.Groups["tabelle"].Value} WHERE {m.Groups["where"].Value};";
+        var update  = $"UPDATE {m.Groups["tabelle"].Value} SET {m.Groups["set"].Value} WHERE {m.Groups["where"].Value};";
+        command.CommandText = "DROP TABLE IF EXISTS temp.update_output;" + (vorher ? lesen + update : update + lesen) +
+                              "SELECT * FROM temp.update_output;";
     }
 }

@@ -109,6 +109,23 @@ public class BelegTests : IDisposable
     }
 
     [Fact]
+    public async Task NeueRechnung_NimmtDieNaechsteNummerDesKreises()
+    {
+        // ohne Nummernkreis: nach der höchsten Nummer von Rechnung und Abschlagsrechnung zusammen
+        await SpeichernAsync(new Beleg { Belegart = Belegart.Rechnung, BelegNr = 3, Name1 = "A" });
+        await SpeichernAsync(new Beleg { Belegart = Belegart.Abschlagsrechnung, BelegNr = 5, Name1 = "B" });
+        var erste = await SpeichernAsync(new Beleg { Belegart = Belegart.Rechnung, Name1 = "C" });
+        Assert.Equal(6, erste.BelegNr);
+
+        // eine von Hand vergebene Nummer wird übersprungen
+        await SpeichernAsync(new Beleg { Belegart = Belegart.Rechnung, BelegNr = 7, Name1 = "D" });
+        var zweite = await SpeichernAsync(new Beleg { Belegart = Belegart.Abschlagsrechnung, Name1 = "E" });
+        Assert.Equal(8, zweite.BelegNr);
+        await using var db = daten.Oeffnen();
+        Assert.Equal(9, (await db.Nummernkreise.SingleAsync()).NaechsteNr);
+    }
+
+    [Fact]
     public async Task Sammelrechnung_AusZweiLieferscheinen()
     {
         Adresse kunde;

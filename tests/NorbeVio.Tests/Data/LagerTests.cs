@@ -73,6 +73,44 @@ public class LagerTests : IDisposable
         Assert.Null(await AuftragsbestandAsync("SCHR"));
     }
 
+    [Fact]
+    public async Task Lieferschein_BuchtSeineArtikelAusDemBestand()
+    {
+        await using (var db = daten.Oeffnen())
+        {
+            db.Firma.Add(new Firma { Name = "Beispiel GmbH", Lagerverwaltung = true, LagerverwaltungAb = DateTime.Today.AddDays(-1) });
+            (await db.Artikel.SingleAsync(a => a.ArtNr == "SCHR")).Lagerbestand = 10m;
+            await db.SaveChangesAsync();
+        }
+
+        var ls = new Beleg { Belegart = Belegart.Lieferschein, BelegNr = 1, Name1 = "Müller",
+            Positionen = [Testdaten.Zeile(1, "SET1", 2m, 30m), Testdaten.Zeile(2, "SCHR", 1m, 1m)] };
+        await using (var db = daten.Oeffnen())
+            await new BelegService(db).SpeichernAsync(ls);
+
+        await using var pruefen = daten.Oeffnen();
+        Assert.Equal(5m, (await pruefen.Artikel.SingleAsync(a => a.ArtNr == "SCHR")).Lagerbestand);
+        var bewegung = await pruefen.Lagerbewegungen.SingleAsync();
+        Assert.Equal(("SCHR", -5m, 5m, ls.Id), (bewegung.ArtNr, bewegung.Menge, bewegung.Bestand, bewegung.BelegId));
+    }
+
+    [Fact]
+    public async Task Korrektur_UndInventur()
+    {
+        await using (var db = daten.Oeffnen())
+            Assert.Equal(10m, await new Lagerbuchung(db).KorrekturBuchenAsync("SCHR", 10m, "Anfangsbestand"));
+
+        var tag = new DateTime(2026, 12, 31);
+        await using (var db = daten.Oeffnen())
+            await new Lagerbuchung(db).InventurBuchenAsync([("SCHR", 8m)], tag);
+
+        await using var pruefen = daten.Oeffnen();
+        var artikel = await pruefen.Artikel.SingleAsync(a => a.ArtNr == "SCHR");
+        Assert.Equal((8m, 8m, tag), (artikel.Lagerbestand, artikel.InventurBestand, artikel.InventurDatum));
+        var inventur = await pruefen.Lagerbewegungen.SingleAsync(l => l.Art == LagerbewegungArt.Inventur);
+        Assert.Equal((-2m, 8m), (inventur.Menge, inventur.Bestand));
+    }
+
     private async Task<decimal?> AuftragsbestandAsync(string artNr)
     {
         await using var db = daten.Oeffnen();
