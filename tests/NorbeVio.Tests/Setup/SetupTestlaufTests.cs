@@ -1,24 +1,25 @@
 using System.Diagnostics;
+using System.Reflection;
 
 namespace NorbeVio.Tests.Setup;
 
 /// <summary>
 /// Setup.exe (net48) läuft unter Mono: Testlauf-Installation ohne Datenbankschritt in einen
-/// Ordner, den der Test anlegt. Setup.exe baut der Test-Build mit (ProjectReference ohne
-/// Assembly-Verweis) nach 003_NorbeVioSetup/bin/&lt;Konfiguration&gt;/net48/Setup.exe.
+/// Ordner, den der Test anlegt. Setup.exe und NorbeVio.dll baut der Test-Build mit (ProjectReference ohne
+/// Assembly-Verweis) nach 003_NorbeVioSetup/bin/&lt;Konfiguration&gt;/net48/Setup.exe bzw. 006_NorbeVioApp/bin/….
 /// </summary>
 public class SetupTestlaufTests
 {
-    private static string SetupExe()
+    private static string Gebaut(string teil, string tfm, string datei)
     {
         var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "003_NorbeVioSetup")))
+        while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, teil)))
             dir = dir.Parent;
         Assert.NotNull(dir);
         var exe = new[] { "Debug", "Release" }
-            .Select(k => new FileInfo(Path.Combine(dir!.FullName, "003_NorbeVioSetup", "bin", k, "net48", "Setup.exe")))
+            .Select(k => new FileInfo(Path.Combine(dir!.FullName, teil, "bin", k, tfm, datei)))
             .Where(f => f.Exists).OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault();
-        Assert.True(exe != null, "Setup.exe fehlt: zuerst dotnet build 003_NorbeVioSetup/NorbeVio.Setup.csproj");
+        Assert.True(exe != null, datei + " fehlt: zuerst dotnet build " + teil);
         return exe!.FullName;
     }
 
@@ -32,7 +33,9 @@ public class SetupTestlaufTests
             var setup = Path.Combine(basis, "setup");
             Directory.CreateDirectory(Path.Combine(setup, "Programm", "de"));
             Directory.CreateDirectory(Path.Combine(setup, "Sql"));
-            File.Copy(SetupExe(), Path.Combine(setup, "Setup.exe"));
+            var setupExe = Gebaut("003_NorbeVioSetup", "net48", "Setup.exe");
+            File.Copy(setupExe, Path.Combine(setup, "Setup.exe"));
+            File.Copy(Gebaut("006_NorbeVioApp", "net10.0-windows10.0.19041.0", "NorbeVio.dll"), Path.Combine(setup, "Programm", "NorbeVio.dll"));
             File.WriteAllText(Path.Combine(setup, "Programm", "NorbeVio.exe"), "Programm");
             File.WriteAllText(Path.Combine(setup, "Programm", "de", "NorbeVio.resources.dll"), "Ressourcen");
             File.WriteAllText(Path.Combine(setup, "Programm", "appsettings.json"), "{ \"Zentrale\": \"\" }");
@@ -56,6 +59,7 @@ public class SetupTestlaufTests
 
             Assert.Equal("Programm", File.ReadAllText(Path.Combine(inst, "NorbeVio.exe")));
             Assert.True(File.Exists(Path.Combine(inst, "de", "NorbeVio.resources.dll")));
+            Assert.Equal(AssemblyName.GetAssemblyName(setupExe).Version, AssemblyName.GetAssemblyName(Path.Combine(inst, "NorbeVio.dll")).Version);
             Assert.True(Directory.Exists(Path.Combine(daten, "PDF")));
             Assert.True(Directory.Exists(Path.Combine(daten, "E-Rechnung")));
             Assert.Contains("\"Zentrale\": \"Server=localhost,1;Database=NorbeVio-Mandanten;Trusted_Connection=True",
