@@ -414,7 +414,7 @@ public partial class BelegViewModel : SeiteViewModel
     public IReadOnlyList<Auswahl<Belegstatus>> Statusliste { get; } =
         [.. Enum.GetValues<Belegstatus>().Select(s => new Auswahl<Belegstatus>(s, s.Bezeichnung()))];
 
-    public IReadOnlyList<byte> Preislisten { get; } = [0x31, 0x32, 0x33];
+    public IReadOnlyList<byte> Preislisten { get; } = [1, 2, 3];
 
     public IReadOnlyList<Auswahl<Steuerfall>> Steuerfaelle { get; } = Texte.Liste<Steuerfall>(Texte.Steuerfall);
 

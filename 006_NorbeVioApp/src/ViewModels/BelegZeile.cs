@@ -65,7 +65,7 @@ public record BelegZeile(
                 .Select(b => new BelegZeile(
                     b.Id, b.Belegart, b.BelegNr, b.Belegdatum,
                     b.Name1 ?? "", b.Ort ?? "", b.Kundenreferenz ?? "",
-                    b.SummeNetto, b.SummeBrutto, 0m,
+                    b.SummeNetto, b.SummeBrutto - b.AbschlaegeBrutto, 0m,
                     b.Waehrung != null ? b.Waehrung.Kurz ?? "EUR" : "EUR", b.Gedruckt, b.Erledigt))
                 .ToListAsync();
             // Indexing by id overwrites rather than throws if an id comes back twice.
