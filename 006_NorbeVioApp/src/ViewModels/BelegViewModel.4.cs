@@ -169,8 +169,8 @@ public partial class BelegViewModel : SeiteViewModel
 
     // -------------------------------------------------------------------------------- Abschläge
 
-    /// <summary>Die abgezogenen Abschlagsrechnungen (nur Schlussrechnung).</summary>
-    public IReadOnlyList<BelegAbschlagAbzug> Abzuege => Beleg.Abzuege;
+    /// <summary>Die abgezogenen Abschlagsrechnungen (nur Schlussrechnung); eine neue Liste, damit die Tabelle nach dem Entfernen neu zeichnet.</summary>
+    public IReadOnlyList<BelegAbschlagAbzug> Abzuege => [.. Beleg.Abzuege];
     public bool IstSchlussrechnung => Beleg.IstSchlussrechnung;
 
     /// <summary>Restbetrag: Summe brutto minus abgezogene Abschläge.</summary>
