@@ -25,6 +25,16 @@ public partial class MainWindow : Window
         // Ohne diesen Hinweis ginge eine halb ausgefuellte Rechnung unbemerkt verloren.
         Closing += (_, e) => e.Cancel = vm.AktuelleSeite is { } s && !s.DarfVerlassen();
 
+        // Ein Mandantenwechsel ersetzt die Seite: wie bei der Navigation fragt sie zuerst, bei Nein bleibt
+        // der alte Mandant gewaehlt. Der zurueckgesetzte ist wieder Sitzung.Mandant und fragt nicht erneut.
+        MandantWahl.SelectionChanged += (_, _) =>
+        {
+            if (MandantWahl.SelectedItem is null || Equals(MandantWahl.SelectedItem, vm.Sitzung.Mandant)) return;
+            var bindung = MandantWahl.GetBindingExpression(ComboBox.SelectedItemProperty);
+            if (vm.AktuelleSeite is { } s && !s.DarfVerlassen()) Dispatcher.BeginInvoke(() => bindung.UpdateTarget());
+            else bindung.UpdateSource();
+        };
+
         // Die Titelleiste traegt ihre Knoepfe selbst; das Symbol der Maximieren-Taste
         // folgt dem Fensterzustand.
         StateChanged += (_, _) => MaxKnopf.Content = WindowState == System.Windows.WindowState.Maximized ? "🗗" : "🗖";
