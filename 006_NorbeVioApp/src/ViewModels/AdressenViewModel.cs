@@ -275,8 +275,13 @@ public partial class AdressenViewModel : SeiteViewModel
             a.RowVer = await dienst.LieferadressenSpeichernAsync(a.AdrNr, Lieferadressen);
             a.StdLieferAdrNr = Lieferadressen.FirstOrDefault(l => l.IstStandard)?.Id;
             Ansicht.Refresh();
-            _geladen = Stand();
             OnPropertyChanged(nameof(Titelzeile));
+            // Der Dienst speichert über eigene Kopien; erst neu gelesen tragen die Zeilen ihre neue RowVer.
+            AnsprechpartnerListe.Clear();
+            Lieferadressen.Clear();
+            Belege.Clear();
+            _geladen = "";
+            await DetailsLadenAsync(a);
         }
         catch (DbUpdateConcurrencyException)
         {

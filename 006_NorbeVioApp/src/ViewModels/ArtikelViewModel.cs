@@ -33,7 +33,7 @@ public partial class ArtikelViewModel : SeiteViewModel
 
     [NotifyCanExecuteChangedFor(nameof(SpeichernCommand), nameof(LoeschenCommand), nameof(SetZeileNeuCommand),
         nameof(LagerBuchenCommand), nameof(BildEinfuegenCommand))]
-    [NotifyPropertyChangedFor(nameof(Titelzeile), nameof(ErstelltText), nameof(GeaendertText))]
+    [NotifyPropertyChangedFor(nameof(Titelzeile), nameof(ErstelltText), nameof(GeaendertText), nameof(IstGespeichert))]
     [ObservableProperty] private Artikel? _auswahl;
 
     public ICollectionView Ansicht { get; private set; } = null!;
@@ -319,6 +319,9 @@ public partial class ArtikelViewModel : SeiteViewModel
 
     public string Titelzeile => Auswahl is { } a
         ? (IstNeu(a) ? "Neuer Artikel" : "Artikel " + a.ArtNr + " – " + a.Text1) : "";
+
+    /// <summary>Gespeicherter Artikel: die Artikelnummer ist sein Schlüssel und bleibt fest.</summary>
+    public bool IstGespeichert => Auswahl is { } a && !IstNeu(a);
 
     public string ErstelltText => Protokolltext(Auswahl?.ErstelltAm, Auswahl?.ErstelltVon);
     public string GeaendertText => Protokolltext(Auswahl?.GeaendertAm, Auswahl?.GeaendertVon);
@@ -715,7 +718,7 @@ public partial class ArtikelViewModel : SeiteViewModel
             Ansicht.Refresh();
             // The new baseline makes the saved state count as unchanged.
             _geladen = Stand();
-            OnPropertyChanged(nameof(Titelzeile));
+            OnPropertyChanged(nameof(Titelzeile)); OnPropertyChanged(nameof(IstGespeichert));
             OnPropertyChanged(nameof(ErstelltText)); OnPropertyChanged(nameof(GeaendertText));
         }
         catch (DbUpdateConcurrencyException)

@@ -46,8 +46,8 @@ public partial class ArtikelView : UserControl
 
     private void EkGeaendert(object sender, TextChangedEventArgs e)
     {
-        // The EK box is bound OneWay, so edits only reach the view model through this handler. A
-        // new selection also fires it with the formatted value.
+        // The binding writes the EK to the article on leaving the box; this handler updates the price
+        // rows while typing. A new selection also fires it with the formatted value.
         if (DataContext is not ArtikelViewModel vm)
             return;
         var gelesen = decimal.TryParse(((TextBox)sender).Text, System.Globalization.NumberStyles.Number,
