@@ -44,8 +44,8 @@ public static class MandantSicherung
         try
         {
             var tabellen = new List<SicherungsTabelle>();
-            await using var datei_ = File.Create(datei);
-            using var zip = new ZipArchive(datei_, ZipArchiveMode.Create);
+            await using var strom = File.Create(datei);
+            using var zip = new ZipArchive(strom, ZipArchiveMode.Create);
             foreach (var t in Reihenfolge(db))
             {
                 await using var cmd = cn.CreateCommand();
@@ -87,8 +87,8 @@ public static class MandantSicherung
     /// <summary>Liest nur das Manifest einer Sicherung.</summary>
     public static async Task<SicherungsInfo> InfoLesenAsync(string datei, CancellationToken ct = default)
     {
-        await using var datei_ = File.OpenRead(datei);
-        using var zip = new ZipArchive(datei_, ZipArchiveMode.Read);
+        await using var strom = File.OpenRead(datei);
+        using var zip = new ZipArchive(strom, ZipArchiveMode.Read);
         return await InfoLesenAsync(zip, ct);
     }
 
@@ -110,8 +110,8 @@ public static class MandantSicherung
     /// </summary>
     public static async Task<SicherungsInfo> ZurueckspielenAsync(FakturaDbContext db, string datei, CancellationToken ct = default)
     {
-        await using var datei_ = File.OpenRead(datei);
-        using var zip = new ZipArchive(datei_, ZipArchiveMode.Read);
+        await using var strom = File.OpenRead(datei);
+        using var zip = new ZipArchive(strom, ZipArchiveMode.Read);
         var info = await InfoLesenAsync(zip, ct);
 
         if (info.Format > Format)

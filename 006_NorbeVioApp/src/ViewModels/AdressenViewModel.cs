@@ -40,9 +40,6 @@ public partial class AdressenViewModel : SeiteViewModel
 
     public ICollectionView Ansicht { get; private set; } = null!;
 
-    /// <summary>Alle geladenen Adressen, für das Kundenfeld.</summary>
-    public IReadOnlyList<Adresse> Kunden => _alle;
-
     public ObservableCollection<Ansprechpartner> AnsprechpartnerListe { get; } = [];
     public ObservableCollection<Lieferadresse> Lieferadressen { get; } = [];
     public ObservableCollection<BelegZeile> Belege { get; } = [];
@@ -100,7 +97,6 @@ public partial class AdressenViewModel : SeiteViewModel
         Ansicht = CollectionViewSource.GetDefaultView(_alle);
         Ansicht.Filter = Filter;
         OnPropertyChanged(nameof(Ansicht));
-        OnPropertyChanged(nameof(Kunden));
         _geladen = "";
         Kunde = _alle.FirstOrDefault(a => a.AdrNr == gewaehlt);
     }
@@ -247,7 +243,6 @@ public partial class AdressenViewModel : SeiteViewModel
         _geladen = "";
         _alle.Insert(0, a);
         Ansicht.Refresh();
-        OnPropertyChanged(nameof(Kunden));
         Kunde = a;
     }
 
@@ -314,7 +309,6 @@ public partial class AdressenViewModel : SeiteViewModel
         _geladen = "";
         _alle.Remove(a);
         Ansicht.Refresh();
-        OnPropertyChanged(nameof(Kunden));
         Kunde = null;
     }
 
