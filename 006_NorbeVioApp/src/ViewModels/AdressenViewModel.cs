@@ -40,9 +40,6 @@ public partial class AdressenViewModel : SeiteViewModel
 
     public ICollectionView Ansicht { get; private set; } = null!;
 
-    /// <summary>Alle geladenen Adressen, für das Kundenfeld.</summary>
-    public IReadOnlyList<Adresse> Kunden => _alle;
-
     public ObservableCollection<Ansprechpartner> AnsprechpartnerListe { get; } = [];
     public ObservableCollection<Lieferadresse> Lieferadressen { get; } = [];
     public ObservableCollection<BelegZeile> Belege { get; } = [];
@@ -100,7 +97,6 @@ public partial class AdressenViewModel : SeiteViewModel
         Ansicht = CollectionViewSource.GetDefaultView(_alle);
         Ansicht.Filter = Filter;
         OnPropertyChanged(nameof(Ansicht));
-        OnPropertyChanged(nameof(Kunden));
         _geladen = "";
         Kunde = _alle.FirstOrDefault(a => a.AdrNr == gewaehlt);
     }
@@ -247,7 +243,6 @@ public partial class AdressenViewModel : SeiteViewModel
         _geladen = "";
         _alle.Insert(0, a);
         Ansicht.Refresh();
-        OnPropertyChanged(nameof(Kunden));
         Kunde = a;
     }
 
@@ -275,8 +270,13 @@ public partial class AdressenViewModel : SeiteViewModel
             a.RowVer = await dienst.LieferadressenSpeichernAsync(a.AdrNr, Lieferadressen);
             a.StdLieferAdrNr = Lieferadressen.FirstOrDefault(l => l.IstStandard)?.Id;
             Ansicht.Refresh();
-            _geladen = Stand();
             OnPropertyChanged(nameof(Titelzeile));
+            // Der Dienst speichert über eigene Kopien; erst neu gelesen tragen die Zeilen ihre neue RowVer.
+            AnsprechpartnerListe.Clear();
+            Lieferadressen.Clear();
+            Belege.Clear();
+            _geladen = "";
+            await DetailsLadenAsync(a);
         }
         catch (DbUpdateConcurrencyException)
         {
@@ -309,7 +309,6 @@ public partial class AdressenViewModel : SeiteViewModel
         _geladen = "";
         _alle.Remove(a);
         Ansicht.Refresh();
-        OnPropertyChanged(nameof(Kunden));
         Kunde = null;
     }
 
