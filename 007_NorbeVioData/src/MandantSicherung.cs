@@ -34,7 +34,7 @@ public static class MandantSicherung
     /// (eine vorhandene Datei wird überschrieben) und gibt das Manifest zurück.
     /// </summary>
     public static async Task<SicherungsInfo> SichernAsync(FakturaDbContext db, MandantEintrag mandant, string datei,
-        string programmversion, string? notiz = null, CancellationToken ct = default)
+        string programmversion, CancellationToken ct = default)
     {
         // Der Stand der Datenbank ist die zuletzt eingespielte Migration, nicht die neueste des Programms.
         var migration = (await db.Database.GetAppliedMigrationsAsync(ct)).LastOrDefault() ?? "";
@@ -74,7 +74,7 @@ public static class MandantSicherung
             }
 
             var info = new SicherungsInfo(Format, programmversion, DateTime.Now, Environment.UserName, Environment.MachineName,
-                mandant.Nr, mandant.Name, notiz ?? mandant.Notiz ?? "", mandant.Datenbank, migration, tabellen);
+                mandant.Nr, mandant.Name, mandant.Notiz ?? "", mandant.Datenbank, migration, tabellen);
             await using (var s = zip.CreateEntry(InfoEintrag, CompressionLevel.Optimal).Open())
                 await JsonSerializer.SerializeAsync(s, info, Json, ct);
             return info;

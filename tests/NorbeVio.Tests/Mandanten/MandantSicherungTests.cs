@@ -81,8 +81,9 @@ public sealed class MandantSicherungTests : IDisposable
     [Fact]
     public async Task Manifest_wird_aus_der_Sicherung_gelesen()
     {
+        _mandant.Notiz = "vor dem Jahreswechsel";
         await using (var quelle = MandantMitBelegen())
-            await MandantSicherung.SichernAsync(quelle, _mandant, _datei, "2.4.1", "vor dem Jahreswechsel");
+            await MandantSicherung.SichernAsync(quelle, _mandant, _datei, "2.4.1");
 
         var info = await MandantSicherung.InfoLesenAsync(_datei);
 
