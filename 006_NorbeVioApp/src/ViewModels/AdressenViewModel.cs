@@ -147,17 +147,17 @@ public partial class AdressenViewModel : SeiteViewModel
     partial void OnKundeChanged(Adresse? value)
     {
         if (_auswahlZuruecksetzen) return;
+        _ = DetailsLadenAsync(value);
+    }
+
+    /// <summary>Ansprechpartner, Lieferadressen und Belege der gewählten Adresse, jedes Mal neu gelesen.</summary>
+    private async Task DetailsLadenAsync(Adresse? a)
+    {
         AnsprechpartnerListe.Clear();
         Lieferadressen.Clear();
         Belege.Clear();
         _geladen = "";
-        if (value is null) return;
-        _ = DetailsLadenAsync(value);
-    }
-
-    /// <summary>Ansprechpartner, Lieferadressen und Belege der gewählten Adresse.</summary>
-    private async Task DetailsLadenAsync(Adresse a)
-    {
+        if (a is null) return;
         if (!IstNeu(a))
         {
             try
@@ -272,10 +272,6 @@ public partial class AdressenViewModel : SeiteViewModel
             Ansicht.Refresh();
             OnPropertyChanged(nameof(Titelzeile));
             // Der Dienst speichert über eigene Kopien; erst neu gelesen tragen die Zeilen ihre neue RowVer.
-            AnsprechpartnerListe.Clear();
-            Lieferadressen.Clear();
-            Belege.Clear();
-            _geladen = "";
             await DetailsLadenAsync(a);
         }
         catch (DbUpdateConcurrencyException)
