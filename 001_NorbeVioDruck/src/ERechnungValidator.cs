@@ -50,20 +50,17 @@ public static class ERechnungValidator
     /// <summary>
     /// Den Ordner suchen, in dem Java und die Validatoren liegen: $RENDABEX_VALIDATOR,
     /// %programdata%\NorbeVio\Werkzeuge\Validator oder ein Werkzeuge-Ordner
-    /// neben der Programmdatei bzw. darüber. Null = nicht installiert.
+    /// neben der Programmdatei. Null = nicht installiert.
     /// </summary>
     public static string? OrdnerSuchen()
     {
         string? ordner = Environment.GetEnvironmentVariable("RENDABEX_VALIDATOR");
         if (ordner is { Length: > 0 } && Vollstaendig(ordner)) return ordner;
         if (Vollstaendig(StandardOrdner)) return StandardOrdner;
-        // Walks from the program folder up to the drive root, so a Werkzeuge folder beside or
-        // above the executable is found, e.g. during development.
-        for (DirectoryInfo? sucher = new(AppContext.BaseDirectory); sucher != null; sucher = sucher.Parent)
-        {
-            string daneben = Path.Combine(sucher.FullName, Unterordner);
-            if (Vollstaendig(daneben)) return daneben;
-        }
+        // Only the program folder itself is checked, so a Werkzeuge folder beside the executable
+        // is found; during development the environment variable points elsewhere.
+        string daneben = Path.Combine(AppContext.BaseDirectory, Unterordner);
+        if (Vollstaendig(daneben)) return daneben;
         return null;
     }
 
