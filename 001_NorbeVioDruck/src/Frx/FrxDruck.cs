@@ -20,7 +20,7 @@ public sealed class FrxDruck : IVfpUmgebung
     private readonly FrxBericht _bericht;
     private readonly IFrxDaten _daten;
     private readonly PdfDocument _dokument;
-    private readonly Func<string, byte[]> _bild;
+    private readonly Func<string, byte[]?>? _bild;
     private readonly double _links, _oben, _unten;
     private readonly Briefpapier.Zeichner? _hintergrund;
 
@@ -39,13 +39,13 @@ public sealed class FrxDruck : IVfpUmgebung
     private double _y;
     private Hervorhebung? _hervorhebung;
 
-    private FrxDruck(FrxBericht bericht, IFrxDaten daten, PdfDocument dokument, Func<string, byte[]>? bild,
+    private FrxDruck(FrxBericht bericht, IFrxDaten daten, PdfDocument dokument, Func<string, byte[]?>? bild,
         double links, double oben, double unten, Briefpapier.Zeichner? hintergrund)
     {
         _bericht = bericht;
         _daten = daten;
         _dokument = dokument;
-        _bild = bild!;
+        _bild = bild;
         _links = links;
         _oben = oben;
         _unten = unten;
@@ -56,7 +56,7 @@ public sealed class FrxDruck : IVfpUmgebung
     public static IReadOnlyCollection<string> Drucken(FrxBericht bericht, IFrxDaten daten, PdfDocument dokument, Func<string, byte[]?>? bild,
         double links = 4, double oben = 4, double unten = 4, Briefpapier.Zeichner? hintergrund = null)
     {
-        FrxDruck d = new(bericht, daten, dokument, bild!, links, oben, unten, hintergrund);
+        FrxDruck d = new(bericht, daten, dokument, bild, links, oben, unten, hintergrund);
         try
         {
             d.Ausfuehren();
@@ -99,7 +99,7 @@ public sealed class FrxDruck : IVfpUmgebung
         // Last seen value per group level; a change at level i closes footers from the innermost
         // level up to i and then reopens headers from i inward.
         object?[] letzte = new object?[gruppen.Count];
-        void gruppenWechseln(bool erste)
+        void gruppenWechseln(bool erste, int zeile)
         {
             for (int i = 0; i < gruppen.Count; i++)
             {
@@ -107,9 +107,14 @@ public sealed class FrxDruck : IVfpUmgebung
                 if (erste || !Equals(wert, letzte[i]))
                 {
                     if (!erste)
+                    {
+                        if (zeile > 0)
+                            _daten.Gehe(zeile - 1);
                         for (int j = gruppen.Count - 1; j >= i; j--)
                             if (j < gruppenFuesse.Count)
                                 BandMitPlatz(gruppenFuesse[j]);
+                        _daten.Gehe(zeile);
+                    }
                     for (int j = i; j < gruppen.Count; j++)
                     {
                         letzte[j] = Sicher(() => VfpAusdruck.Auswerten(gruppen[j], this), gruppen[j]);
@@ -133,7 +138,7 @@ public sealed class FrxDruck : IVfpUmgebung
         for (int zeile = 0; zeile < _daten.AnzahlZeilen; zeile++)
         {
             _daten.Gehe(zeile);
-            gruppenWechseln(zeile == 0);
+            gruppenWechseln(zeile == 0, zeile);
             // Passt das Detailband nicht mehr auf die Seite, beginnt eine neue Seite.
             double detailHoehe = detail is null ? 0 : BandHoehe(detail);
             // The 0.01 mm tolerance keeps rounding from forcing a page break for a band that fits
@@ -148,7 +153,7 @@ public sealed class FrxDruck : IVfpUmgebung
                 // Group headers are printed again at the top of the new page, because
                 // gruppenWechseln(false) with unchanged values does nothing only when no group
                 // changed.
-                gruppenWechseln(false);
+                gruppenWechseln(false, zeile);
             }
             Berechnen();
             if (detail is not null)
@@ -440,7 +445,7 @@ public sealed class FrxDruck : IVfpUmgebung
         string quelle = e.Format.Length > 0 ? e.Format : e.Ausdruck;
         if (!_bilder.TryGetValue(quelle, out XImage? bild))
         {
-            byte[]? daten = _bild(quelle);
+            byte[]? daten = _bild?.Invoke(quelle);
             bild = daten is null ? null : XImage.FromStream(new MemoryStream(NorbeVio.Druck.BildDaten.FuerPdf(daten)));
             if (daten is null)
                 _hinweise.Add($"{_bericht.Name}: Bild „{quelle}“ nicht vorhanden");

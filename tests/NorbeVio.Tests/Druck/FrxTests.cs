@@ -31,6 +31,28 @@ public class FrxTests
     }
 
     [Fact]
+    public void Gruppenfuss_zeigt_die_letzte_Zeile_seiner_Gruppe()
+    {
+        FrxDatei.Objekt[] objekte =
+        [
+            new(9, 3, "temp_pos.art_text", 0, Hoehe: 1800),
+            new(9, 4, "", 0, Hoehe: 1800),
+            new(9, 5, "", 0, Hoehe: 1800),
+            new(8, 0, "\"Ende \" + temp_pos.art_text", 2 * (1800 + 2083.333), 0, 40000, 1800),
+        ];
+        var bericht = FrxBericht.Lesen(FrxDatei.Schreiben(objekte), null!, "Gruppen");
+        var datei = Path.Combine(DruckDaten.Ordner(), "gruppen.pdf");
+        using (var dok = new PdfSharp.Pdf.PdfDocument())
+        {
+            FrxDruck.Drucken(bericht, new BelegFrxDaten(DruckDaten.Rechnung(), FrxDatei.Nachschlag()), dok, null);
+            dok.Save(datei);
+        }
+        var text = Assert.Single(DruckDaten.Seitentexte(datei));
+        Assert.Contains("Ende Schrauben verzinkt", text);
+        Assert.Contains("Ende Montage", text);
+    }
+
+    [Fact]
     public void VfpAusdruck_wertet_Felder_IIF_Text_und_Datumsfunktionen_aus()
     {
         var daten = new BelegFrxDaten(DruckDaten.Rechnung(), FrxDatei.Nachschlag());
