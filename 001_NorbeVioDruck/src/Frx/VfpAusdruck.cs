@@ -530,7 +530,7 @@ public static class VfpAusdruck
                 "TRANSFORM" => u => VfpFormat.Transform(Arg(u, 0), a.Count > 1 ? Text(Arg(u, 1)) : null),
                 "VAL" => u => decimal.TryParse(Text(Arg(u, 0)).Trim().Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var v) ? v : 0m,
                 "INT" => u => decimal.Truncate(Zahl(Arg(u, 0))),
-                "ROUND" => u => Math.Round(Zahl(Arg(u, 0)), Math.Clamp(GanzArg(u, 1, 0), 0, 10), MidpointRounding.AwayFromZero),
+                "ROUND" => u => { decimal x = Zahl(Arg(u, 0)); int n = Math.Clamp(GanzArg(u, 1, 0), -28, 10); if (n >= 0) return Math.Round(x, n, MidpointRounding.AwayFromZero); decimal f = (decimal)Math.Pow(10, -n); return Math.Round(x / f, MidpointRounding.AwayFromZero) * f; },
                 "ABS" => u => Math.Abs(Zahl(Arg(u, 0))),
                 "MOD" => u => { decimal v = Zahl(Arg(u, 1)); return v == 0 ? 0 : Zahl(Arg(u, 0)) % v; },
                 "CEILING" => u => Math.Ceiling(Zahl(Arg(u, 0))),

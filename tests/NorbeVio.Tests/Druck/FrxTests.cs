@@ -65,6 +65,7 @@ public class FrxTests
         Assert.Equal(true, VfpAusdruck.Auswerten("belege.name1 = 'Kunde' .AND. !(belege.name1 == 'Kunde')", daten));
         Assert.Equal("einkauf@kunde.example", VfpAusdruck.Auswerten("IIF(SEEK(belege.adr_nr, 'adr_stamm1'), adr_stamm1.e_mail, '')", daten));
         Assert.Equal(2m, VfpAusdruck.Auswerten("2^3^2 / 256", daten));
+        Assert.Equal(1200m, VfpAusdruck.Auswerten("ROUND(1234.5, -2)", daten));
     }
 
     [Fact]
