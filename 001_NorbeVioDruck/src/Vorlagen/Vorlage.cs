@@ -22,17 +22,21 @@ public sealed class Vorlage
     public string? HintergrundFolgePfad { get; set; }
 
     /// <summary>
-    /// Values equal to their C# default are omitted on save. When a file is read back, Version and
-    /// the margins then take these initializer values, not zero.
+    /// Values equal to their C# default are omitted on save; Version and the margins are always
+    /// written, so a zero is read back as zero and not as these initializer values.
     /// </summary>
+    [JsonIgnore(Condition = JsonIgnoreCondition.Never)]
     public int Version { get; set; } = 1;
 
     // Ränder in mm
+    [JsonIgnore(Condition = JsonIgnoreCondition.Never)]
     public double RandLinks { get; set; } = 4;
     /// <summary>
     /// Margins are in millimetres.
     /// </summary>
+    [JsonIgnore(Condition = JsonIgnoreCondition.Never)]
     public double RandOben { get; set; } = 4;
+    [JsonIgnore(Condition = JsonIgnoreCondition.Never)]
     public double RandUnten { get; set; } = 4;
 
     /// <summary>

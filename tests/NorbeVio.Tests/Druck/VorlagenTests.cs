@@ -24,9 +24,11 @@ public class VorlagenTests
         Assert.Equal("summe", Assert.Single(vorlage.Variablen).Name);
         Assert.Contains(ergebnis.Hinweise, h => h.Contains("FoxPro-Formeln"));
 
+        vorlage.RandOben = 0;
         var json = vorlage.Speichern();
         var gelesen = Vorlage.Lesen(json);
         Assert.Equal(json, gelesen.Speichern());
+        Assert.Equal(0, gelesen.RandOben);
         Assert.Equal(vorlage.Elemente.Count, gelesen.Elemente.Count);
 
         var datei = Path.Combine(DruckDaten.Ordner(), "vorlage.pdf");
