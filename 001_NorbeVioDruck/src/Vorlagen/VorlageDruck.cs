@@ -497,13 +497,12 @@ public sealed class VorlageDruck : IVfpUmgebung
         if (!_bilder.TryGetValue(e.Bild, out var bild))
         {
             var daten = _bild(e.Bild);
-            // Missing images are also cached as null, so they are requested and reported only
-            // once.
+            // Missing images are also cached as null, so they are requested only once; each pass
+            // reports them below.
             bild = daten is null ? null : XImage.FromStream(new MemoryStream(BildDaten.FuerPdf(daten)));
-            if (daten is null) _hinweise.Add("Bild „" + e.Bild + "“ nicht vorhanden");
             _bilder[e.Bild] = bild;
         }
-        if (bild is null) return;
+        if (bild is null) { _hinweise.Add("Bild „" + e.Bild + "“ nicht vorhanden"); return; }
         // The natural size in mm comes from pixels and DPI. For example, 300 px at 150 dpi gives
         // 50.8 mm. Without DPI information the image is stretched to the frame.
         double natB = bild.PixelWidth / bild.HorizontalResolution * 25.4;
