@@ -542,6 +542,8 @@ public static partial class VorlageUmwandlung
         {
             // Only #, 9, comma and point are allowed; any letter mask is rejected.
             if (maske.Any(c => c is not ('#' or ',' or '.' or '9'))) { ok = false; return null; }
+            // A mask with several points (date style) is not a number format and cannot be mapped.
+            if (maske.Count(c => c == '.') > 1) { ok = false; return null; }
             int punkt = maske.IndexOf('.');
             // Decimal places are the # and 9 after the point: "999,999.99" becomes "#,##0.00".
             int stellen = punkt < 0 ? 0 : maske[(punkt + 1)..].Count(c => c is '#' or '9');
