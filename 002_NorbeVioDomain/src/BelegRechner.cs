@@ -68,9 +68,9 @@ public static class BelegRechner
         // AbschlaegeBrutto is set before the cash discount is calculated; whether Zahlbetrag
         // depends on it cannot be seen here.
         AbzuegeSummieren(beleg);
-        // Here the cash discount is taken on the whole Zahlbetrag, shipping included, unlike
+        // Here the cash discount is taken on the Zahlbetrag without shipping, as in
         // BetragMitSkonto; a null rate gives 0.
-        beleg.Skontobetrag = Runden(beleg.Zahlbetrag * (beleg.Skonto1Proz ?? 0) / 100);
+        beleg.Skontobetrag = Runden((beleg.Zahlbetrag - (beleg.Versandbetrag ?? 0)) * (beleg.Skonto1Proz ?? 0) / 100);
 
         // Steuergruppen übernehmen
         beleg.Steuern = summen.Steuern.Select(s => new BelegSteuer

@@ -15,6 +15,8 @@ public class BelegRechnerTests
         {
             Belegart = Belegart.Rechnung,
             Rabatt1Proz = 5,
+            Versandbetrag = 10m,
+            Skonto1Proz = 2,
             Positionen =
             [
                 Pos(3, 9.99m, 19, rabatt: 10),                 // 26.973 → 26.97
@@ -36,6 +38,7 @@ public class BelegRechnerTests
         Assert.Equal([19m, 7m], s.Steuern.Select(x => x.Steuersatz));
         Assert.Equal(4.87m, s.Steuern[0].Steuer);
         Assert.Equal(132.14m, beleg.SummeBrutto);
+        Assert.Equal(2.44m, beleg.Skontobetrag);    // 2 % von 122.14, ohne Versand
         Assert.Equal(2, beleg.Steuern.Count);
     }
 
