@@ -152,7 +152,7 @@ public sealed class DbfTabelle : IDbfQuelle
     /// </summary>
     public static string? MemoPfad(string dbfPfad)
     {
-        string ordner = Path.GetDirectoryName(dbfPfad) ?? ".";
+        string ordner = Path.GetDirectoryName(dbfPfad) is { Length: > 0 } verzeichnis ? verzeichnis : ".";
         string stamm = Path.GetFileNameWithoutExtension(dbfPfad);
         string memoEndung = Path.GetExtension(dbfPfad).ToLowerInvariant() switch
         {
