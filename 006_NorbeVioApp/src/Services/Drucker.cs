@@ -192,6 +192,7 @@ public static class Drucker
                 BitmapEncoderId = Windows.Graphics.Imaging.BitmapEncoder.PngEncoderId,
             });
         using MemoryStream ms = new();
+        speicher.Seek(0);
         await speicher.AsStreamForRead().CopyToAsync(ms);
         return ms.ToArray();
     }
