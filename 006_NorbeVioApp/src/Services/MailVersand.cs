@@ -90,8 +90,10 @@ public static class MailVersand
         using var smtp = new SmtpClient { Timeout = 30_000 };
         // Without an explicit port, 587 is used with SSL and 25 without.
         var port = f.SmtpPort ?? (f.SmtpSsl ? 587 : 25);
-        // Auto lets MailKit choose implicit TLS or STARTTLS from the port; None never encrypts.
-        await smtp.ConnectAsync(f.SmtpServer.Trim(), port, f.SmtpSsl ? SecureSocketOptions.Auto : SecureSocketOptions.None);
+        // With SSL, port 465 uses implicit TLS and every other port requires STARTTLS; None never encrypts.
+        await smtp.ConnectAsync(f.SmtpServer.Trim(), port, f.SmtpSsl
+            ? (port == 465 ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTls)
+            : SecureSocketOptions.None);
         // Sign-in happens only when a user is set; a missing password is sent as an empty string.
         if (!string.IsNullOrWhiteSpace(f.SmtpBenutzer))
             await smtp.AuthenticateAsync(f.SmtpBenutzer.Trim(), kennwort ?? "");
