@@ -22,6 +22,7 @@ public partial class BelegListeViewModel : SeiteViewModel
 {
     private readonly MainViewModel _main;
     private List<BelegZeile> _alle = [];
+    private int _ladeNr;
 
     public BelegListeViewModel(MainViewModel main, Belegart belegart)
     {
@@ -48,6 +49,7 @@ public partial class BelegListeViewModel : SeiteViewModel
         // The id is kept before reloading, because the list is replaced and the old row object no
         // longer matches any new row.
         var gewaehlt = Auswahl?.Id;
+        var nr = ++_ladeNr;
         await using var db = _main.Sitzung.Db();
 
         var jahre = await db.Belege
@@ -76,6 +78,7 @@ public partial class BelegListeViewModel : SeiteViewModel
         if (int.TryParse(Jahr, out var j))
             abfrage = abfrage.Where(b => b.Belegdatum >= new DateTime(j, 1, 1) && b.Belegdatum < new DateTime(j + 1, 1, 1));
         var alle = await BelegZeile.LadenAsync(db, abfrage.OrderByDescending(b => b.Belegdatum).ThenByDescending(b => b.BelegNr));
+        if (nr != _ladeNr) return;
         _alle = alle;
         // A new list needs a new default view, and the filter must be set again on it. The grid
         // only picks up the view after the change notification.
@@ -114,7 +117,7 @@ public partial class BelegListeViewModel : SeiteViewModel
         // Reloads only after the year list has been filled, which keeps the first load from
         // starting a second one.
         if (Jahre.Count > 1)
-            _ = LadenAsync();
+            _ = AktualisierenCommand.ExecuteAsync(null);
     }
 
     [RelayCommand]
