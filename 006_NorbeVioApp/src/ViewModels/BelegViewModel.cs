@@ -100,8 +100,9 @@ public partial class BelegViewModel : SeiteViewModel
     private async Task AnhaengeLadenAsync(FakturaDbContext db)
     {
         // The list is cleared before the AnhaengeAktiv check, so switching attachments off still
-        // leaves an empty list and a header count of 0.
-        Anhaenge.Clear();
+        // leaves an empty list and a header count of 0. A new Beleg that was already asked about
+        // keeps its unsaved links while attachments stay on.
+        if (!(IstNeu && _anhaengeGefragt && AnhaengeAktiv)) Anhaenge.Clear();
         AnhaengeGeaendert();
         if (!AnhaengeAktiv) return;
 
