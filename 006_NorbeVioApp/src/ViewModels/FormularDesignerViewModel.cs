@@ -1060,6 +1060,7 @@ public partial class FormularDesignerViewModel : SeiteViewModel
             // are written together.
             await BilderSpeichernAsync(db);
             await db.SaveChangesAsync();
+            _neueBilder.Clear();
             _info.GeaendertAm = v.GeaendertAm;
             _gespeichert = _stand = json;
             Ungespeichert = false;
@@ -1086,9 +1087,8 @@ public partial class FormularDesignerViewModel : SeiteViewModel
                 vorhanden.Daten = _bilder[name];
             }
         }
-        // The pending set is cleared before SaveChangesAsync; if saving then fails, these images
-        // are not retried on the next save.
-        _neueBilder.Clear();
+        // The pending set is cleared by the callers only after SaveChangesAsync succeeds, so a
+        // failed save retries these images on the next save.
     }
 
     [RelayCommand]
@@ -1121,6 +1121,7 @@ public partial class FormularDesignerViewModel : SeiteViewModel
             db.Formularvorlagen.Add(neu);
             await BilderSpeichernAsync(db);
             await db.SaveChangesAsync();
+            _neueBilder.Clear();
             if (dlg.Verwenden)
             {
                 await FormularvorlagenDienst.AktivierenAsync(db, neu.Id);
