@@ -573,7 +573,7 @@ public partial class FormulareViewModel : SeiteViewModel
             .OrderBy(z => z.Key.Art).ThenBy(z => z.Key.AdrNr)
             .Select(z => new { Art = z.Key.Art.ToString(), z.Key.AdrNr, Formulare = z.Value.Select(x => $"{x.Formular}×{x.Exemplare}") }),
         _alleVorlagen.OrderBy(v => v.Id).Select(v => $"{v.Id}:{v.AnzahlOriginal}/{v.AnzahlKopie}"),
-        _kundenExemplare.OrderBy(k => k.Key)
+        _kundenExemplare.Where(k => k.Value.Count > 0).OrderBy(k => k.Key)
             .Select(k => new { Art = k.Key.ToString(), Kunden = k.Value.Select(x => $"{x.AdrNr}:{x.Original}/{x.Kopie}") }),
     });
 
