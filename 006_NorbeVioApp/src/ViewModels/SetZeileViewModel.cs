@@ -47,8 +47,10 @@ public partial class SetZeileViewModel : ObservableObject
                 return;
             Komponente = string.IsNullOrEmpty(_nummer) ? null : _sucheArtikel(_nummer);
             // When the lookup yields null both before and after, Komponente raises nothing, yet
-            // Unbekannt still changes with the number.
+            // Unbekannt, IstText and Anzeige still change with the number.
             OnPropertyChanged(nameof(Unbekannt));
+            OnPropertyChanged(nameof(IstText));
+            OnPropertyChanged(nameof(Anzeige));
         }
     }
 
