@@ -376,7 +376,7 @@ public class BelegService
 			// must not see entities left over from the failed one.
 			await _db.Database.CreateExecutionStrategy().ExecuteAsync(async () =>
 			{
-				aemLeeren();
+				TrackerLeeren();
 				// Alle Schritte der Speicherung liegen in einer Transaktion.
 				await using var tx = await _db.Database.BeginTransactionAsync(ct);
 				foreach (var p in beleg.Positionen)
@@ -526,7 +526,7 @@ public class BelegService
 			_db.ChangeTracker.Clear();
 		}
 
-		void aemLeeren() => _db.ChangeTracker.Clear();
+		void TrackerLeeren() => _db.ChangeTracker.Clear();
 	}
 
 	public async Task<Beleg?> LadenAsync(int id, CancellationToken ct = default)
