@@ -51,8 +51,8 @@ public static class FormularSicherung
     public static async Task SpeichernAsync(FormularPaket paket, string datei, CancellationToken ct = default)
     {
         // File.Create overwrites an existing file at this path.
-        await using var datei_ = File.Create(datei);
-        using var zip = new ZipArchive(datei_, ZipArchiveMode.Create);
+        await using var strom = File.Create(datei);
+        using var zip = new ZipArchive(strom, ZipArchiveMode.Create);
         var eintrag = zip.CreateEntry(Eintrag, CompressionLevel.Optimal);
         await using var s = eintrag.Open();
         await JsonSerializer.SerializeAsync(s, paket, Json, ct);
@@ -60,8 +60,8 @@ public static class FormularSicherung
 
     public static async Task<FormularPaket> LadenAsync(string datei, CancellationToken ct = default)
     {
-        await using var datei_ = File.OpenRead(datei);
-        using var zip = new ZipArchive(datei_, ZipArchiveMode.Read);
+        await using var strom = File.OpenRead(datei);
+        using var zip = new ZipArchive(strom, ZipArchiveMode.Read);
         // A ZIP without this entry is rejected as not being a form backup.
         var eintrag = zip.GetEntry(Eintrag)
                       ?? throw new InvalidDataException("Die Datei ist keine Formular-Sicherung von NorbeVio.");
