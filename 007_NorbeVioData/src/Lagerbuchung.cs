@@ -66,18 +66,18 @@ public sealed class Lagerbuchung
         var bisherige   = await db.Lagerbewegungen.Where(l => l.BelegId == beleg.Id && l.Art == LagerbewegungArt.Beleg)
                                                   .GroupBy(l => l.ArtNr).Select(g => new { ArtNr = g.Key, Menge = g.Sum(l => l.Menge) })
                                                   .ToDictionaryAsync(x => x.ArtNr, x => x.Menge, StringComparer.OrdinalIgnoreCase, ct);
-        var status      = Richtung(beleg.Belegart, beleg.IstRechnungskorrektur);
+        var richtung    = Richtung(beleg.Belegart, beleg.IstRechnungskorrektur);
         // A cancelled document, or one created before stock keeping began or without a creation
         // date, demands nothing; the loop below then reverses whatever it booked earlier.
-        if (beleg.StornoBelegId != null || beleg.ErstelltAm == null || beleg.ErstelltAm < ab) status = 0;
+        if (beleg.StornoBelegId != null || beleg.ErstelltAm == null || beleg.ErstelltAm < ab) richtung = 0;
         // Only checked while nothing is booked yet, so a document that already booked stock keeps
         // its own bookings and is not switched to zero halfway.
-        if (status != 0 && bisherige.Count == 0 && await AnderswoGebuchtAsync(beleg, ct)) status = 0;
+        if (richtung != 0 && bisherige.Count == 0 && await AnderswoGebuchtAsync(beleg, ct)) richtung = 0;
 
         var positionen  = beleg.Positionen.Where(p => p.IstBerechnet && !string.IsNullOrWhiteSpace(p.ArtNr))
                                           .Select(p => (p.ArtNr!.Trim(), p.Menge)).ToList();
-        var soll        = status == 0 ? new Dictionary<string, decimal>(StringComparer.OrdinalIgnoreCase)
-                                       : await MengenAsync(positionen, ct);
+        var soll        = richtung == 0 ? new Dictionary<string, decimal>(StringComparer.OrdinalIgnoreCase)
+                                         : await MengenAsync(positionen, ct);
         var hinweis     = new List<string>();
         // The union also visits articles that have left the document, so their earlier bookings
         // are reversed to zero.
@@ -86,7 +86,7 @@ public sealed class Lagerbuchung
             // Change = what the document asks now minus what is already booked for it. Example: an
             // invoice for 5 with -5 already booked gives -1*5-(-5) = 0; editing it to 7 books -2;
             // cancelling it books +5, which clears the earlier bookings.
-            var aend = status * soll.GetValueOrDefault(artNr) - bisherige.GetValueOrDefault(artNr);
+            var aend = richtung * soll.GetValueOrDefault(artNr) - bisherige.GetValueOrDefault(artNr);
             if (aend == 0) continue;
             await BuchenAsync(artNr, aend, LagerbewegungArt.Beleg, beleg.Id, BelegText(beleg), ct);
             // Only decreases can push stock negative or below the minimum, so only these articles
@@ -98,14 +98,14 @@ public sealed class Lagerbuchung
         var vorgaenger = db.BelegVerknuepfungen.Where(v => v.NachBelegId == beleg.Id).Select(v => v.VonBelegId);
         // Articles from the predecessor documents count too, because converting an order can
         // release its reservation.
-        var regale     = await db.BelegPositionen
+        var vorgaengerArtikel = await db.BelegPositionen
             .Where(p => vorgaenger.Contains(p.BelegId) && p.ArtNr != null)
             .Select(p => p.ArtNr!)
             .Distinct()
             .ToListAsync(ct);
         // Each name is paired with 1 only so that MengenAsync resolves sets and keeps stock-kept
         // articles with their master spelling; the quantities are not used, only the keys.
-        var beruehrt   = await MengenAsync(positionen.Select(p => p.Item1).Concat(bisher).Concat(regale)
+        var beruehrt   = await MengenAsync(positionen.Select(p => p.Item1).Concat(bisher).Concat(vorgaengerArtikel)
                                                      .Select(a => (a, 1m)), ct);
         await AuftragsbestandAsync(beruehrt.Keys.ToList(), ct);
         return await HinweiseAsync(hinweis, ct);
