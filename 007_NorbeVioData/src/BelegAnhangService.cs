@@ -80,15 +80,15 @@ public sealed class BelegAnhangService
             return quelle;
 
         // The year comes from the passed date, falling back to today.
-        var jahr = Path.Combine(ordner, (heute ?? DateTime.Today).Year.ToString());
-        Directory.CreateDirectory(jahr);
+        var jahresordner = Path.Combine(ordner, (heute ?? DateTime.Today).Year.ToString());
+        Directory.CreateDirectory(jahresordner);
         var name = Path.GetFileNameWithoutExtension(quelle);
         var erweiterung = Path.GetExtension(quelle);
-        var ziel = Path.Combine(jahr, name + erweiterung);
+        var ziel = Path.Combine(jahresordner, name + erweiterung);
         // An existing file is never overwritten. If "scan.pdf" exists, "scan (2).pdf" is tried,
         // then "scan (3).pdf", and so on.
         for (var n = 2; File.Exists(ziel); n++)
-            ziel = Path.Combine(jahr, $"{name} ({n}){erweiterung}");
+            ziel = Path.Combine(jahresordner, $"{name} ({n}){erweiterung}");
         File.Copy(quelle, ziel);
         return ziel;
     }
