@@ -79,10 +79,10 @@ public static class BildDaten
             {
                 // Bit position of the pixel within its row; for 1 bit at s = 10 this is byte 1,
                 // shift 8-1-2 = 5.
-                int bitImmerFort = s * bits;
-                byte wert = daten[quelle + (bitImmerFort >> 3)];
+                int bitStelle = s * bits;
+                byte wert = daten[quelle + (bitStelle >> 3)];
                 // Pixels are packed from the most significant bit down.
-                int pixel = (wert >> 8 - bits - (bitImmerFort & 7)) & maske;
+                int pixel = (wert >> 8 - bits - (bitStelle & 7)) & maske;
                 // Indices beyond the stored palette fall back to its last entry so reads stay
                 // inside the checked palette range.
                 if (pixel >= farben)

@@ -134,12 +134,12 @@ public static class ERechnung
             r.AddSellerTaxRegistration(f.UstIdNr.Replace(" ", ""), TaxRegistrationSchemeID.VA);
         if (!string.IsNullOrWhiteSpace(f.SteuerNr))
             r.AddSellerTaxRegistration(f.SteuerNr.Trim(), TaxRegistrationSchemeID.FC);
-        var VerkauferMail = VerkaeuferMail(f);
-        r.SetSellerContact(f.Geschaeftsfuehrer ?? f.Name, null, VerkauferMail, f.Telefon, f.Fax);
+        var verkaeuferMail = VerkaeuferMail(f);
+        r.SetSellerContact(f.Geschaeftsfuehrer ?? f.Name, null, verkaeuferMail, f.Telefon, f.Fax);
         // An electronic address is set only when a mail exists. Pruefen reports the missing mail
         // beforehand.
-        if (VerkauferMail is not null)
-            r.SetSellerElectronicAddress(VerkauferMail, ElectronicAddressSchemeIdentifiers.EM);
+        if (verkaeuferMail is not null)
+            r.SetSellerElectronicAddress(verkaeuferMail, ElectronicAddressSchemeIdentifiers.EM);
 
         // The customer's address number serves as the buyer ID. It is null when the receipt has no
         // address number.
@@ -272,22 +272,22 @@ public static class ERechnung
             r.AddSellerTaxRegistration(k.UstIdNr.Replace(" ", ""), TaxRegistrationSchemeID.VA);
         if (!string.IsNullOrWhiteSpace(k?.SteuerNr))
             r.AddSellerTaxRegistration(k.SteuerNr.Trim(), TaxRegistrationSchemeID.FC);
-        var kaeuferMail = KaeuferMail(k);
+        var lieferantMail = KaeuferMail(k);
         // Contact and electronic address are set only together, and only when the supplier has a
         // mail.
-        if (kaeuferMail is not null)
+        if (lieferantMail is not null)
         {
-            r.SetSellerContact(name, null, kaeuferMail, k?.Telefon, null);
-            r.SetSellerElectronicAddress(kaeuferMail, ElectronicAddressSchemeIdentifiers.EM);
+            r.SetSellerContact(name, null, lieferantMail, k?.Telefon, null);
+            r.SetSellerElectronicAddress(lieferantMail, ElectronicAddressSchemeIdentifiers.EM);
         }
         // Käufer: die Firma aus den Stammdaten.
         r.SetBuyer(f.Name, f.Plz, f.Ort, f.Strasse, Land(f.LandIso),
                    legalOrganization: new LegalOrganization(null, f.Handelsregister, f.Name));
         if (!string.IsNullOrWhiteSpace(f.UstIdNr))
             r.AddBuyerTaxRegistration(f.UstIdNr.Replace(" ", ""), TaxRegistrationSchemeID.VA);
-        var VerkauferMail = VerkaeuferMail(f);
-        if (VerkauferMail is not null)
-            r.SetBuyerElectronicAddress(VerkauferMail, ElectronicAddressSchemeIdentifiers.EM);
+        var firmaMail = VerkaeuferMail(f);
+        if (firmaMail is not null)
+            r.SetBuyerElectronicAddress(firmaMail, ElectronicAddressSchemeIdentifiers.EM);
         // In self-billing the customer reference takes priority over the order number, which is
         // the reverse of the normal case.
         r.ReferenceOrderNo = B.Kundenreferenz ?? B.BestellNrKunde;
@@ -317,13 +317,13 @@ public static class ERechnung
             r.AddNote(string.Join("\n", freitext));
         // Netto je Zeile – dasselbe wie in den Steuersummen.
         var netto = ZeilenNetto(B);
-        var dekoKosten = B.Steuerberechnung == Steuerfall.Brutto;
+        var bruttoPreise = B.Steuerberechnung == Steuerfall.Brutto;
         var i = 1;
         foreach (var (p, texte) in positionen)
         {
             // Bei Bruttopreisen wird der Einzelpreis netto gerechnet; der Nettopreis nach
             // Zeilenrabatt ist auf 4 Stellen gerundet.
-            var basis = dekoKosten ? p.Einzelpreis * 100 / (100 + p.Steuersatz) : p.Einzelpreis;
+            var basis = bruttoPreise ? p.Einzelpreis * 100 / (100 + p.Steuersatz) : p.Einzelpreis;
             var nach = BelegRechner.Runden4(basis * (1 - p.RabattProz / 100));
             // The line number is counted only over billed positions, starting at 1, independent of
             // PosNr.
@@ -549,9 +549,9 @@ public static class ERechnung
     {
         // The weight unit replaces the quantity unit only when a nonzero weight and a weight unit
         // (number or text) are both present.
-        var g = p.Gewicht is not (null or 0) && (p.GewichteinheitNr is not null || !string.IsNullOrWhiteSpace(p.GewEinheitText));
-        var nr = g ? p.GewichteinheitNr : p.MengeneinheitNr;
-        var text = g ? p.GewEinheitText : p.EinheitText;
+        var nachGewicht = p.Gewicht is not (null or 0) && (p.GewichteinheitNr is not null || !string.IsNullOrWhiteSpace(p.GewEinheitText));
+        var nr = nachGewicht ? p.GewichteinheitNr : p.MengeneinheitNr;
+        var text = nachGewicht ? p.GewEinheitText : p.EinheitText;
         // Ein zugeordnetes C62 gilt als unbestimmt – dann zählt der Einheitentext.
         if (nr is { } e && einheiten.TryGetValue(e, out var code) && code != "C62"
             && Enum.TryParse<QuantityCodes>(code, out var parsed))

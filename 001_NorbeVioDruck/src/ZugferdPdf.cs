@@ -173,10 +173,10 @@ public static class ZugferdPdf
         // never the year-1 default.
         string geaendert = Datum(info.ModificationDate == default ? info.CreationDate : info.ModificationDate);
         // Empty optional fields are left out completely rather than written as empty elements.
-        string dcCreator = string.IsNullOrEmpty(autor) ? "" : "<dc:creator><rdf:Seq><rdf:li>" + fa(autor) + "</rdf:li></rdf:Seq></dc:creator>";
-        string dcSubject = string.IsNullOrEmpty(betreff) ? "" : "<dc:description><rdf:Alt><rdf:li xml:lang=\"x-default\">" + fa(betreff) + "</rdf:li></rdf:Alt></dc:description>";
-        string pdfKeywords = string.IsNullOrEmpty(stichworte) ? "" : "<pdf:Keywords>" + fa(stichworte) + "</pdf:Keywords>";
-        string xmpCreator = string.IsNullOrEmpty(werkzeug) ? "" : "<xmp:CreatorTool>" + fa(werkzeug) + "</xmp:CreatorTool>";
+        string dcCreator = string.IsNullOrEmpty(autor) ? "" : "<dc:creator><rdf:Seq><rdf:li>" + XmlMaskieren(autor) + "</rdf:li></rdf:Seq></dc:creator>";
+        string dcSubject = string.IsNullOrEmpty(betreff) ? "" : "<dc:description><rdf:Alt><rdf:li xml:lang=\"x-default\">" + XmlMaskieren(betreff) + "</rdf:li></rdf:Alt></dc:description>";
+        string pdfKeywords = string.IsNullOrEmpty(stichworte) ? "" : "<pdf:Keywords>" + XmlMaskieren(stichworte) + "</pdf:Keywords>";
+        string xmpCreator = string.IsNullOrEmpty(werkzeug) ? "" : "<xmp:CreatorTool>" + XmlMaskieren(werkzeug) + "</xmp:CreatorTool>";
 
         // The xpacket header needs a literal U+FEFF between the quotes. The id string is the fixed
         // value the XMP packet format defines.
@@ -188,11 +188,11 @@ public static class ZugferdPdf
             + "   <pdfaid:conformance>B</pdfaid:conformance>\n"
             + "  </rdf:Description>\n"
             + "  <rdf:Description rdf:about=\"\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\">\n"
-            + "   <dc:title><rdf:Alt><rdf:li xml:lang=\"x-default\">" + fa(titel) + "</rdf:li></rdf:Alt></dc:title>\n"
+            + "   <dc:title><rdf:Alt><rdf:li xml:lang=\"x-default\">" + XmlMaskieren(titel) + "</rdf:li></rdf:Alt></dc:title>\n"
             + "   " + dcCreator + dcSubject + "\n"
             + "  </rdf:Description>\n"
             + "  <rdf:Description rdf:about=\"\" xmlns:pdf=\"http://ns.adobe.com/pdf/1.3/\">\n"
-            + "   <pdf:Producer>" + fa(erzeuger) + "</pdf:Producer>" + pdfKeywords + "\n"
+            + "   <pdf:Producer>" + XmlMaskieren(erzeuger) + "</pdf:Producer>" + pdfKeywords + "\n"
             + "  </rdf:Description>\n"
             + "  <rdf:Description rdf:about=\"\" xmlns:xmp=\"http://ns.adobe.com/xap/1.0/\">\n"
             + "   " + xmpCreator + "\n"
@@ -202,9 +202,9 @@ public static class ZugferdPdf
             + "  </rdf:Description>\n"
             + "  <rdf:Description rdf:about=\"\" xmlns:fx=\"urn:factur-x:pdfa:CrossIndustryDocument:invoice:1p0#\">\n"
             + "   <fx:DocumentType>INVOICE</fx:DocumentType>\n"
-            + "   <fx:DocumentFileName>" + fa(dateiname) + "</fx:DocumentFileName>\n"
+            + "   <fx:DocumentFileName>" + XmlMaskieren(dateiname) + "</fx:DocumentFileName>\n"
             + "   <fx:Version>1.0</fx:Version>\n"
-            + "   <fx:ConformanceLevel>" + fa(stufe) + "</fx:ConformanceLevel>\n"
+            + "   <fx:ConformanceLevel>" + XmlMaskieren(stufe) + "</fx:ConformanceLevel>\n"
             + "  </rdf:Description>\n"
             + "  <rdf:Description rdf:about=\"\" xmlns:pdfaExtension=\"http://www.aiim.org/pdfa/ns/extension/\"\n"
             + "      xmlns:pdfaSchema=\"http://www.aiim.org/pdfa/ns/schema#\" xmlns:pdfaProperty=\"http://www.aiim.org/pdfa/ns/property#\">\n"
@@ -235,5 +235,5 @@ public static class ZugferdPdf
     /// Null becomes empty, and the five XML special characters are escaped before being inserted
     /// into the XMP text.
     /// </summary>
-    internal static string fa(string s) => System.Security.SecurityElement.Escape(s ?? "") ?? "";
+    internal static string XmlMaskieren(string s) => System.Security.SecurityElement.Escape(s ?? "") ?? "";
 }

@@ -8,7 +8,7 @@ namespace NorbeVio.Druck.Frx;
 /// </summary>
 public static class VfpAusdruck
 {
-    private enum T
+    private enum TokenArt
     {
         Zahl,
         Text,
@@ -23,7 +23,7 @@ public static class VfpAusdruck
         Ende
     }
 
-    private readonly record struct Token(T Art, string Text, object? Wert = null);
+    private readonly record struct Token(TokenArt Art, string Text, object? Wert = null);
 
     /// <summary>
     /// Der übersetzte Ablauf je Ausdruck, damit die Zerlegung nur einmal je Ausdruck läuft.
@@ -116,8 +116,8 @@ public static class VfpAusdruck
                 // Text equality follows the lenient rule: the left side only has to start with the
                 // right side. So "Müller" = "Mü" is true, and anything = "" is true. For an exact
                 // match use ==.
-                bool g = y.Length == 0 || x.StartsWith(y, StringComparison.Ordinal) || x.TrimEnd() == y.TrimEnd();
-                return op == "=" ? g : !g;
+                bool gleich = y.Length == 0 || x.StartsWith(y, StringComparison.Ordinal) || x.TrimEnd() == y.TrimEnd();
+                return op == "=" ? gleich : !gleich;
             }
             // Ordering compares the trimmed texts ordinally, so trailing blanks never change the
             // result.
@@ -154,13 +154,13 @@ public static class VfpAusdruck
             if (char.IsWhiteSpace(c)) { i++; continue; }
             // A '[' directly after a field or name is not a text delimiter. Anywhere else, [ ... ]
             // delimits a string just like quotes do.
-            if (c == '"' || c == '\'' || (c == '[' && !(liste.Count > 0 && liste[^1].Art is T.Feld or T.Name))) // [ … ] ist in VFP ganz normal Textbegrenzer
+            if (c == '"' || c == '\'' || (c == '[' && !(liste.Count > 0 && liste[^1].Art is TokenArt.Feld or TokenArt.Name))) // [ … ] ist in VFP ganz normal Textbegrenzer
             {
                 char ende = c == '[' ? ']' : c;
                 int e = s.IndexOf(ende, i + 1);
                 // An unterminated literal runs to the end of the expression instead of failing.
                 if (e < 0) e = s.Length;
-                liste.Add(new Token(T.Text, "", s[(i + 1)..Math.Min(e, s.Length)]));
+                liste.Add(new Token(TokenArt.Text, "", s[(i + 1)..Math.Min(e, s.Length)]));
                 i = e + 1;
                 continue;
             }
@@ -175,11 +175,11 @@ public static class VfpAusdruck
                     switch (wort)
                     {
                         case "T" or "Y":
-                            liste.Add(new Token(T.Wahr, wort)); i = p + 1; continue;
+                            liste.Add(new Token(TokenArt.Wahr, wort)); i = p + 1; continue;
                         case "F" or "N":
-                            liste.Add(new Token(T.Falsch, wort)); i = p + 1; continue;
+                            liste.Add(new Token(TokenArt.Falsch, wort)); i = p + 1; continue;
                         case "AND" or "OR" or "NOT":
-                            liste.Add(new Token(T.Op, wort)); i = p + 1; continue;
+                            liste.Add(new Token(TokenArt.Op, wort)); i = p + 1; continue;
                     }
                 }
             }
@@ -190,7 +190,7 @@ public static class VfpAusdruck
                 int e = i;
                 while (e < s.Length && (char.IsDigit(s[e]) || (s[e] == '.' && e + 1 < s.Length && char.IsDigit(s[e + 1]))))
                     e++;
-                liste.Add(new Token(T.Zahl, "", decimal.Parse(s[i..e], CultureInfo.InvariantCulture)));
+                liste.Add(new Token(TokenArt.Zahl, "", decimal.Parse(s[i..e], CultureInfo.InvariantCulture)));
                 i = e; continue;
             }
             if (char.IsLetter(c) || c == '_')
@@ -204,16 +204,16 @@ public static class VfpAusdruck
                 {
                     int f = e + 1;
                     while (f < s.Length && (char.IsLetterOrDigit(s[f]) || s[f] == '_')) f++;
-                    liste.Add(new Token(T.Feld, name + "." + s[(e + 1)..f]));
+                    liste.Add(new Token(TokenArt.Feld, name + "." + s[(e + 1)..f]));
                     i = f; continue;
                 }
                 string w = name.ToUpperInvariant();
-                liste.Add(w is "AND" or "OR" or "NOT" ? new Token(T.Op, w) : new Token(T.Name, name));
+                liste.Add(w is "AND" or "OR" or "NOT" ? new Token(TokenArt.Op, w) : new Token(TokenArt.Name, name));
                 i = e; continue;
             }
-            if (c == '(') { liste.Add(new Token(T.Auf, "(")); i++; continue; }
-            if (c == ')') { liste.Add(new Token(T.Zu, ")")); i++; continue; }
-            if (c == ',') { liste.Add(new Token(T.Komma, ",")); i++; continue; }
+            if (c == '(') { liste.Add(new Token(TokenArt.Auf, "(")); i++; continue; }
+            if (c == ')') { liste.Add(new Token(TokenArt.Zu, ")")); i++; continue; }
+            if (c == ',') { liste.Add(new Token(TokenArt.Komma, ",")); i++; continue; }
 
             // Two-character operators are checked first so that "<=" is not split into "<" and
             // "=".
@@ -221,19 +221,19 @@ public static class VfpAusdruck
             if (zwei is "==" or "<>" or "!=" or "<=" or ">=" or "**")
             {
                 // ** is normalised to ^ so the parser only handles a single power operator.
-                liste.Add(new Token(T.Op, zwei == "**" ? "^" : zwei));
+                liste.Add(new Token(TokenArt.Op, zwei == "**" ? "^" : zwei));
                 i += 2; continue;
             }
             if ("+-*/%^=<>#$!".Contains(c))
             {
                 // A lone '!' is NOT. The form "!=" was already taken by the two-character check
                 // above.
-                liste.Add(new Token(T.Op, c == '!' ? "NOT" : c.ToString()));
+                liste.Add(new Token(TokenArt.Op, c == '!' ? "NOT" : c.ToString()));
                 i++; continue;
             }
             throw new VfpFehler($"Unbekanntes Zeichen „{c}“");
         }
-        liste.Add(new Token(T.Ende, ""));
+        liste.Add(new Token(TokenArt.Ende, ""));
         return liste;
     }
 
@@ -262,14 +262,14 @@ public static class VfpAusdruck
         }
 
         private Token Jetzt => _t[_i];
-        private bool IstOp(params string[] ops) => Jetzt.Art == T.Op && ops.Contains(Jetzt.Text);
+        private bool IstOp(params string[] ops) => Jetzt.Art == TokenArt.Op && ops.Contains(Jetzt.Text);
 
         public Func<IVfpUmgebung, object?> Ganz()
         {
             // An empty or all-blank expression evaluates to an empty string.
-            if (Jetzt.Art == T.Ende) return _ => "";
+            if (Jetzt.Art == TokenArt.Ende) return _ => "";
             var f = Oder();
-            if (Jetzt.Art != T.Ende) throw new VfpFehler($"Unerwartetes „{Jetzt.Text}{Jetzt.Wert}“ in {_quelle}");
+            if (Jetzt.Art != TokenArt.Ende) throw new VfpFehler($"Unerwartetes „{Jetzt.Text}{Jetzt.Wert}“ in {_quelle}");
             return f;
         }
 
@@ -399,27 +399,27 @@ public static class VfpAusdruck
             _i++;
             switch (t.Art)
             {
-                case T.Zahl:
+                case TokenArt.Zahl:
                     {
                         object? w = t.Wert;
                         return _ => w;
                     }
-                case T.Text:
+                case TokenArt.Text:
                     {
                         var w = t.Wert;
                         return _ => w;
                     }
-                case T.Wahr:
+                case TokenArt.Wahr:
                     return _ => true;
-                case T.Falsch:
+                case TokenArt.Falsch:
                     return _ => false;
-                case T.Auf:
+                case TokenArt.Auf:
                     {
                         var a = Oder();
-                        Erwarte(T.Zu);
+                        Erwarte(TokenArt.Zu);
                         return a;
                     }
-                case T.Feld:
+                case TokenArt.Feld:
                     {
                         // A field token always holds exactly one dot, so the split yields the
                         // alias and the field.
@@ -438,20 +438,20 @@ public static class VfpAusdruck
                             return gefunden ? w : throw new VfpFehler($"Feld {alias}.{feld} unbekannt");
                         };
                     }
-                case T.Name:
+                case TokenArt.Name:
                     {
                         // A name followed by "(" is a function call. Its arguments are full
                         // expressions separated by commas.
-                        if (Jetzt.Art == T.Auf)
+                        if (Jetzt.Art == TokenArt.Auf)
                         {
                             _i++;
                             var args = new List<Func<IVfpUmgebung, object?>>();
-                            if (Jetzt.Art != T.Zu)
+                            if (Jetzt.Art != TokenArt.Zu)
                             {
                                 args.Add(Oder());
-                                while (Jetzt.Art == T.Komma) { _i++; args.Add(Oder()); }
+                                while (Jetzt.Art == TokenArt.Komma) { _i++; args.Add(Oder()); }
                             }
-                            Erwarte(T.Zu);
+                            Erwarte(TokenArt.Zu);
                             return Funktion(t.Text.ToUpperInvariant(), args);
                         }
                         // Name ohne M. ist in VFP Variable, wenn es eine gibt, sonst das gleichnamige Feld.
@@ -466,18 +466,18 @@ public static class VfpAusdruck
                             };
                         }
                     }
-                case T.Op:
-                case T.Komma:
-                case T.Zu:
-                case T.Ende:
+                case TokenArt.Op:
+                case TokenArt.Komma:
+                case TokenArt.Zu:
+                case TokenArt.Ende:
                 default:
                     throw new VfpFehler("Unerwartetes „" + t.Text + "“ in " + _quelle);
             }
         }
 
-        private void Erwarte(T art)
+        private void Erwarte(TokenArt art)
         {
-            if (Jetzt.Art != art) throw new VfpFehler("„" + (art == T.Zu ? ")" : art.ToString()) + "“ erwartet in " + _quelle);
+            if (Jetzt.Art != art) throw new VfpFehler("„" + (art == TokenArt.Zu ? ")" : art.ToString()) + "“ erwartet in " + _quelle);
             _i++;
         }
 

@@ -42,14 +42,14 @@ namespace NorbeVio.Druck.Vorlagen
             // Rows sit at 27, 32.5 (line), 34, 41 and 46.5 in the closing area. The area is raised
             // to at least 52 mm below so that the last row fits.
             double h0 = 27;
-            VorlageElement Fuegein(double xx, double yy, double bb, string inhalt, double gr = 10, bool fett = false,
+            VorlageElement Einfuegen(double x, double y, double breite, string inhalt, double groesse = 10, bool fett = false,
                 Ausrichtung a = Ausrichtung.Links)
             {
                 var e = new VorlageElement
                 {
                     Bereich = BereichArt.Abschluss,
-                    X = xx, Y = yy, Breite = bb, Hoehe = zeile, Inhalt = inhalt,
-                    Groesse = gr, Fett = fett, Ausrichtung = a,
+                    X = x, Y = y, Breite = breite, Hoehe = zeile, Inhalt = inhalt,
+                    Groesse = groesse, Fett = fett, Ausrichtung = a,
                     Abschneiden = true,
                     NurWenn = "Abschlaege.Brutto",
                     Schrift = zahlung?.Schrift ?? "Arial"
@@ -57,24 +57,24 @@ namespace NorbeVio.Druck.Vorlagen
                 v.Elemente.Add(e);
                 return e;
             }
-            Fuegein(x1, h0, w1, "abzgl. Abschlagsrechnungen");
-            Fuegein(x2, h0, w2, "-{Abschlaege.Brutto}", a: Ausrichtung.Rechts);
+            Einfuegen(x1, h0, w1, "abzgl. Abschlagsrechnungen");
+            Einfuegen(x2, h0, w2, "-{Abschlaege.Brutto}", a: Ausrichtung.Rechts);
             v.Elemente.Add(new VorlageElement
             {
                 Art = ElementArt.Linie, Bereich = BereichArt.Abschluss,
                 X = x1, Y = h0 + 5.5, Breite = x2 + w2 - x1,
                 Strich = 0.3, NurWenn = "Abschlaege.Brutto"
             });
-            Fuegein(x1, h0 + 7, w1, "Restbetrag {Beleg.Waehrung}", fett: true);
-            Fuegein(x2, h0 + 7, w2, "{Summe.Restbetrag}", fett: true, a: Ausrichtung.Rechts);
+            Einfuegen(x1, h0 + 7, w1, "Restbetrag {Beleg.Waehrung}", fett: true);
+            Einfuegen(x2, h0 + 7, w2, "{Summe.Restbetrag}", fett: true, a: Ausrichtung.Rechts);
             // Both the list and the second payment note wrap. They are not clipped, so long text
             // may run past the fixed 4.8 mm height.
-            var liste = Fuegein(0, h0 + 14, 196, "{Abschlaege.Texte}", 8.5);
+            var liste = Einfuegen(0, h0 + 14, 196, "{Abschlaege.Texte}", 8.5);
             liste.Mehrzeilig = true;
             liste.Abschneiden = false;
             // The size comes from the existing payment note when there is one, so both notes look
             // the same.
-            var pz = Fuegein(0, h0 + 19.5, 196, Zahlungsbedingung, zahlung?.Groesse ?? 10);
+            var pz = Einfuegen(0, h0 + 19.5, 196, Zahlungsbedingung, zahlung?.Groesse ?? 10);
             pz.Mehrzeilig = true;
             pz.Abschneiden = false;
             var bereich = v.Bereich(BereichArt.Abschluss);
@@ -96,7 +96,7 @@ namespace NorbeVio.Druck.Vorlagen
             // Font and size are taken from the first text element that shows the payment terms. If
             // there is none, the first text element in the template is used. If there are no text
             // elements at all, the defaults are Arial and 10.
-            VorlageElement vorimbereich = v.Elemente.Where(e => e.Art == ElementArt.Text).FirstOrDefault(e =>
+            VorlageElement vorbild = v.Elemente.Where(e => e.Art == ElementArt.Text).FirstOrDefault(e =>
                 e.Inhalt.Contains("{Beleg.Zahlungsbedingung", StringComparison.OrdinalIgnoreCase))
                 ?? v.Elemente.Where(e => e.Art == ElementArt.Text).FirstOrDefault();
             // This is the bottom edge of the lowest element in the closing area, or 0 when the
@@ -108,16 +108,16 @@ namespace NorbeVio.Druck.Vorlagen
                 Bereich = BereichArt.Abschluss,
                 X = 0,
                 Y = Math.Round(unten + 2, 1), Breite = 196,
-                Hoehe = 4.8, Inhalt = "{Beleg.Schlusstext}", Groesse = vorimbereich?.Groesse ?? 10,
-                Schrift = vorimbereich?.Schrift ?? "Arial",
+                Hoehe = 4.8, Inhalt = "{Beleg.Schlusstext}", Groesse = vorbild?.Groesse ?? 10,
+                Schrift = vorbild?.Schrift ?? "Arial",
                 Mehrzeilig = true, Abschneiden = false,
                 NurWenn = "Beleg.Schlusstext"
             });
-            var lage = v.Bereich(BereichArt.Abschluss);
+            var bereich = v.Bereich(BereichArt.Abschluss);
             // 2 mm gap plus 4.8 mm line plus 0.7 mm gives unten + 7.5. For example, unten 46.5
             // gives an area height of 54.
-            double usHoehenAltAuf = unten + 7.5;
-            if (lage != null && lage.Hoehe < usHoehenAltAuf) lage.Hoehe = Math.Round(usHoehenAltAuf, 1);
+            double mindestHoehe = unten + 7.5;
+            if (bereich != null && bereich.Hoehe < mindestHoehe) bereich.Hoehe = Math.Round(mindestHoehe, 1);
             return true;
         }
 
@@ -134,7 +134,7 @@ namespace NorbeVio.Druck.Vorlagen
                 return false;
             // All inserted elements use the font of the first text element, with Arial as the
             // default.
-            string schriftausrichter = v.Elemente.Where(e => e.Art == ElementArt.Text).FirstOrDefault()?.Schrift ?? "Arial";
+            string schrift = v.Elemente.Where(e => e.Art == ElementArt.Text).FirstOrDefault()?.Schrift ?? "Arial";
 
             VorlageElement EinfuegenSchrift(BereichArt b, double x, double y, double breite,
                 string inhalt, double groesse, string nurWenn,
@@ -144,7 +144,7 @@ namespace NorbeVio.Druck.Vorlagen
                 {
                     Bereich = b, X = x, Y = y, Breite = breite, Hoehe = mehrzeilig ? 0.1 : 4.8,
                     Inhalt = inhalt, Groesse = groesse, Ausrichtung = a, Mehrzeilig = mehrzeilig,
-                    Abschneiden = !mehrzeilig, NurWenn = nurWenn, Schrift = schriftausrichter
+                    Abschneiden = !mehrzeilig, NurWenn = nurWenn, Schrift = schrift
                 };
                 v.Elemente.Add(e);
                 return e;
@@ -155,13 +155,13 @@ namespace NorbeVio.Druck.Vorlagen
             // exists.
             EinfuegenSchrift(BereichArt.Seitenkopf, 0, auftragszeile, 120,
                 "zu {Auftrag.Art} Nr. {Auftrag.Nummer} vom {Auftrag.Datum}", 9, "Auftrag.Nummer");
-            const double hinweisAb = 34;
+            const double kumuliertLinks = 34;
             // Every element already in the closing area moves down 2 mm before the cumulative
             // lines go in at Y = 1. This clears room at the top. The new elements are added after
             // this loop, so they are not shifted themselves.
             foreach (var e in v.Elemente.Where(e => e.Bereich == BereichArt.Abschluss))
                 e.Y += 2.0;
-            EinfuegenSchrift(BereichArt.Abschluss, hinweisAb, 1, 132, "{Abschlag.KumuliertTexte}",
+            EinfuegenSchrift(BereichArt.Abschluss, kumuliertLinks, 1, 132, "{Abschlag.KumuliertTexte}",
                 9.5, "Auftrag.Nummer", Ausrichtung.Links, true);
             EinfuegenSchrift(BereichArt.Abschluss, 168, 1, 28, "{Abschlag.KumuliertBetraege}",
                 9.5, "Auftrag.Nummer", Ausrichtung.Rechts, true);
@@ -169,15 +169,15 @@ namespace NorbeVio.Druck.Vorlagen
             // Those elements have a height of only 0.1, so the value is mostly set by the shifted
             // existing elements. For example, an element at Y 20 with height 4.8 becomes 22 + 4.8
             // = 26.8, and the note then goes at 28.3.
-            double endeAbkumulierungsereit = v.Elemente.Where(e => e.Bereich == BereichArt.Abschluss)
+            double unten = v.Elemente.Where(e => e.Bereich == BereichArt.Abschluss)
                 .Select(e => e.Y + e.Hoehe).DefaultIfEmpty(0).Max();
-            EinfuegenSchrift(BereichArt.Abschluss, 0, endeAbkumulierungsereit + 1.5, 196, "{Abschlag.Hinweis}",
+            EinfuegenSchrift(BereichArt.Abschluss, 0, unten + 1.5, 196, "{Abschlag.Hinweis}",
                 8.5, "Abschlag.Hinweis", Ausrichtung.Links, true).Hoehe = 4;
-            var abluftikrang = v.Bereich(BereichArt.Abschluss);
+            var bereich = v.Bereich(BereichArt.Abschluss);
             // The area only grows, and only to 6 mm below the lowest element. It is never made
             // smaller.
-            if (abluftikrang != null && abluftikrang.Hoehe < endeAbkumulierungsereit + 6) abluftikrang.Hoehe =
-                Math.Round(endeAbkumulierungsereit + 6, 1);
+            if (bereich != null && bereich.Hoehe < unten + 6) bereich.Hoehe =
+                Math.Round(unten + 6, 1);
             return true;
         }
     }

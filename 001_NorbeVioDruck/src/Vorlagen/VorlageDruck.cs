@@ -141,10 +141,10 @@ public sealed class VorlageDruck : IVfpUmgebung
     private void NeueSeite()
     {
         _g?.Dispose();
-        var side = _dokument.AddPage();
-        side.Width = XUnit.FromMillimeter(SeiteBreite);
-        side.Height = XUnit.FromMillimeter(SeiteHoehe);
-        _g = XGraphics.FromPdfPage(side, XGraphicsUnit.Millimeter);
+        var seite = _dokument.AddPage();
+        seite.Width = XUnit.FromMillimeter(SeiteBreite);
+        seite.Height = XUnit.FromMillimeter(SeiteHoehe);
+        _g = XGraphics.FromPdfPage(seite, XGraphicsUnit.Millimeter);
         _seite++;
         // The background is drawn first so that all later content lies on top of it.
         _hintergrund?.Zeichnen(_g, _seite);     // Briefpapier unter dem Text
@@ -387,16 +387,16 @@ public sealed class VorlageDruck : IVfpUmgebung
                     }
                     break;
                 case ElementArt.Rahmen:
-                    var pinsel = Stift(e);
+                    var rahmenStift = Stift(e);
                     XBrush? fuellung = Farbe(e.Fuellung) is { } f ? new XSolidBrush(f) : null;
-                    if (pinsel is not null || fuellung is not null)
+                    if (rahmenStift is not null || fuellung is not null)
                     {
                         // A rounding of 0–99 maps to a radius from 0 up to half the shorter side.
                         // For example, with a 40×20 frame and rounding 99, r = 10. Radii of 0.2 mm
                         // or less are drawn as plain corners.
                         double r = Math.Min(e.Breite, e.Hoehe) / 2 * Math.Clamp(e.Rundung, 0, 99) / 99;
-                        if (r > 0.2) g.DrawRoundedRectangle(pinsel, fuellung, x, y, e.Breite, e.Hoehe, r * 2, r * 2);
-                        else g.DrawRectangle(pinsel, fuellung, x, y, e.Breite, e.Hoehe);
+                        if (r > 0.2) g.DrawRoundedRectangle(rahmenStift, fuellung, x, y, e.Breite, e.Hoehe, r * 2, r * 2);
+                        else g.DrawRectangle(rahmenStift, fuellung, x, y, e.Breite, e.Hoehe);
                     }
                     break;
                 case ElementArt.Bild:

@@ -93,10 +93,10 @@ public static partial class VorlageUmwandlung
 
         // Only elements still carrying a FoxPro formula or condition are listed; the note shows at
         // most four distinct samples.
-        var nichtImporiert = ergebnis.Elemente.Where(e => e.Formel is not null || e.FormelBedingung is not null).ToList();
-        if (nichtImporiert.Count > 0)
-            hinweise.Add($"{nichtImporiert.Count} Elemente enthalten noch FoxPro-Formeln, z. B.: "
-                + string.Join(" | ", nichtImporiert.Select(e => Kurz(e.Formel ?? e.FormelBedingung)).Distinct().Take(4)));
+        var mitFormel = ergebnis.Elemente.Where(e => e.Formel is not null || e.FormelBedingung is not null).ToList();
+        if (mitFormel.Count > 0)
+            hinweise.Add($"{mitFormel.Count} Elemente enthalten noch FoxPro-Formeln, z. B.: "
+                + string.Join(" | ", mitFormel.Select(e => Kurz(e.Formel ?? e.FormelBedingung)).Distinct().Take(4)));
 
         return new UmwandlungErgebnis(ergebnis, hinweise);
 
@@ -536,7 +536,7 @@ public static partial class VorlageUmwandlung
         // Andere Formatangaben als B, I, J, R, T und Z lassen sich nicht abbilden
         if (flags.Any(c => c is not ('B' or 'I' or 'J' or 'R' or 'T' or 'Z'))) { ok = false; return null; }
 
-        bool zeigeNullen = flags.Contains('Z');
+        bool nullLeer = flags.Contains('Z');
         string? format = null;
         if (maske.Length > 0)
         {
@@ -550,7 +550,7 @@ public static partial class VorlageUmwandlung
             format = (maske.Contains(',') ? "#,##0" : "0") + (stellen > 0 ? "." + new string('0', stellen) : "");
         }
 
-        if (!zeigeNullen) return format;
+        if (!nullLeer) return format;
         format ??= "0.00##";
         // With the Z flag a third section for zero is added with empty text; without a mask
         // "0.00##" is used.
