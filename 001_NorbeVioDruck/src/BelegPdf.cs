@@ -10,7 +10,6 @@ using PdfSharp.Pdf.IO;
 using System.Globalization;
 using System.Text;
 
-using StringFormats = PdfSharp.Drawing.XStringFormats;
 
 namespace NorbeVio.Druck;
 
@@ -194,7 +193,7 @@ public static class BelegPdf
             using XGraphics g = XGraphics.FromPdfPage(seite, XGraphicsPdfPageOptions.Append, XGraphicsUnit.Millimeter);
             XPoint mitte = new(seite.Width.Millimeter / 2, seite.Height.Millimeter / 2);
             g.RotateAtTransform(-50, mitte);
-            g.DrawString("DEMOVERSION", schrift, farbe, mitte, StringFormats.Center);
+            g.DrawString("DEMOVERSION", schrift, farbe, mitte, XStringFormats.Center);
         }
     }
 
@@ -775,10 +774,10 @@ public static class BelegPdf
     // -------------------------------------------------------------- Hilfsfunktionen
 
     private static void T(XGraphics g, string text, XFont f, double x, double y, XBrush? farbe = null)
-        => g.DrawString(text, f, farbe ?? XBrushes.Black, x, y, StringFormats.TopLeft);
+        => g.DrawString(text, f, farbe ?? XBrushes.Black, x, y, XStringFormats.TopLeft);
 
     private static void Rechts(XGraphics g, string text, XFont f, double rechts, double y, XBrush? farbe = null)
-        => g.DrawString(text, f, farbe ?? XBrushes.Black, rechts, y, StringFormats.TopRight);
+        => g.DrawString(text, f, farbe ?? XBrushes.Black, rechts, y, XStringFormats.TopRight);
 
     /// <summary>
     /// Amounts are formatted with German grouping and decimal comma, e.g. 1234.5 becomes
