@@ -380,13 +380,13 @@ public sealed class BelegFrxDaten : IFrxDaten, IVfpUmgebung
             case "zahlbetr_1" or "zahlbetr_2" or "zahlbetr_3": return 0m;
             case "abzug_texte": return string.Join("\n", Abschlaege.Select(a =>
                 $"abzgl. {a.Bezeichnung}: netto {Betrag(a.Netto)} + USt. {Betrag(a.MwSt)} = {Betrag(a.Brutto)}"));
-            case "auftrag_art": return _abschlag?.Auftrag is { } aza ? AuftragsArt(aza.Belegart) : "";
+            case "auftrag_art": return _abschlag?.Auftrag is { } auftrag ? AuftragsArt(auftrag.Belegart) : "";
             // With several delivery notes, the number and date come from the first one, while
             // bez_ls_liste lists them all.
             case "bez_ls_datum": return b.Bezug.Lieferscheine.FirstOrDefault()?.Belegdatum;
             case "bez_ls_liste": return string.Join(", ", b.Bezug.Lieferscheine.Select(l => $"Nr. {l.BelegNr} vom {l.Belegdatum:dd.MM.yyyy}"));
-            case "bez_au_datum": return b.Bezug.Auftrag?.Belegdatum as DateTime?;
-            case "bez_an_datum": return b.Bezug.Angebot?.Belegdatum as DateTime?;
+            case "bez_au_datum": return b.Bezug.Auftrag?.Belegdatum;
+            case "bez_an_datum": return b.Bezug.Angebot?.Belegdatum;
             // Leistungsstand der Abschlagsrechnung; bei freien Belegen 0.
             case "leistung_proz": return _abschlag?.LeistungProzent(b) ?? 0m;
             case "bisher_netto": return _abschlag?.BisherNetto ?? 0m;
@@ -395,7 +395,7 @@ public sealed class BelegFrxDaten : IFrxDaten, IVfpUmgebung
             case "abzug_betraege": return string.Join("\n", Abschlaege.Select(a => $"-{Betrag(a.Brutto)}"));
             case "abzug_betr_ne": return string.Join("\n", Abschlaege.Select(a => $"-{Betrag(a.Netto)}"));
             case "leistung_netto": return _abschlag?.LeistungNetto(b) ?? 0m;
-            case "auftrag_datum": return _abschlag?.Auftrag?.Belegdatum as DateTime?;
+            case "auftrag_datum": return _abschlag?.Auftrag?.Belegdatum;
             case "auftrag_netto": return _abschlag?.Auftrag?.SummeNetto ?? 0m;
             case "kumuliert_texte": return string.Join("\n", Kumuliert().Select(z => z.Text));
             case "kumuliert_betraege": return string.Join("\n", Kumuliert().Select(z => z.Betrag));
