@@ -53,10 +53,9 @@ public static class MailVorlage
     /// </summary>
     public static string? Empfaenger(Belegart art, Adresse? adresse, Ansprechpartner? ansprechpartner)
     {
-        // Despite its name, kunde means "not an invoice": only then is the invoice e-mail address
-        // skipped.
-        var kunde = !art.IstRechnung();
-        return (kunde
+        // Only for a document that is not an invoice is the invoice e-mail address skipped.
+        var keineRechnung = !art.IstRechnung();
+        return (keineRechnung
             ? new[] { ansprechpartner?.Email, adresse?.Email }
             : new[] { adresse?.EmailRechnung, ansprechpartner?.Email, adresse?.Email })
             .FirstOrDefault(e => !string.IsNullOrWhiteSpace(e))
