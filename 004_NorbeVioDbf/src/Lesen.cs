@@ -63,18 +63,18 @@ public sealed class DbfTabelle : IDbfQuelle
         var felder = new List<DbfFeld>();
         // Byte 0 of every record is the deletion flag, so the first field starts at offset 1.
         int offset = 1;
-        var band = new byte[32];
+        var feldKopf = new byte[32];
         // Field descriptors are 32 bytes each, up to a 0x0D terminator. Only one byte is read
         // first so the terminator can be recognised before the other 31 are read.
-        while (_dbf.Read(band, 0, 1) == 1 && band[0] != 0x0D)
+        while (_dbf.Read(feldKopf, 0, 1) == 1 && feldKopf[0] != 0x0D)
         {
-            _dbf.ReadExactly(band, 1, 31);
+            _dbf.ReadExactly(feldKopf, 1, 31);
             // The name takes 11 bytes, padded with NUL or spaces.
-            string name = Encoding.ASCII.GetString(band, 0, 11).TrimEnd('\0', ' ');
-            byte laenge = band[16];
+            string name = Encoding.ASCII.GetString(feldKopf, 0, 11).TrimEnd('\0', ' ');
+            byte laenge = feldKopf[16];
             // The type is at byte 11, the width at 16 and the decimal count at 17. Each field's
             // offset is the sum of the widths before it.
-            felder.Add(new DbfFeld(name.ToUpperInvariant(), (char)band[11], offset, laenge, band[17]));
+            felder.Add(new DbfFeld(name.ToUpperInvariant(), (char)feldKopf[11], offset, laenge, feldKopf[17]));
             offset += laenge;
         }
         Felder = felder;
@@ -85,11 +85,11 @@ public sealed class DbfTabelle : IDbfQuelle
         if (memo is not null && felder.Any(f => f.Typ is 'M' or 'G' or 'W'))
         {
             _memo = memo;
-            Span<byte> kopf2 = stackalloc byte[8];
-            _memo.ReadExactly(kopf2);
+            Span<byte> memoKopf = stackalloc byte[8];
+            _memo.ReadExactly(memoKopf);
             // The memo block size is stored big-endian in bytes 6 to 7 of the memo header. A block
             // size of zero makes every memo read empty.
-            _memoBlockGroesse = BinaryPrimitives.ReadUInt16BigEndian(kopf2[6..]);
+            _memoBlockGroesse = BinaryPrimitives.ReadUInt16BigEndian(memoKopf[6..]);
         }
         else
             memo?.Dispose();
