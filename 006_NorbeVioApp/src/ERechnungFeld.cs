@@ -8,7 +8,7 @@ namespace NorbeVio.App;
 public static class ERechnungFeld
 {
     /// <summary>
-    /// Carries only a flag with default false; the code shown never reads it, so any marking effect
+    /// Carries only a flag with default false; no code reads it, so any marking effect
     /// depends on styles or templates that query it.
     /// </summary>
     public static readonly DependencyProperty WichtigProperty =

@@ -41,7 +41,7 @@ public partial class MainWindow : Window
 
         Tastatur.Einschalten(this);
 
-        // Strg+Rad zoomt; ohne diesen Vorspann faengt die Datatabelle die Radbewegung
+        // Strg+Rad zoomt; ohne diesen Vorspann faengt das DataGrid die Radbewegung
         // ab und scrollt statt zu zoomen.
         PreviewMouseWheel += (_, e) =>
         {

@@ -7,7 +7,7 @@ using Windows.Data.Pdf;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using Size = System.Windows.Size;
-using XpsImage = System.Windows.Controls.Image;
+using Image = System.Windows.Controls.Image;
 
 namespace NorbeVio.App.Services;
 
@@ -26,14 +26,14 @@ public static class Drucker
     /// </summary>
     public static IReadOnlyList<string> Alle()
     {
-        string? dies = Standard();
+        string? standard = Standard();
         using LocalPrintServer server = new();
         return
         [
             .. server
                 .GetPrintQueues([EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections])
                 .Select(q => q.FullName)
-                .OrderBy(n => n != dies)
+                .OrderBy(n => n != standard)
                 .ThenBy(n => n, StringComparer.CurrentCultureIgnoreCase),
         ];
     }
@@ -73,7 +73,7 @@ public static class Drucker
         using LocalPrintServer server = new();
         // The name must match FullName exactly, as returned by Alle. A printer removed since the
         // list was shown ends in an exception.
-        PrintQueue werk =
+        PrintQueue warteschlange =
             server
                 .GetPrintQueues([EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections])
                 .FirstOrDefault(q => q.FullName == drucker)
@@ -81,7 +81,7 @@ public static class Drucker
 
         // The user's ticket is preferred over the driver default so the printer's own choices
         // carry over. Only copies, collation and paper size are overridden.
-        PrintTicket ticket = werk.UserPrintTicket?.Clone() ?? werk.DefaultPrintTicket.Clone();
+        PrintTicket ticket = warteschlange.UserPrintTicket?.Clone() ?? warteschlange.DefaultPrintTicket.Clone();
         // Zero or negative copy counts are raised to one.
         ticket.CopyCount = Math.Max(1, exemplare);
         ticket.Collation = Collation.Collated;
@@ -89,10 +89,9 @@ public static class Drucker
         // in BildSeiten.
         ticket.PageMediaSize = new PageMediaSize(PageMediaSizeName.ISOA4);
         // Name des Druckauftrags im Spooler
-        werk.CurrentJobSettings.Description = auftrag;
+        warteschlange.CurrentJobSettings.Description = auftrag;
 
-        XpsDocumentWriter schreibe = PrintQueue.CreateXpsDocumentWriter(werk);
-        schreibe.Write(new BildSeiten(bilder), ticket);
+        PrintQueue.CreateXpsDocumentWriter(warteschlange).Write(new BildSeiten(bilder), ticket);
     }
 
     /// <summary>
@@ -303,7 +302,7 @@ public static class Drucker
             bild.Freeze();
 
             // das Bild füllt die Seite in ihrer Größe exakt
-            XpsImage element = new()
+            Image element = new()
             {
                 Source = bild,
                 Stretch = System.Windows.Media.Stretch.Fill,

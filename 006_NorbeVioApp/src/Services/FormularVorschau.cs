@@ -46,11 +46,11 @@ public static class FormularVorschau
             // exception is thrown.
             var firma = await db.Firma.AsNoTracking().FirstOrDefaultAsync() ?? new Firma();
             // The payment-terms text is null when no matching record exists.
-            var vorlage = await db.Zahlungskonditionen.Where(z => z.Nr == beleg.ZahlungskonditionNr)
+            var zahlungsVorlage = await db.Zahlungskonditionen.Where(z => z.Nr == beleg.ZahlungskonditionNr)
                 .Select(z => z.Text).FirstOrDefaultAsync();
             // A null result means the template cannot be read. The user sees a dialog and null is
             // returned.
-            var druck = await erzeugen(db, beleg, firma, vorlage);
+            var druck = await erzeugen(db, beleg, firma, zahlungsVorlage);
             if (druck == null) { Dialoge.Info("Das Formular kann nicht gelesen werden.", "NorbeVio"); return null; }
 
             // Kein Ausdruck, nur die Datei im Vorschau-Ordner unter Temp. Geöffnet wird sie mit dem
@@ -64,7 +64,7 @@ public static class FormularVorschau
             // Ohne Abschlagsrechnungen zum Beleg kein Kontext: der Saldo und die Spalten „Früher"
             // blieben leer.
             var kontext = await new BelegService(db).AbschlagKontextAsync(beleg);
-            BelegPdf.Speichern(new BelegDruckDaten(beleg, firma, vorlage, true, druck, demo, kontext), datei);
+            BelegPdf.Speichern(new BelegDruckDaten(beleg, firma, zahlungsVorlage, true, druck, demo, kontext), datei);
             if (druck.Hinweise.Count > 0)
                 Protokoll.Schreibe("Formularvorschau " + name + ": " + string.Join(" | ", druck.Hinweise));
             // UseShellExecute is required to open a document through its associated program

@@ -93,14 +93,14 @@ public static class Formulardruck
 
         var (nachschlag, bild) = await UmfeldAsync(db, b, firma, zahlungsVorlage);
         // Alle geladenen Formularnamen alphabetisch für die Auswahl.
-        var artNamen = formulare
+        var formularNamen = formulare
             .Select(f => f.Name)
             .OrderBy(n => n, StringComparer.OrdinalIgnoreCase).ToList();
         var briefpapier = FirmenBriefpapier(firma);
         return new BelegFormulare(
             new FormularDruck(papier, nachschlag, bild) { Briefpapier = briefpapier },
             new FormularDruck([(pdf, 1)], nachschlag, bild) { Briefpapier = briefpapier },
-            artNamen,
+            formularNamen,
             name => bericht(name) is { } gefunden
                 ? new FormularDruck([(gefunden, 1)], nachschlag, bild) { Briefpapier = briefpapier }
                 : null);
@@ -147,10 +147,9 @@ public static class Formulardruck
     private static async Task<(FrxNachschlag, Func<string, byte[]?>)> UmfeldAsync(
         FakturaDbContext db, Beleg b, Firma firma, string? zahlungsVorlage)
     {
-        int? nr = b.AdrNr;
         // Documents without an address number get no address lookup.
-        var adresse = nr is null ? null
-            : await db.Adressen.AsNoTracking().FirstOrDefaultAsync(a => a.AdrNr == nr);
+        var adresse = b.AdrNr is null ? null
+            : await db.Adressen.AsNoTracking().FirstOrDefaultAsync(a => a.AdrNr == b.AdrNr);
         var nachschlag = new FrxNachschlag(firma, adresse,
             await db.Waehrungen.AsNoTracking().ToListAsync(),
             await db.Mengeneinheiten.AsNoTracking().ToListAsync(),
@@ -181,9 +180,8 @@ public static class Formulardruck
         var vorlage = VorlagenCache.GetOrAdd(key, _ => Vorlage.Lesen(v.Inhalt));
 
         // Kundenvorgabe vor der Anzahl aus der Vorlage.
-        int? nr = b.AdrNr;
-        var kunde = nr is null ? null : await db.FormularKunden.AsNoTracking()
-            .FirstOrDefaultAsync(k => k.Belegart == b.Belegart && k.AdrNr == nr);
+        var kunde = b.AdrNr is null ? null : await db.FormularKunden.AsNoTracking()
+            .FirstOrDefaultAsync(k => k.Belegart == b.Belegart && k.AdrNr == b.AdrNr);
         // Customer values win even when they are zero; a zero here with a zero copy count falls
         // back to one original below.
         byte original = kunde?.AnzahlOriginal ?? v.AnzahlOriginal;

@@ -169,7 +169,7 @@ public partial class ArtikelFeld : UserControl
         _textBeimFokus = Eingabe.Text;
         // Deferred to input priority because a mouse click that gives focus would otherwise clear
         // the selection again right after SelectAll.
-        Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Input, (Action)Eingabe.SelectAll);
+        Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Input, Eingabe.SelectAll);
     }
 
     private void EingabeGeaendert(object sender, TextChangedEventArgs e)

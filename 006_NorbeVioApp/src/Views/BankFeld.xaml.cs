@@ -148,9 +148,9 @@ public partial class BankFeld : UserControl
             Treffer.Focus();
             // Focusing only the ListBox would not move the arrow-key focus to an item, so the
             // selected item's container, or the first one, is focused too.
-            if (Treffer.ItemContainerGenerator.ContainerFromIndex(Math.Max(0, Treffer.SelectedIndex)) is ListBoxItem eine)
+            if (Treffer.ItemContainerGenerator.ContainerFromIndex(Math.Max(0, Treffer.SelectedIndex)) is ListBoxItem eintrag)
             {
-                eine.Focus();
+                eintrag.Focus();
             }
             e.Handled = true;
         }
