@@ -594,10 +594,10 @@ public partial class ArtikelViewModel : SeiteViewModel
     [RelayCommand]
     private void Neu()
     {
-        var preisliste = Mengeneinheiten.FirstOrDefault(e => e.UneceCode is "H87" or "C62") ?? Mengeneinheiten.FirstOrDefault();
+        var einheit = Mengeneinheiten.FirstOrDefault(e => e.UneceCode is "H87" or "C62") ?? Mengeneinheiten.FirstOrDefault();
         var mwst = Steuerschluessel.FirstOrDefault(s => s.Steuersatz == 19m);
         // A blank ArtNr and empty RowVer mark the article as new until it is saved.
-        var a = new Artikel { ArtNr = "", Text1 = "Neuer Artikel", MengeneinheitNr = preisliste?.Nr, SteuerschlWA = mwst?.Nr, SteuerschlWE = mwst?.Nr };
+        var a = new Artikel { ArtNr = "", Text1 = "Neuer Artikel", MengeneinheitNr = einheit?.Nr, SteuerschlWA = mwst?.Nr, SteuerschlWE = mwst?.Nr };
         NachschlagenSetzen(a);
         // The filter is reset first so the new article, inserted at the top, is visible.
         Suchtext = "";

@@ -63,12 +63,12 @@ public partial class BelegListeViewModel : SeiteViewModel
         // again.
         if (Jahre.Count == 1)
         {
-            var strings = jahre.Select(x => x.ToString()).ToList();
+            var jahrTexte = jahre.Select(x => x.ToString()).ToList();
             // Setting Jahr here fires OnJahrChanged, but Jahre still has one entry at that point,
             // so no second load starts.
-            if (!strings.Contains(Jahr))
-                Jahr = strings.FirstOrDefault() ?? Jahre[0];
-            foreach (var k in strings)
+            if (!jahrTexte.Contains(Jahr))
+                Jahr = jahrTexte.FirstOrDefault() ?? Jahre[0];
+            foreach (var k in jahrTexte)
                 Jahre.Add(k);
         }
 
@@ -189,17 +189,17 @@ public partial class BelegListeViewModel : SeiteViewModel
     /// </summary>
     private List<BelegZeile> Sichtbar() => [.. Ansicht.Cast<BelegZeile>()];
 
-   // Exporte (Brief Mai 2026 §17)
+    // Exporte
 
     private sealed record Kopf(int Id, int? AdrNr, string? Strasse, string? Plz, string? LandIso, decimal MwSt, DateTime? Leistungsdatum, string? BestellNr);
 
     /// <summary>Eine Rechnungsposition mit allem, was Umsatz- und Ertragszahlen brauchen –
-    /// EK aus <see cref="BelegPosition.EinzelEk"/> (Brief, MSSQL-Port Jun 2025 §24).</summary>
+    /// EK aus <see cref="BelegPosition.EinzelEk"/>.</summary>
     private sealed record PosZeile(BelegZeile Beleg, int? AdrNr, int PosNr, string? ArtNr, string? Text,
         decimal Menge, string Einheit, decimal Einzelpreis, decimal Rabatt, decimal Gesamt,
         decimal Steuersatz, decimal Ek, string? Gruppe);
 
-    /// <summary>Eine Zeile je Kunde, Artikel oder Monat (Roadmap/v2.10.0 §24).</summary>
+    /// <summary>Eine Zeile je Kunde, Artikel oder Monat.</summary>
     private sealed record Summenzeile(string? Schluessel, string Bezeichnung, int Belege,
         decimal Menge, decimal Netto, decimal Brutto, decimal Rohertrag);
 

@@ -88,7 +88,7 @@ public partial class BelegViewModel : SeiteViewModel
             }
 
             var titel = Texte.Belegtitel(Beleg);
-            var to = MailVorlage.Empfaenger(Beleg.Belegart, adresse, ansprechpartner) ?? "";
+            var an = MailVorlage.Empfaenger(Beleg.Belegart, adresse, ansprechpartner) ?? "";
             var betreff = MailVorlage.Fuellen(firma.MailBetreff,
                 "{Belegart} Nr. {Nr} vom {Datum}", Beleg, firma, titel, ansprechpartner?.Briefanrede);
             var text = MailVorlage.Fuellen(firma.MailText,
@@ -102,7 +102,7 @@ public partial class BelegViewModel : SeiteViewModel
             anhaenge.AddRange(new[] { xrechnung, Beleg.AgbVersand == AgbVersand.MailAnhang ? AgbDatei(firma) : null }
                 .OfType<string>());
             anhaenge.AddRange(AnhaengeFuerMail());
-            var mail = new MailEntwurf(to, betreff, text, datei, anhaenge.AsReadOnly());
+            var mail = new MailEntwurf(an, betreff, text, datei, anhaenge.AsReadOnly());
             // With the Outlook desktop route, the document is offered for marking as sent as soon
             // as the draft opens, without confirming that the mail went out; the in-app dialog
             // does so only when it returns true.

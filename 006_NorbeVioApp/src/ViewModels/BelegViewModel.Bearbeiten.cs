@@ -182,8 +182,8 @@ public partial class BelegViewModel : SeiteViewModel
         // New documents have no number or date yet, so the title shows only the type. Name1 is
         // appended only when it contains text.
         var art = Texte.Belegtitel(Beleg);
-        var nr = IstNeu ? "Neue(s) " + art : $"{art} {Beleg.BelegNr} vom {Beleg.Belegdatum:dd.MM.yyyy}";
-        Titel = string.IsNullOrWhiteSpace(Beleg.Name1) ? nr : nr + " – " + Beleg.Name1;
+        var titel = IstNeu ? "Neue(s) " + art : $"{art} {Beleg.BelegNr} vom {Beleg.Belegdatum:dd.MM.yyyy}";
+        Titel = string.IsNullOrWhiteSpace(Beleg.Name1) ? titel : titel + " – " + Beleg.Name1;
     }
 
     /// <summary>Vorschlag aus der gewählten Zahlungskondition vom Kunden – Entscheidung, keine Pflicht.</summary>

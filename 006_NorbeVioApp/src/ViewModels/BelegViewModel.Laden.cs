@@ -27,13 +27,11 @@ public partial class BelegViewModel : SeiteViewModel
                 var service = new BelegService(db);
                 var geladen = await service.LadenAsync(_id);
                 if (geladen == null) throw new InvalidOperationException("Beleg nicht gefunden.");
-                var rechnung = geladen;
                 // Clears tracking so the loaded document is detached before the predecessor query
                 // runs on the same context.
                 db.ChangeTracker.Clear();
-                var vg = await service.VorgaengerAsync(rechnung.Id);
-                _vorgaenger = vg;
-                Beleg = rechnung;
+                _vorgaenger = await service.VorgaengerAsync(geladen.Id);
+                Beleg = geladen;
             }
 
             if (Kunden.Count == 0)

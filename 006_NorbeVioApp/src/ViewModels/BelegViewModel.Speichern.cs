@@ -394,15 +394,15 @@ public partial class BelegViewModel : SeiteViewModel
         // read them as numbers.
         string Zahl(decimal wert) => wert.ToString("0.###", CultureInfo.CurrentCulture);
         // Tabs and line breaks inside a cell would split the table row.
-        string tu(string? text) => Einzeilig(text ?? "");
+        string Zelle(string? text) => Einzeilig(text ?? "");
         var sb = new StringBuilder("Pos.\tArt.-Nr.\tMenge\tEinheit\tText\tEinzelpreis\tRabatt %\tGesamt\r\n");
         foreach (var p in positionen)
         {
             if (p.IstBerechnet)
-                sb.Append($"{tu(p.PosNrText)}\t{tu(p.ArtNr)}\t{Zahl(p.Menge)}\t{tu(p.EinheitText)}\t{tu(p.ArtText)}\t" +
+                sb.Append($"{Zelle(p.PosNrText)}\t{Zelle(p.ArtNr)}\t{Zahl(p.Menge)}\t{Zelle(p.EinheitText)}\t{Zelle(p.ArtText)}\t" +
                           $"{p.Einzelpreis.ToString("0.00", CultureInfo.CurrentCulture)}\t{(p.RabattProz == 0 ? "" : Zahl(p.RabattProz))}\t{p.Gesamtbetrag.ToString("0.00", CultureInfo.CurrentCulture)}\r\n");
             else
-                sb.Append($"{tu(p.PosNrText)}\t{tu(p.ArtNr)}\t\t\t{(p.Zeilenart == PositionsArt.Trennlinie ? "────────" : tu(p.ArtText))}\t\t\t\r\n");
+                sb.Append($"{Zelle(p.PosNrText)}\t{Zelle(p.ArtNr)}\t\t\t{(p.Zeilenart == PositionsArt.Trennlinie ? "────────" : Zelle(p.ArtText))}\t\t\t\r\n");
         }
         return sb.ToString();
     }

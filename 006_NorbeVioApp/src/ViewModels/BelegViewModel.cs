@@ -290,13 +290,13 @@ public partial class BelegViewModel : SeiteViewModel
         }
         // The size is in MiB: 3 files of 5,242,880 bytes give 15.0 and no warning; anything above
         // 15 adds one.
-        decimal kb = dateien.Sum(p => new FileInfo(p).Length) / 1024m / 1024m;
+        decimal mb = dateien.Sum(p => new FileInfo(p).Length) / 1024m / 1024m;
         string liste = string.Join("\n", dateien.Take(8).Select(p => "  • " + Path.GetFileName(p))) +
                        (dateien.Count > 8 ? $"\n  … und {dateien.Count - 8} weitere" : "");
-        if (!Dialoge.Frage($"Der Beleg hat {dateien.Count} Datei-Anhang/Anhänge ({kb:0.0} MB):\n\n{liste}\n\n" +
+        if (!Dialoge.Frage($"Der Beleg hat {dateien.Count} Datei-Anhang/Anhänge ({mb:0.0} MB):\n\n{liste}\n\n" +
                 $"Mit der E-Mail mitschicken?" +
                 (fehlend > 0 ? $"\n\n{fehlend} Datei(en) wurden nicht gefunden und fehlen." : "") +
-                (kb > 15m ? "\n\nAchtung: Viele Mailserver nehmen so große Mails nicht an." : ""), "Datei-Anhänge"))
+                (mb > 15m ? "\n\nAchtung: Viele Mailserver nehmen so große Mails nicht an." : ""), "Datei-Anhänge"))
         {
             return [];
         }

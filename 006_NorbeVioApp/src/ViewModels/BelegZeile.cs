@@ -56,7 +56,7 @@ public record BelegZeile(
 
         // … dann Belege und Zahlungssummen in Teilen laden, damit die Zahl der SQL-Parameter
         // je Abfrage unter der Grenze von SQL Server bleibt.
-        foreach (var teil in ids.Chunk(2000))
+        foreach (var teil in ids.Chunk(DbSetze.Abschnitt))
         {
             // The filter is applied on top of the caller's query, so its own conditions still hold
             // for each chunk.
@@ -78,12 +78,12 @@ public record BelegZeile(
                 .GroupBy(z => z.BelegId)
                 .Select(g => new
                 {
-                    zid = g.Key,
-                    summe = g.Sum(z => z.Betrag + z.Skonto)
+                    BelegId = g.Key,
+                    Summe = g.Sum(z => z.Betrag + z.Skonto)
                 })
                 .ToListAsync();
             foreach (var x in summen)
-                bezahlt[x.zid] = x.summe;
+                bezahlt[x.BelegId] = x.Summe;
         }
 
         // The result follows the order of ids, so the caller's sort survives chunked loading; rows

@@ -106,11 +106,11 @@ public partial class DesignerElement : ObservableObject
     private bool EinzelFeld(out string feld, out string? format)
     {
         feld = ""; format = null;
-        var i = M.Inhalt.Trim();
+        var inhalt = M.Inhalt.Trim();
         // Needs at least "{x}", exactly one opening brace at the start and one closing brace at
         // the end; "{A}{B}" and "x{A}" are rejected.
-        if (i.Length < 3 || i[0] != '{' || i[^1] != '}' || i.IndexOf('{', 1) >= 0 || i.IndexOf('}') != i.Length - 1) return false;
-        var schluessel = i[1..^1];
+        if (inhalt.Length < 3 || inhalt[0] != '{' || inhalt[^1] != '}' || inhalt.IndexOf('{', 1) >= 0 || inhalt.IndexOf('}') != inhalt.Length - 1) return false;
+        var schluessel = inhalt[1..^1];
         // Only the first colon splits, so a format may itself contain colons.
         var p = schluessel.IndexOf(':');
         feld = p < 0 ? schluessel : schluessel[..p];

@@ -65,12 +65,11 @@ public partial class FirmenstammViewModel : SeiteViewModel
         "Währungen",
         z =>
         {
-            int euro = 1;
             return new Waehrung
             {
                 Nr = NaechsteNr(z, x => x.Nr),
                 Bezeichnung = "Neue Währung",
-                Kurs = euro,
+                Kurs = 1,
             };
         });
 
@@ -121,21 +120,21 @@ public partial class FirmenstammViewModel : SeiteViewModel
         await using FakturaDbContext db = _main.Sitzung.Db();
 
         // Höchstens eine Firmenzeile.
-        Firma m = await db.Firma.AsNoTracking().FirstOrDefaultAsync() ?? new Firma();
+        Firma firma = await db.Firma.AsNoTracking().FirstOrDefaultAsync() ?? new Firma();
         // Die Vorgabe der E-Mail-Vorlage ist die Platzhalter-Fassung – ein Leerwert
         // macht sie unbrauchbar, also die Vorgabe ergänzen.
-        if (string.IsNullOrWhiteSpace(m.MailBetreff))
+        if (string.IsNullOrWhiteSpace(firma.MailBetreff))
         {
             // Restores the default template on load, so a subject cleared and saved comes back as
             // the default on the next load.
-            m.MailBetreff = "{Belegart} Nr. {Nr} vom {Datum}";
+            firma.MailBetreff = "{Belegart} Nr. {Nr} vom {Datum}";
         }
-        if (string.IsNullOrWhiteSpace(m.MailText))
+        if (string.IsNullOrWhiteSpace(firma.MailText))
         {
-            m.MailText = "{Anrede}\n\nanbei erhalten Sie {unsere Belegart} Nr. {Nr} vom {Datum} als PDF.\n\nMit freundlichen Grüßen\n{Firma}"
+            firma.MailText = "{Anrede}\n\nanbei erhalten Sie {unsere Belegart} Nr. {Nr} vom {Datum} als PDF.\n\nMit freundlichen Grüßen\n{Firma}"
                 .Replace("\n", Environment.NewLine);
         }
-        Firma = m;
+        Firma = firma;
         // The password hint depends on the company data just set, so it has to be raised again.
         OnPropertyChanged(nameof(KennwortStatus));
 

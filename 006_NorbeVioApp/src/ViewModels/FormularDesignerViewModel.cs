@@ -19,7 +19,7 @@ namespace NorbeVio.App.ViewModels;
 
 /// <summary>
 /// Formular-Designer: Vorlage mit Bereichen, Elementen, Feldern und Bildern –
-/// angelehnt an den FrxDesigner in FoxPro. Gespeichert als JSON in
+/// angelehnt an den Berichtsdesigner von FoxPro. Gespeichert als JSON in
 /// Formularvorlage.Inhalt.
 /// </summary>
 public partial class FormularDesignerViewModel : SeiteViewModel
@@ -129,9 +129,9 @@ public partial class FormularDesignerViewModel : SeiteViewModel
     /// gespeichert wird alles; beim Druck gilt dasselbe je nach gedruckter Seite.</summary>
     public bool InAnsicht(VorlageElement e)
     {
-        // "nureine" is true when the shown page is the first one (single or first of several);
+        // "ersteSeite" is true when the shown page is the first one (single or first of several);
         // "letzte" when it is the last (single or last of several).
-        var nureine = AnsichtSeiteWahl is AnsichtSeite.Einzige or AnsichtSeite.Erste;
+        var ersteSeite = AnsichtSeiteWahl is AnsichtSeite.Einzige or AnsichtSeite.Erste;
         var letzte = AnsichtSeiteWahl is AnsichtSeite.Einzige or AnsichtSeite.Letzte;
         var exemplarPasst = e.Exemplar switch
         {
@@ -147,8 +147,8 @@ public partial class FormularDesignerViewModel : SeiteViewModel
         }
         && e.Seite switch
         {
-            SeitenBedingung.NurErsteSeite => nureine,
-            SeitenBedingung.NichtErsteSeite => !nureine,
+            SeitenBedingung.NurErsteSeite => ersteSeite,
+            SeitenBedingung.NichtErsteSeite => !ersteSeite,
             SeitenBedingung.NurLetzteSeite => letzte,
             SeitenBedingung.NichtLetzteSeite => !letzte,
             _ => true,
@@ -784,17 +784,17 @@ public partial class FormularDesignerViewModel : SeiteViewModel
 
     private string? BildLaden()
     {
-        var datei = new Microsoft.Win32.OpenFileDialog
+        var dlg = new Microsoft.Win32.OpenFileDialog
         {
             Title = "Bild für das Formular",
             Filter = "Bilder (*.png;*.jpg;*.jpeg;*.bmp;*.gif)|*.png;*.jpg;*.jpeg;*.bmp;*.gif",
         };
-        if (datei.ShowDialog() != true)
+        if (dlg.ShowDialog() != true)
         {
             return null;
         }
-        var name = Path.GetFileName(datei.FileName);
-        var daten = File.ReadAllBytes(datei.FileName);
+        var name = Path.GetFileName(dlg.FileName);
+        var daten = File.ReadAllBytes(dlg.FileName);
         // A name already present with different bytes asks before replacing; declining keeps the
         // stored image and still returns the name.
         if (_bilder.TryGetValue(name, out var vorhanden)
@@ -1130,8 +1130,7 @@ public partial class FormularDesignerViewModel : SeiteViewModel
             _id = neu.Id;
             // Reloaded from the database so _info carries the values stored after a possible
             // activation.
-            var gespeichert = await db.Formularvorlagen.AsNoTracking().FirstAsync(x => x.Id == _id);
-            _info = gespeichert;
+            _info = await db.Formularvorlagen.AsNoTracking().FirstAsync(x => x.Id == _id);
             _gespeichert = _stand = json;
             Ungespeichert = false;
             TitelSetzen();

@@ -38,7 +38,7 @@ public partial class FormulareViewModel : SeiteViewModel
     [ObservableProperty] private string _neuerKunde = "";
     [ObservableProperty] private string _hinweis = "";
 
-    // Formulare im neuen Format (#28) der aktuellen Belegart – für die Karte oben. Die übrigen
+    // Formulare im neuen Format der aktuellen Belegart – für die Karte oben. Die übrigen
     // Vorlagen (andere Belegarten) bleiben im Hintergrund und überleben Speichern.
     private List<Formularvorlage> _alleVorlagen = [];
     public ObservableCollection<Formularvorlage> VorlagenDerArt { get; } = [];
@@ -80,7 +80,7 @@ public partial class FormulareViewModel : SeiteViewModel
     [NotifyCanExecuteChangedFor(nameof(NeuVorschauCommand), nameof(BearbeitenCommand), nameof(VorlageLoeschenCommand))]
     private Formularvorlage? _neuesFormular;
 
-    /// <summary>Kundenbezogene Anzahl Exemplare der gewählten Belegart (#28); der Standard gilt für Kunden ohne Eintrag.</summary>
+    /// <summary>Kundenbezogene Anzahl Exemplare der gewählten Belegart; der Standard gilt für Kunden ohne Eintrag.</summary>
     [ObservableProperty] private ObservableCollection<KundenExemplare> _kundenExemplareDerArt = [];
 
     [ObservableProperty]
@@ -109,7 +109,7 @@ public partial class FormulareViewModel : SeiteViewModel
     private readonly Dictionary<(Belegart Art, int? AdrNr), ObservableCollection<ZuordnungZeile>> _zuordnungen = [];
     private Dictionary<int, string> _kundennamen = [];
 
-    /// <summary>Kundenbezogene Anzahl Exemplare (#28) je Belegart.</summary>
+    /// <summary>Kundenbezogene Anzahl Exemplare je Belegart.</summary>
     private readonly Dictionary<Belegart, ObservableCollection<KundenExemplare>> _kundenExemplare = [];
 
     public FormulareViewModel(MainViewModel main)
@@ -138,21 +138,21 @@ public partial class FormulareViewModel : SeiteViewModel
         _kundennamen = await db.Adressen.AsNoTracking().Where(a => kunden.Contains(a.AdrNr))
             .ToDictionaryAsync(a => a.AdrNr, a => a.Name1);
 
-        // Die Formulare im neuen Format (#28) – die der gewählten Belegart erscheinen in der Karte oben;
+        // Die Formulare im neuen Format – die der gewählten Belegart erscheinen in der Karte oben;
         // die übrigen bleiben im Hintergrund und überleben Speichern.
         _alleVorlagen = await db.Formularvorlagen.AsNoTracking()
             .Select(v => new Formularvorlage { Id = v.Id, Belegart = v.Belegart, Name = v.Name, Aktiv = v.Aktiv,
                 AnzahlOriginal = v.AnzahlOriginal, AnzahlKopie = v.AnzahlKopie, Herkunft = v.Herkunft, GeaendertAm = v.GeaendertAm })
             .ToListAsync();
 
-        // Die Anzahl Exemplare der Formulare (#28), je Belegart je Kunde.
-        List<FormularKunde> extras = await db.FormularKunden.AsNoTracking().ToListAsync();
-        List<int> exemplarKunden = extras.Select(k => k.AdrNr).Distinct().ToList();
+        // Die Anzahl Exemplare der Formulare, je Belegart je Kunde.
+        List<FormularKunde> formularKunden = await db.FormularKunden.AsNoTracking().ToListAsync();
+        List<int> exemplarKunden = formularKunden.Select(k => k.AdrNr).Distinct().ToList();
         Dictionary<int, string> exemplarNamen = await db.Adressen.AsNoTracking()
             .Where(a => exemplarKunden.Contains(a.AdrNr))
             .ToDictionaryAsync(a => a.AdrNr, a => a.Name1);
         _kundenExemplare.Clear();
-        foreach (IGrouping<Belegart, FormularKunde> g in extras.GroupBy(k => k.Belegart))
+        foreach (IGrouping<Belegart, FormularKunde> g in formularKunden.GroupBy(k => k.Belegart))
             _kundenExemplare[g.Key] = new ObservableCollection<KundenExemplare>(
                 g.OrderBy(k => k.AdrNr).Select(k => new KundenExemplare
                     { AdrNr = k.AdrNr, Name = exemplarNamen.GetValueOrDefault(k.AdrNr, "(unbekannt)"),
@@ -245,9 +245,9 @@ public partial class FormulareViewModel : SeiteViewModel
 
         // Creates and stores an empty list for kinds without customer entries, so rows added on
         // screen belong to the dictionary and are saved.
-        if (!_kundenExemplare.TryGetValue(art.Wert, out ObservableCollection<KundenExemplare>? extras))
-            _kundenExemplare[art.Wert] = extras = [];
-        KundenExemplareDerArt = extras;
+        if (!_kundenExemplare.TryGetValue(art.Wert, out ObservableCollection<KundenExemplare>? kundenExemplare))
+            _kundenExemplare[art.Wert] = kundenExemplare = [];
+        KundenExemplareDerArt = kundenExemplare;
     }
 
     private async Task AktivSetzenAsync(Formularvorlage v, bool aktiv)
@@ -354,7 +354,7 @@ public partial class FormulareViewModel : SeiteViewModel
         if (GewaehlteKundenExemplare is { } k) KundenExemplareDerArt.Remove(k);
     }
 
-    // FoxPro-Formulare in das neue Format (#28) umwandeln
+    // FoxPro-Formulare in das neue Format umwandeln
     [RelayCommand]
     private async Task UmwandelnAsync()
     {
@@ -673,9 +673,9 @@ public partial class FormulareViewModel : SeiteViewModel
     private async Task VorschauAsync()
     {
         if (GewaehlteArt is not { } art || Zeilen.Count == 0) return;
-        string art2 = Texte.Belegart(art.Wert), ziel = GewaehltesZiel?.AdrNr?.ToString() ?? "Standard";
+        string artText = Texte.Belegart(art.Wert), ziel = GewaehltesZiel?.AdrNr?.ToString() ?? "Standard";
         // Den aktuellen Arbeitsstand zeigen, nicht den gespeicherten.
-        await VorschauZeigenAsync(art.Wert, GewaehltesZiel?.AdrNr, $"{art2}-{ziel}", AusNamen(Zeilen.Select(z => (z.Formular, z.Exemplare)).ToList()));
+        await VorschauZeigenAsync(art.Wert, GewaehltesZiel?.AdrNr, $"{artText}-{ziel}", AusNamen(Zeilen.Select(z => (z.Formular, z.Exemplare)).ToList()));
     }
 
     /// <summary>Druckt die genannten FoxPro-Formulare – so zeigt die Vorschau, was beim echten Drucken herauskommt.</summary>

@@ -212,15 +212,15 @@ public partial class MandantenViewModel : SeiteViewModel
     [RelayCommand(CanExecute = nameof(HatMandantenliste))]
     private async Task ZurueckspielenAsync()
     {
-        var datei = new OpenFileDialog
+        var dateiDialog = new OpenFileDialog
         {
             Title = "Sicherung als neuen Mandanten zurückspielen",
             Filter = $"Mandanten-Sicherung (*{MandantSicherung.Endung})|*{MandantSicherung.Endung}",
         };
-        if (datei.ShowDialog() != true) return;
+        if (dateiDialog.ShowDialog() != true) return;
         try
         {
-            var info = await MandantSicherung.InfoLesenAsync(datei.FileName);
+            var info = await MandantSicherung.InfoLesenAsync(dateiDialog.FileName);
             var dlg = new MandantRuecksicherungDialog(info, Mandanten.ToList()) { Owner = Application.Current.MainWindow };
             if (dlg.ShowDialog() != true || dlg.Ergebnis is not { } eintrag) return;
             eintrag.AngelegtVon = _main.Sitzung.WindowsLogin;
@@ -235,9 +235,9 @@ public partial class MandantenViewModel : SeiteViewModel
                         "Sicherung zurückspielen");
                     return;
                 }
-                Melden($"Sicherung {datei.FileName} von „{info.MandantName}“ wird als Mandant {eintrag.Nr} „{eintrag.Name}“ "
+                Melden($"Sicherung {dateiDialog.FileName} von „{info.MandantName}“ wird als Mandant {eintrag.Nr} „{eintrag.Name}“ "
                        + $"in die Datenbank {eintrag.Datenbank} zurückgespielt …");
-                await MandantSicherung.ZurueckspielenAsync(db, datei.FileName);
+                await MandantSicherung.ZurueckspielenAsync(db, dateiDialog.FileName);
             }
             await using var zentral = MandantenDb.Oeffnen(Zentrale);
             zentral.Mandanten.Add(eintrag);

@@ -57,9 +57,8 @@ public partial class StartViewModel : SeiteViewModel
         Titel = "Übersicht";
 
         await using var db = _main.Sitzung.Db();
-        const string STANDARD = "";
         // Without a company record the name stays empty instead of null.
-        Firmenname = await db.Firma.Select(f => f.Name).FirstOrDefaultAsync() ?? STANDARD;
+        Firmenname = await db.Firma.Select(f => f.Name).FirstOrDefaultAsync() ?? "";
 
         var jahresbeginn = new DateTime(Jahr, 1, 1);
         var vorjahr = jahresbeginn.AddYears(-1);

@@ -74,7 +74,7 @@ public static class Texte
     };
 
     /// <summary>
-    /// AktiverZahlungsdatenabgleich is shown as "Übernahme Altsystem"; the label is not derived
+    /// Uebernahme is shown as "Übernahme Altsystem"; the label is not derived
     /// from the member name.
     /// </summary>
     public static string Zahlungsart(Domain.Zahlungsart z) => z switch
