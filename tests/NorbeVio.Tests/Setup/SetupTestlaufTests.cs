@@ -6,7 +6,7 @@ namespace NorbeVio.Tests.Setup;
 /// <summary>
 /// Setup.exe (net48) läuft unter Mono: Testlauf-Installation ohne Datenbankschritt in einen
 /// Ordner, den der Test anlegt. Setup.exe und NorbeVio.dll baut der Test-Build mit (ProjectReference ohne
-/// Assembly-Verweis) nach 003_NorbeVioSetup/bin/&lt;Konfiguration&gt;/net48/Setup.exe bzw. 006_NorbeVioApp/bin/….
+/// Assembly-Verweis) nach NorbeVio.Setup/bin/&lt;Konfiguration&gt;/net48/Setup.exe bzw. NorbeVio.App/bin/….
 /// </summary>
 public class SetupTestlaufTests
 {
@@ -33,9 +33,9 @@ public class SetupTestlaufTests
             var setup = Path.Combine(basis, "setup");
             Directory.CreateDirectory(Path.Combine(setup, "Programm", "de"));
             Directory.CreateDirectory(Path.Combine(setup, "Sql"));
-            var setupExe = Gebaut("003_NorbeVioSetup", "net48", "Setup.exe");
+            var setupExe = Gebaut("NorbeVio.Setup", "net48", "Setup.exe");
             File.Copy(setupExe, Path.Combine(setup, "Setup.exe"));
-            File.Copy(Gebaut("006_NorbeVioApp", "net10.0-windows10.0.19041.0", "NorbeVio.dll"), Path.Combine(setup, "Programm", "NorbeVio.dll"));
+            File.Copy(Gebaut("NorbeVio.App", "net10.0-windows10.0.19041.0", "NorbeVio.dll"), Path.Combine(setup, "Programm", "NorbeVio.dll"));
             File.WriteAllText(Path.Combine(setup, "Programm", "NorbeVio.exe"), "Programm");
             File.WriteAllText(Path.Combine(setup, "Programm", "de", "NorbeVio.resources.dll"), "Ressourcen");
             File.WriteAllText(Path.Combine(setup, "Programm", "appsettings.json"), "{ \"Zentrale\": \"\" }");
