@@ -68,9 +68,8 @@ public static class BelegRechner
         // AbschlaegeBrutto is set before the cash discount is calculated; whether Zahlbetrag
         // depends on it cannot be seen here.
         AbzuegeSummieren(beleg);
-        // Here the cash discount is taken on the Zahlbetrag without shipping, as in
-        // BetragMitSkonto; a null rate gives 0.
-        beleg.Skontobetrag = Runden((beleg.Zahlbetrag - (beleg.Versandbetrag ?? 0)) * (beleg.Skonto1Proz ?? 0) / 100);
+        // The same cash discount that BetragMitSkonto subtracts; a null rate gives 0.
+        beleg.Skontobetrag = Skonto(beleg);
 
         // Steuergruppen übernehmen
         beleg.Steuern = summen.Steuern.Select(s => new BelegSteuer
@@ -90,8 +89,10 @@ public static class BelegRechner
     /// Zahlbetrag abzüglich Skonto; das Skonto wird auf den Zahlbetrag ohne
     /// Versand berechnet und auf Cent gerundet.
     /// </summary>
-    public static decimal BetragMitSkonto(Beleg beleg) =>
-        beleg.Zahlbetrag - Runden((beleg.Zahlbetrag - (beleg.Versandbetrag ?? 0)) * (beleg.Skonto1Proz ?? 0) / 100);
+    public static decimal BetragMitSkonto(Beleg beleg) => beleg.Zahlbetrag - Skonto(beleg);
+
+    private static decimal Skonto(Beleg beleg) =>
+        Runden((beleg.Zahlbetrag - (beleg.Versandbetrag ?? 0)) * (beleg.Skonto1Proz ?? 0) / 100);
 
     /// <summary>Summiert die Abschlagsabzüge in die berechneten Kopffelder.</summary>
     public static void AbzuegeSummieren(Beleg beleg)
