@@ -387,6 +387,9 @@ public static partial class VorlageUmwandlung
                 sb.Append(Maskieren(wort));
                 continue;
             }
+            // Between number or date fields "+" adds instead of joining, so such a sum stays a
+            // FoxPro formula.
+            if (teile.Count > 1 && Feld(teil) is { } feld && VorlageFelder.Finden(feld)?.Format is not null) return null;
             string? platzhalter = Platzhalter(teil, teile.Count == 1 ? format : null);
             if (platzhalter is null) return null;
             sb.Append(platzhalter);

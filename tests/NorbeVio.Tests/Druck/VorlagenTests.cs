@@ -23,6 +23,8 @@ public class VorlagenTests
         Assert.Contains(vorlage.Elemente, e => e.Formel == "m.summe" && e.FormelFormat == "999,999.99");
         Assert.Equal("summe", Assert.Single(vorlage.Variablen).Name);
         Assert.Contains(ergebnis.Hinweise, h => h.Contains("FoxPro-Formeln"));
+        // Zwei Zahlenfelder mit „+“ ergeben ihre Summe, nicht beide Texte nebeneinander.
+        Assert.Null(VorlageUmwandlung.Uebersetzen("belege.ges_ne_bel + belege.ges_mw_bel"));
 
         vorlage.RandOben = 0;
         var json = vorlage.Speichern();
